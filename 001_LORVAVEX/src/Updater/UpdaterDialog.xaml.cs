@@ -1,0 +1,29 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace LORVAVEX.Updater
+{
+  /// <summary>
+  /// Interaction logic for UpdaterDialog.xaml
+  /// </summary>
+  public partial class UpdaterDialog : Window
+  {
+    public UpdaterDialog()
+    {
+      InitializeComponent();
+    }
+
+    private void CancelClick(Object sender, RoutedEventArgs e)
+    {
+      // Closes the dialog with a false result. This works only when the window was opened with
+      // ShowDialog.
+      this.DialogResult = false;
+    }
+
+    private void Window_IsVisibleChanged(Object sender, DependencyPropertyChangedEventArgs e)
+    {
+      Activate();
+    }
+  }
+}

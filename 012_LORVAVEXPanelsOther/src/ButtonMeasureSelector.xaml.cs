@@ -1,0 +1,26 @@
+namespace LORVAVEX.Panels.Other
+{
+	using System.Windows;
+	using System.Windows.Controls;
+	using System.Windows.Controls.Primitives;
+
+	/// <summary>
+	/// Interaction logic for ButtonMeasureSelector.xaml
+	/// </summary>
+	public partial class ButtonMeasureSelector : UserControl
+	{
+		public ButtonMeasureSelector()
+		{
+			this.InitializeComponent();
+		}
+
+		private void ShowMenu(object sender, RoutedEventArgs e)
+		{
+			// A left click opens the context menu, placed beneath the caption text rather than
+			// below the button itself.
+			this.measureMenu.Placement = PlacementMode.Bottom;
+			this.measureMenu.PlacementTarget = this.addSeriesButton;
+			this.measureMenu.IsOpen = true;
+		}
+	}
+}

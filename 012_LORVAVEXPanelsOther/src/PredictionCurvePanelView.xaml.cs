@@ -1,0 +1,33 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Visifire.Charts;
+
+namespace LORVAVEX.Panels.Other
+{
+    /// <summary>
+    /// Interaction logic for PredictionCurvePanelView.xaml
+    /// </summary>
+    public partial class PredictionCurvePanelView : UserControl
+    {
+        public PredictionCurvePanelView()
+        {
+            InitializeComponent();
+            SidebaredGraph = SidebaredGraphControl;
+        }
+
+        public Common.SidebaredGraphControl SidebaredGraph { get; set; }
+
+        private void Axis_OnZoom(object sender, AxisZoomEventArgs e)
+        {
+            Axis axis = sender as Axis;
+
+            // Show a 10-unit scroll bar only while the zoomed range is inside the axis range. Both
+            // ends are rounded to whole numbers first, so a fractional zoom may not show it.
+            if (Convert.ToInt32(axis.ActualAxisMinimum) < Convert.ToInt32(e.MinValue) || Convert.ToInt32(axis.ActualAxisMaximum) > Convert.ToInt32(e.MaxValue))
+                axis.ScrollBarSize = 10;
+            else
+                axis.ScrollBarSize = 0;
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System.Windows;
+using System.Windows.Controls;
+using LORVAVEX.Common.StudentGroupingControl;
+using LORVAVEX.Core.CommonStudentGrouping;
+using LORVAVEX.Core.Interfaces;
+using LORVAVEX.Core.Models;
+using LORVAVEX.Core.Models.GroupMeasures;
+using LORVAVEX.Core.Services;
+using LORVAVEX.Core.Util;
+using LORVAVEX.Panels.Other.Printing;
+
+namespace LORVAVEX.Panels.Other
+{
+    /// <summary>
+    /// Interaction logic for TablePanelView.xaml
+    /// </summary>
+    public partial class TablePanelView : UserControl
+    {
+        public TablePanelView()
+        {
+            InitializeComponent();
+            SidebaredGraph = SidebarControl;
+
+        }
+
+        public Common.SidebaredGraphControl SidebaredGraph { get; set; }
+
+        /// <summary>
+        /// DataContext must be a TablePanel, or the cast throws before the measure is added.
+        /// </summary>
+        void OnMeasureSelected(object sender, IGroupMeasure selectedmeasure)
+        {
+            // notify the panel
+            TablePanel tablepanel = (TablePanel)DataContext;
+            tablepanel.AddMeasure(selectedmeasure);
+        }
+
+        void RemoveButtonClick(object sender, RoutedEventArgs e)
+        {
+            // The remove button's Tag is bound to its row item. An item that is not an
+            // IGroupMeasure reaches RemoveMeasure as null.
+            IGroupMeasure measure = ((Button)sender).Tag as IGroupMeasure;
+            TablePanel tablepanel = (TablePanel)DataContext;
+            tablepanel.RemoveMeasure(measure);
+        }
+
+    }
+
+}
