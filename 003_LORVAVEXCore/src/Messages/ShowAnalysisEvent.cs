@@ -1,4 +1,3 @@
-using LORVAVEX.Core.Models.Students;
 using Microsoft.Practices.Prism.Events;
 
 namespace LORVAVEX.Core.Messages

@@ -194,7 +194,7 @@ namespace LORVAVEX.Core.Models
                 IStudentGroup x;
                 if (students is SourceStudentGroup)
                 {
-                    x = (students as SourceStudentGroup).Source;
+                    x = (IStudentGroup)(students as SourceStudentGroup).Source;
                 }
                 else
                 {
@@ -265,7 +265,7 @@ namespace LORVAVEX.Core.Models
                 IStudentGroup x;
                 if (students is SourceStudentGroup)
                 {
-                    x = (students as SourceStudentGroup).Source;
+                    x = (IStudentGroup)(students as SourceStudentGroup).Source;
                 }
                 else
                 {

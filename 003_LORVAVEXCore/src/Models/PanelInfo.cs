@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Controls;
 using LORVAVEX.Core.Annotations;
-using LORVAVEX.Core.Models.Exam;
+using static LORVAVEX.Core.Models.Exam;
 
 namespace LORVAVEX.Core.Models {
 	/// <summary>

@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using LORVAVEX.Core.Messages;
-using LORVAVEX.Core.Models.Exam;
+using static LORVAVEX.Core.Models.Exam;
 using LORVAVEX.Core.Properties;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.ServiceLocation;

@@ -16,7 +16,7 @@ namespace LORVAVEX.Core.Models
     /// therefore as for now it's treated as a feature-less Collection&lt;T&gt; with no support for
     /// INotifyCollectionChanged, like ObservableCollection&lt;T&gt;.
     /// </remarks>
-    public class ProjectStudentsView : IObservableCollection<Student>
+    public class ProjectStudentsView : IObservableCollection<Student>, IList
     {
         /// <summary>
         /// Holds only a reference to the project; every member walks its schools, years and classes

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
-using LORVAVEX.Core.Events;
 using LORVAVEX.Core.Models.Traits;
 using LORVAVEX.Core.Utils;
 using LORVAVEX.Core.Properties;

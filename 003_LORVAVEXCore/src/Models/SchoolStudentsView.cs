@@ -12,7 +12,7 @@ namespace LORVAVEX.Core.Models
     /// student order. Nothing is cached, so every member re-walks the school. Writes throw
     /// InvalidOperationException.
     /// </summary>
-    public class SchoolStudentsView : IObservableCollection<Student>
+    public class SchoolStudentsView : IObservableCollection<Student>, IList
     {
         private readonly School _school;
         private readonly object _syncRoot = new object();

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using LORVAVEX.Core.Config;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Services;
 using LORVAVEX.Core.Utils;
@@ -14,7 +13,7 @@ namespace LORVAVEX.Core.Models
     /// Read-only flat view of every student in the school year, class by class in class order,
     /// computed on each access with nothing copied.
     /// </summary>
-    public class SchoolYearStudentsView:IObservableCollection<Student>
+    public class SchoolYearStudentsView:IObservableCollection<Student>, IList
     {
         private readonly SchoolYear _schoolYear;
 

@@ -10,7 +10,7 @@ namespace LORVAVEX.Core.Services
     /// Holds named models and, per school type, a duplicate-free list of year entries that
     /// providers contribute.
     /// </summary>
-    public class SimpleModelRegistry : IModelRegistry
+    public class SimpleModelRegistry : IModelRegistry, IEnumerable<KeyValuePair<string, object>>
     {
         public SimpleModelRegistry()
         {
