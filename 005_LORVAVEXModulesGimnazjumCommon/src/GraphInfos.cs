@@ -14,8 +14,8 @@ using LORVAVEX.Common.Graph.SimpleResultDistributionGraph;
 namespace LORVAVEX.Modules.Gimnazjum.Common
 {
 	/// <summary>
-	/// Exported through MEF as an IPanelProvider. Every panel listed is at level Common in the
-	/// TableAndGraph category, and each context model is created with that same level.
+	/// Exported through MEF as an IPanelProvider. Every panel listed is at level Undefined in the
+	/// Common category, and each context model is created with that same level.
 	/// </summary>
 	[Export(typeof(IPanelProvider))]
 	public class GraphInfos : IPanelProvider
@@ -44,11 +44,11 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				IconSource = ResourceDir + "Icons/c6.png",
 				TreeIconSource = ResourceDir + "Icons/c6i.png",
 				ScreenImageSource = ResourceDir + "Screens/wykres rozrzutu.png",
-				CreateContext = () => new DispersionGraphPanel.Model(null) { Level = Exam.ExamLevel.Common },
+				CreateContext = () => new DispersionGraphPanel.Model(null) { Level = Exam.ExamLevel.Undefined },
 				CreateControl = m => new DispersionGraphPanel(m).View,
 				ContextType = typeof(DispersionGraphPanel.Model),
-				Level = Exam.ExamLevel.Common,
-				Category = Category.TableAndGraph,
+				Level = Exam.ExamLevel.Undefined,
+				Category = Category.Common,
 			},
 			new PanelInfo
 			{
@@ -57,11 +57,11 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				IconSource = ResourceDir + "Icons/c3.png",
 				TreeIconSource = ResourceDir + "Icons/c3i.png",
 				ScreenImageSource = ResourceDir + "Screens/wykres przedzialow ufnosci.png",
-				CreateContext = () => new ConfidenceIntervalGraphPanel.Model(null) { Level = Exam.ExamLevel.Common },
+				CreateContext = () => new ConfidenceIntervalGraphPanel.Model(null) { Level = Exam.ExamLevel.Undefined },
 				CreateControl = m => new ConfidenceIntervalGraphPanel(m).View,
 				ContextType = typeof(ConfidenceIntervalGraphPanel.Model),
-				Level = Exam.ExamLevel.Common,
-				Category = Category.TableAndGraph,
+				Level = Exam.ExamLevel.Undefined,
+				Category = Category.Common,
 			},
 			new PanelInfo
 			{
@@ -70,12 +70,12 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				IconSource = ResourceDir + "Icons/c3a.png",
 				TreeIconSource = ResourceDir + "Icons/c3ai.png",
 				ScreenImageSource = ResourceDir + "Screens/srednie wyniki.png",
-				CreateContext = () => new ConfidenceIntervalGraphPanel.Model(null, true) { Level = Exam.ExamLevel.Common },
+				CreateContext = () => new ConfidenceIntervalGraphPanel.Model(null, true) { Level = Exam.ExamLevel.Undefined },
 				CreateControl = m => new ConfidenceIntervalGraphPanel(m).View,
 				ContextType = typeof(ConfidenceIntervalGraphPanel.Model),
-				Level = Exam.ExamLevel.Common,
+				Level = Exam.ExamLevel.Undefined,
 				Tag = "average",
-				Category = Category.TableAndGraph,
+				Category = Category.Common,
 			},
 			new PanelInfo
 			{
@@ -84,11 +84,11 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				IconSource = ResourceDir + "Icons/c1.png",
 				TreeIconSource = ResourceDir + "Icons/c1i.png",
 				ScreenImageSource = ResourceDir + "Screens/wykres potencjalow.png",
-				CreateContext = () => new Stacked10015GraphPanel.Model { Level = Exam.ExamLevel.Common },
+				CreateContext = () => new Stacked10015GraphPanel.Model { Level = Exam.ExamLevel.Undefined },
 				CreateControl = m => new Stacked10015GraphPanel(m).View,
 				ContextType = typeof(Stacked10015GraphPanel.Model),
-				Level = Exam.ExamLevel.Common,
-				Category = Category.TableAndGraph,
+				Level = Exam.ExamLevel.Undefined,
+				Category = Category.Common,
 			},
 			new PanelInfo
 			{
@@ -97,11 +97,11 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				IconSource = ResourceDir + "Icons/c4.png",
 				TreeIconSource = ResourceDir + "Icons/c4i.png",
 				ScreenImageSource = ResourceDir + "Screens/rozklad reszt.png",
-				CreateContext = () => new ResidualDistributionGraphPanel.Model { Level = Exam.ExamLevel.Common },
+				CreateContext = () => new ResidualDistributionGraphPanel.Model { Level = Exam.ExamLevel.Undefined },
 				CreateControl = m => new ResidualDistributionGraphPanel(m).View,
 				ContextType = typeof(ResidualDistributionGraphPanel.Model),
-				Level = Exam.ExamLevel.Common,
-				Category = Category.TableAndGraph,
+				Level = Exam.ExamLevel.Undefined,
+				Category = Category.Common,
 			},
 			new PanelInfo
 			{
@@ -111,10 +111,10 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				TreeIconSource = ResourceDir + "Icons/c4bi.png",
 				ScreenImageSource = ResourceDir + "Screens/rozklad wynikow.png",
 				ContextType = typeof(ResultDistributionGraphPanel.Model),
-				CreateContext = () => new ResultDistributionGraphPanel.Model { Level = Exam.ExamLevel.Common },
+				CreateContext = () => new ResultDistributionGraphPanel.Model { Level = Exam.ExamLevel.Undefined },
 				CreateControl = m => new ResultDistributionGraphPanel(m).View,
-				Level = Exam.ExamLevel.Common,
-				Category = Category.TableAndGraph,
+				Level = Exam.ExamLevel.Undefined,
+				Category = Category.Common,
 			},
 			new PanelInfo
 			{
@@ -124,10 +124,10 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				TreeIconSource = ResourceDir + "Icons/c4ci.png",
 				ScreenImageSource = ResourceDir + "Screens/rozklad wynikow2.png",
 				ContextType = typeof(SimpleResultDistributionGraphPanel.Model),
-				CreateContext = () => new SimpleResultDistributionGraphPanel.Model { Level = Exam.ExamLevel.Common },
+				CreateContext = () => new SimpleResultDistributionGraphPanel.Model { Level = Exam.ExamLevel.Undefined },
 				CreateControl = m => new SimpleResultDistributionGraphPanel(m).View,
-				Level = Exam.ExamLevel.Common,
-				Category = Category.TableAndGraph,
+				Level = Exam.ExamLevel.Undefined,
+				Category = Category.Common,
 			},
 		};
 

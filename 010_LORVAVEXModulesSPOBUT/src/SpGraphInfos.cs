@@ -35,12 +35,12 @@ namespace LORVAVEX.Modules.SP.OBUT
         /// <summary>
         /// This is one static list shared by every instance. In each entry, CreateContext builds
         /// the model and CreateControl builds the view from that model, and ContextType must name
-        /// the type CreateContext returns. Every entry sets TwelfthGrade both on the PanelInfo and
+        /// the type CreateContext returns. Every entry sets Sp both on the PanelInfo and
         /// on the created model, so keep the two in step. The two ConfidenceIntervalGraphPanel
         /// entries differ only in the bool passed to Model and in the "average" Tag. The
         /// (StudentGroupingControlModel)null cast selects the DispersionGraphPanel.Model
         /// constructor overload that takes a grouping model. Category puts the first five entries
-        /// under Graphs and the last two under Analyzes.
+        /// under Common and the last two under Others.
         /// </summary>
         public static readonly List<PanelInfo> PanelInfoList = new List<PanelInfo>
         { 
@@ -55,10 +55,10 @@ namespace LORVAVEX.Modules.SP.OBUT
                     TreeIconSource = ResourceDir + "Icons/c4bisp.png",
                     ScreenImageSource = ResourceDir + "Screens/rozklad wynikow.png",
                     ContextType = typeof(ResultDistributionGraphPanel.Model),
-                    CreateContext = () => new ResultDistributionGraphPanel.Model { Level = ExamLevel.TwelfthGrade },
+                    CreateContext = () => new ResultDistributionGraphPanel.Model { Level = ExamLevel.Sp },
                     CreateControl = m => new ResultDistributionGraphPanel(m).View,
-                    Level = ExamLevel.TwelfthGrade,
-                    Category = Category.Graphs
+                    Level = ExamLevel.Sp,
+                    Category = Category.Common
                 },
             new PanelInfo
                 {
@@ -69,11 +69,11 @@ namespace LORVAVEX.Modules.SP.OBUT
                     ScreenImageSource = ResourceDir + 
                                         "Screens/wykres przedzialow ufnosci.png",
                     CreateContext = () => new ConfidenceIntervalGraphPanel.Model(null, false) 
-                        { Level = ExamLevel.TwelfthGrade },
+                        { Level = ExamLevel.Sp },
                     CreateControl = m => new ConfidenceIntervalGraphPanel(m).View,
                     ContextType = typeof(ConfidenceIntervalGraphPanel.Model),
-                    Level = ExamLevel.TwelfthGrade,
-                    Category = Category.Graphs
+                    Level = ExamLevel.Sp,
+                    Category = Category.Common
                 },
             new PanelInfo
                 {
@@ -83,11 +83,11 @@ namespace LORVAVEX.Modules.SP.OBUT
                     TreeIconSource = ResourceDir + "Icons/c3aisp.png",
                     ScreenImageSource = ResourceDir + "Screens/srednie wyniki.png",
                     CreateContext = () => new ConfidenceIntervalGraphPanel.Model(null, true) 
-                        { Level = ExamLevel.TwelfthGrade },
+                        { Level = ExamLevel.Sp },
                     CreateControl = m => new ConfidenceIntervalGraphPanel(m).View,
                     ContextType = typeof(ConfidenceIntervalGraphPanel.Model),
-                    Level = ExamLevel.TwelfthGrade,
-                    Category = Category.Graphs,
+                    Level = ExamLevel.Sp,
+                    Category = Category.Common,
                     Tag = "average"
                 },
             new PanelInfo
@@ -99,10 +99,10 @@ namespace LORVAVEX.Modules.SP.OBUT
                     ScreenImageSource = ResourceDir + "Screens/rozklad wynikow2.png",
                     ContextType = typeof(SimpleResultDistributionGraphPanel.Model),
                     CreateContext = () => new SimpleResultDistributionGraphPanel.Model
-                        { Level = ExamLevel.TwelfthGrade },
+                        { Level = ExamLevel.Sp },
                     CreateControl = m => new SimpleResultDistributionGraphPanel(m).View,
-                    Level = ExamLevel.TwelfthGrade,
-                    Category = Category.Graphs
+                    Level = ExamLevel.Sp,
+                    Category = Category.Common
                 },
             new PanelInfo
                 {
@@ -112,11 +112,11 @@ namespace LORVAVEX.Modules.SP.OBUT
                     TreeIconSource = ResourceDir + "Icons/c1isp.png",
                     ScreenImageSource = ResourceDir + "Screens/wykres potencjalow.png",
                     CreateContext = () => new Stacked10015GraphPanel.Model 
-                        { Level = ExamLevel.TwelfthGrade },
+                        { Level = ExamLevel.Sp },
                     CreateControl = m => new Stacked10015GraphPanel(m).View,
                     ContextType = typeof(Stacked10015GraphPanel.Model),
-                    Level = ExamLevel.TwelfthGrade,
-                    Category = Category.Graphs
+                    Level = ExamLevel.Sp,
+                    Category = Category.Common
                     
                 },
             new PanelInfo
@@ -127,11 +127,11 @@ namespace LORVAVEX.Modules.SP.OBUT
                     TreeIconSource = ResourceDir + "Icons/c6isp.png",
                     ScreenImageSource = ResourceDir + "Screens/wykres rozrzutu.png",
                     CreateContext = () => new DispersionGraphPanel.Model((StudentGroupingControlModel)null) 
-                        { Level = ExamLevel.TwelfthGrade },
+                        { Level = ExamLevel.Sp },
                     CreateControl = m => new DispersionGraphPanel(m).View,
                     ContextType = typeof(DispersionGraphPanel.Model),
-                    Level = ExamLevel.TwelfthGrade,
-                    Category = Category.Analyzes
+                    Level = ExamLevel.Sp,
+                    Category = Category.Others
                 },
             new PanelInfo
                 {
@@ -141,11 +141,11 @@ namespace LORVAVEX.Modules.SP.OBUT
                     TreeIconSource = ResourceDir + "Icons/c4isp.png",
                     ScreenImageSource = ResourceDir + "Screens/rozklad reszt.png",
                     CreateContext = () => new ResidualDistributionGraphPanel.Model 
-                        { Level = ExamLevel.TwelfthGrade },
+                        { Level = ExamLevel.Sp },
                     CreateControl = m => new ResidualDistributionGraphPanel(m).View,
                     ContextType = typeof(ResidualDistributionGraphPanel.Model),
-                    Level = ExamLevel.TwelfthGrade,
-                    Category = Category.Analyzes
+                    Level = ExamLevel.Sp,
+                    Category = Category.Others
                 }
         };
 

@@ -5,7 +5,6 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows;
 using AvalonDock;
-using LORVAVEX.Common.Resources;
 using LORVAVEX.Core.Messages;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Models.Traits;
@@ -253,10 +252,12 @@ namespace LORVAVEX.Modules.Workspace
             var panel = _workspaceViewModel.Tabs.FirstOrDefault(doc => doc.Tag.Equals(_analysisViewModel.Guid));
             if (panel != null)
             {
+                var content = panel.Content;
+                panel.Content = null;
                 FullScreenWindow = new MetroWindow
                                        {
                                            WindowState = WindowState.Maximized,
-                                           Content = panel.Content,
+                                           Content = content,
                                            ShowMinButton = false,
                                            ShowIconOnTitleBar = false,
                                            ShowCloseButton = false,
@@ -351,13 +352,12 @@ namespace LORVAVEX.Modules.Workspace
                     continue;
                 }
 
-                // If no ProjectView has been created yet, this returns from the whole method, not
-                // just the loop. Any later tabs are then never reopened, and ProjectDirty is never
-                // reset.
-                if (tab.FullTypeName == typeof (AnalysisView).FullName || tab.FullTypeName == typeof(AnalysisView).FullName)
+                // If no ProjectView has been created yet, the analysis tab is skipped and the
+                // later tabs are still reopened.
+                if (tab.FullTypeName == typeof (AnalysisViewModel).FullName || tab.FullTypeName == typeof(AnalysisView).FullName)
                 {
                     if (_projectView == null)
-                        return;
+                        continue;
                     else
                     {
                         OpenAndRemoveFromCollection(_analysisViewModel, guids, tab);
@@ -410,10 +410,14 @@ namespace LORVAVEX.Modules.Workspace
         private void OnProjectCreated(ProjectCreatedMsg obj)
         {
             RegisterWorkspace();
+            // The new project is already set on the shell, so the old tabs are closed without
+            // writing their removal into its saved tabs.
+            _workspaceViewModel.Tabs.CollectionChanged -= OnTabsChanged;
             foreach (DocumentContent doc in _workspaceViewModel.Tabs.ToList())
             {
                 doc.Close();
             }
+            _workspaceViewModel.Tabs.CollectionChanged += OnTabsChanged;
             _panels.Clear();
             ReopenTabs(obj.Project);
             if (obj.Project.OpenTabs.Count == 0)
@@ -434,7 +438,7 @@ namespace LORVAVEX.Modules.Workspace
 
             // Appending "" to Symbol makes the display name never null, whatever the symbol's
             // type.
-            var confirmRemoveDialog = new ConfirmRemoveDialog { Name = msg.Class.Symbol + "", TypeString = AvalonDock.Properties.Resources.WorkspaceController_OnClassRemoved_klasę };
+            var confirmRemoveDialog = new ConfirmRemoveDialog { Name = msg.Class.Symbol + "", TypeString = Properties.Resources.WorkspaceController_OnClassRemoved_klasę };
             ServiceLocator.Current.GetInstance<IDialogService>().ShowDialog(confirmRemoveDialog);
 
             if (!confirmRemoveDialog.Confirmed) return;
@@ -447,7 +451,7 @@ namespace LORVAVEX.Modules.Workspace
         {
             if (msg == null) throw new ArgumentNullException("msg");
 
-            var confirmRemoveDialog = new ConfirmRemoveDialog { Name = msg.SchoolYear.EndYear + "", TypeString = AvalonDock.Properties.Resources.WorkspaceController_OnSchoolYearRemoved_rocznik };
+            var confirmRemoveDialog = new ConfirmRemoveDialog { Name = msg.SchoolYear.EndYear + "", TypeString = Properties.Resources.WorkspaceController_OnSchoolYearRemoved_rocznik };
             ServiceLocator.Current.GetInstance<IDialogService>().ShowDialog(confirmRemoveDialog);
 
             if (!confirmRemoveDialog.Confirmed) return;
@@ -479,7 +483,7 @@ namespace LORVAVEX.Modules.Workspace
 
             if (msg.ShowDialog)
             {
-                var confirmRemoveDialog = new ConfirmRemoveDialog { Name = msg.Panel.Name ?? "", TypeString = AvalonDock.Properties.Resources.WorkspaceController_OnPanelRemoved_analizę };
+                var confirmRemoveDialog = new ConfirmRemoveDialog { Name = msg.Panel.Name ?? "", TypeString = Properties.Resources.WorkspaceController_OnPanelRemoved_analizę };
                 ServiceLocator.Current.GetInstance<IDialogService>().ShowDialog(confirmRemoveDialog);
 
                 if (!confirmRemoveDialog.Confirmed) return;
@@ -514,7 +518,7 @@ namespace LORVAVEX.Modules.Workspace
         {
             if (msg == null) throw new ArgumentNullException("msg");
 
-            var confirmRemoveDialog = new ConfirmRemoveDialog { Name = msg.School.DisplayName ?? "", TypeString = AvalonDock.Properties.Resources.WorkspaceController_OnSchoolRemoved_szkołę };
+            var confirmRemoveDialog = new ConfirmRemoveDialog { Name = msg.School.DisplayName ?? "", TypeString = Properties.Resources.WorkspaceController_OnSchoolRemoved_szkołę };
             ServiceLocator.Current.GetInstance<IDialogService>().ShowDialog(confirmRemoveDialog);
 
             if (!confirmRemoveDialog.Confirmed) return;
@@ -527,9 +531,9 @@ namespace LORVAVEX.Modules.Workspace
                 if (res == MessageBoxResult.No) return;
             }
 
-            // This depends on the project view having been created. The school is removed through
-            // the project view's directory, not directly from the project.
-            _projectView.ViewModel.SchoolsDirectory.Schools.Remove(msg.School);
+            // The schools directories hold the project's own list, so the school is removed from
+            // the project.
+            _shell.Project.Schools.Remove(msg.School);
             CloseTab(msg.School.Guid);
 
             // Tabs for the school's classes and years are closed one by one. CloseTab ignores
@@ -606,7 +610,7 @@ namespace LORVAVEX.Modules.Workspace
             var viewModel = new ClassViewModel(@class);
             var view = new ClassView(documentContent) { ViewModel = viewModel };
             documentContent.Content = view;
-            documentContent.Title = String.Format(AvalonDock.Properties.Resources.WorkspaceController_CreateClassView_Klasa__0_, @class.Symbol);
+            documentContent.Title = String.Format(Properties.Resources.WorkspaceController_CreateClassView_Klasa__0_, @class.Symbol);
 
             // A class made from the tree gets the default traits for its school type. Any open
             // school or school year tab is then closed and reopened so that it is built again and
@@ -644,13 +648,13 @@ namespace LORVAVEX.Modules.Workspace
             List<IStaticTrait> traits = new List<IStaticTrait>();
             var traitRegistry = ServiceLocator.Current.GetInstance<ITraitRegistry>();
             traits.Add(traitRegistry["common.student_sex"] as IStaticTrait);
-            if (type == SchoolType.PrimarySchool)
+            if (type == SchoolType.Podstawowa)
             {
                 traits.Add(traitRegistry["sp.dyslexia"] as IStaticTrait);
                 traits.Add(traitRegistry["obut.score.obut@raw"] as IStaticTrait);
                 traits.Add(traitRegistry["sp.score@raw"] as IStaticTrait);
             }
-            else if (type == SchoolType.MiddleSchool)
+            else if (type == SchoolType.Gimnazjum)
             {
                 traits.Add(traitRegistry["gim.dyslexia"] as IStaticTrait);
                 traits.Add(traitRegistry["sp.dyslexia"] as IStaticTrait);
@@ -660,7 +664,7 @@ namespace LORVAVEX.Modules.Workspace
                 traits.Add(traitRegistry["gim.score.gm-p@raw"] as IStaticTrait);
                 traits.Add(traitRegistry["gim.score.gm-m@raw"] as IStaticTrait);
             }
-            else if (type == SchoolType.HighSchool || type == SchoolType.TechnicalSchool)
+            else if (type == SchoolType.Liceum || type == SchoolType.Technikum)
             {
                 traits.Add(traitRegistry["gim.dyslexia"] as IStaticTrait);
                 traits.Add(traitRegistry["mat.dyslexia"] as IStaticTrait);
@@ -754,8 +758,8 @@ namespace LORVAVEX.Modules.Workspace
 
             else if (document is AnalysisViewModel)
             {
-                // Content holds the view, so this compares against the view-model type.
-                var analysisView = _workspaceViewModel.Tabs.SingleOrDefault(x => x.Content.GetType() == typeof(AnalysisViewModel));
+                // Content holds the view, so this compares against the view type.
+                var analysisView = _workspaceViewModel.Tabs.SingleOrDefault(x => x.Content.GetType() == typeof(AnalysisView));
                 if (analysisView != null)
                 {
                     analysisView.Tag = document.Guid;
@@ -790,7 +794,7 @@ namespace LORVAVEX.Modules.Workspace
         {
             var view = new WelcomePane { ViewModel = model };
             documentContent.Content = view;
-            documentContent.Title = AvalonDock.Properties.Resources.WorkspaceController_CreateWelcomePaneView_Ekran_startowy;
+            documentContent.Title = Properties.Resources.WorkspaceController_CreateWelcomePaneView_Ekran_startowy;
         }
 
         private void CreatePanelsDirectoryView(PanelsDirectory document, DocumentContent documentContent)

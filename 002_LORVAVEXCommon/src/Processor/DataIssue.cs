@@ -14,7 +14,9 @@ namespace LORVAVEX.Common.Processor
       InvalidEntryYear,
       ExamIsFrom2012Only,
       MixedYears,
-      NoMmarTrait
+      NoMmarTrait,
+      NoGimData,
+      NoSpData
     }
 
     public IStudentGroup Group { get; set; }

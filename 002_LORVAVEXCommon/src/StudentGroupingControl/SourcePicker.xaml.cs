@@ -71,7 +71,7 @@ namespace LORVAVEX.Common.StudentGroupingControl
                     break;
                 }
 
-                source = element.Parent ?? element.TemplatedParent;
+                source = (element.Parent ?? element.TemplatedParent) as IInputElement;
             }
 
             if (!(source is TreeViewItem))
@@ -151,7 +151,7 @@ namespace LORVAVEX.Common.StudentGroupingControl
                     break;
                 }
 
-                source = element.Parent ?? element.TemplatedParent;
+                source = (element.Parent ?? element.TemplatedParent) as IInputElement;
             }
 
             if (!(source is TreeViewItem))

@@ -217,9 +217,9 @@ namespace LORVAVEX.Core.Models
                 Values[traitId] = value;
             }
             else {
-                // Any other type is converted from its ToString text, which uses the current
-                // culture.
-                Values[traitId] = trait.Convert(value.ToString(), this);
+                // Any other type is converted from its invariant-culture text, which the parsers
+                // expect.
+                Values[traitId] = trait.Convert(System.Convert.ToString(value, CultureInfo.InvariantCulture), this);
             }
             OnPropertyChangedIndexer();
         }

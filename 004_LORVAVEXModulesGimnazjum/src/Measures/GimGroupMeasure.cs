@@ -2,11 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using LORVAVEX.Common.Processor;
-using LORVAVEX.Core.Exceptions;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Models.GroupMeasures;
 using System.Runtime.Serialization;
-using LORVAVEX.Core.Models.Performance;
 
 namespace LORVAVEX.Modules.Gimnazjum.Measures
 {

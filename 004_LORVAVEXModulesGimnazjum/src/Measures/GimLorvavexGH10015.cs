@@ -2,7 +2,6 @@ using LORVAVEX.Core.Models.GroupMeasures;
 using System.Runtime.Serialization;
 using System.ComponentModel.Composition;
 using LORVAVEX.Core.Models;
-using LORVAVEX.Core.Exceptions;
 using LORVAVEX.Modules.Gimnazjum.Common.Exams;
 
 namespace LORVAVEX.Modules.Gimnazjum.Measures

@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Models.GroupMeasures;
 using LORVAVEX.Modules.Gimnazjum.Common.Exams;
-using LORVAVEX.Core.Exceptions;
 
 namespace LORVAVEX.Modules.Gimnazjum.Measures
 {

@@ -2,7 +2,6 @@ using System.Runtime.Serialization;
 using LORVAVEX.Core.Models.GroupMeasures;
 using LORVAVEX.Core.Models;
 using System.ComponentModel.Composition;
-using LORVAVEX.Core.Exceptions;
 using LORVAVEX.Modules.Gimnazjum.Common.Exams;
 
 namespace LORVAVEX.Modules.Gimnazjum.Measures

@@ -1,14 +1,13 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using LORVAVEX.Core.Exceptions;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Models.GroupMeasures;
 using System.Runtime.Serialization;
 using LORVAVEX.Common.StudentGroupingControl;
 using LORVAVEX.Common.Processor;
 using LORVAVEX.Core.Models.Traits;
-using LORVAVEX.Core.Models.ModelGroups;
+using static LORVAVEX.Core.Models.ModelGroups;
 
 namespace LORVAVEX.Modules.Gimnazjum.Measures
 {

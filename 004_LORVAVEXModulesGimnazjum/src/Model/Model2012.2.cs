@@ -1,13 +1,9 @@
-using LORVAVEX.Core.Extensions;
 using System.ComponentModel;
-using LORVAVEX.Core.Model;
 using LORVAVEX.Core.Services;
 using System.ComponentModel.Composition;
 
 namespace LORVAVEX.Modules.Gimnazjum.Model
 {
-    [Localizable(false)]
-    [Export(typeof(IModelProvider))]
     public partial class Model2012 : IModelProvider
     {
         /// <summary>

@@ -23,7 +23,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Exams
 
 		public override ExamLevel Level
 		{
-			get { return ExamLevel.Junior ; }
+			get { return ExamLevel.Gim ; }
 		}
 
 		/// <summary>

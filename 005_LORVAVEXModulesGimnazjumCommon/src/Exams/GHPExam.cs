@@ -31,7 +31,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Exams
 
 		public override ExamLevel Level
 		{
-			get { return ExamLevel.Gimnazjum; }
+			get { return ExamLevel.Gim; }
 		}
 
 		/// <summary>

@@ -25,14 +25,14 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Exams {
         }
 
         public override ExamLevel Level {
-            get { return ExamLevel.Level2; }
+            get { return ExamLevel.Gim; }
         }
 
         public override int GetMax(Student student) {
             var type = student.School.Type;
             // Vocational upper-secondary students are dated by end year; others by the
             // mat.gim_year trait, or else the start year.
-            bool maturalCandidate = type == SchoolType.ZawodowaSzkolaPonadgimnazjalna;
+            bool maturalCandidate = type == SchoolType.Gimnazjum;
 
             int studentYear = maturalCandidate ? student.SchoolYear.EndYear 
                 : student.HasTrait("mat.gim_year") ? (int) student["mat.gim_year"] 

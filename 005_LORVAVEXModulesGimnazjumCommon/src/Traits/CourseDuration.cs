@@ -43,9 +43,9 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Traits
             object spYear = student["gim.sp_year"];
             if (spYear == null || !(spYear is int))
                 return CourseDurationEnum.Normal;
-            // Shortened only when the primary year is exactly four years before EndYear. For
-            // example, EndYear 2013 with sp_year 2009 gives Shortened, and 2010 gives Normal.
-            return ((int)spYear == (year - 4)) ? CourseDurationEnum.Shortened : CourseDurationEnum.Normal;
+            // Extended only when the primary year is exactly four years before EndYear. For
+            // example, EndYear 2013 with sp_year 2009 gives Extended, and 2010 gives Normal.
+            return ((int)spYear == (year - 4)) ? CourseDurationEnum.Extended : CourseDurationEnum.Normal;
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Traits
 		{
 			get
 			{
-				return new[] { SchoolType.Lyceum, SchoolType.Technikum };
+				return new[] { SchoolType.Liceum, SchoolType.Technikum };
 			}
 		}
 

@@ -56,8 +56,8 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Traits
             return
                 student["gim.score.gmp@100/15"] != null &&
                 (student.School == null ||
-                student.School.Type == SchoolType.Liceum_Czteroletnie||
-                student.School.Type == SchoolType.Liceum_Trzyletnie);
+                student.School.Type == SchoolType.Technikum||
+                student.School.Type == SchoolType.Liceum);
         }
     }
 }

@@ -176,15 +176,15 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Traits
             {
                 case SchoolType.Unknown:
                     return null;
-                case SchoolType.SzkolaPodstawowa:
+                case SchoolType.Podstawowa:
                     return ModelRegistry.Get<double[]>("sp." + examID + ".100/15." + s.SchoolYear.EndYear );
                 case SchoolType.Gimnazjum:
                     return ModelRegistry.Get<double[]>("gim." + examID + ".100/15." + s.SchoolYear.EndYear );
-                case SchoolType.Liceum_Trzyletnie:
+                case SchoolType.Liceum:
                     // With alwaysSP, a StartYear of 2011 and an EndYear of 2014, the key gets the
                     // suffix ".gim2010", for example "mat.gh.L.100/15.2014.gim2010".
                     return ModelRegistry.Get<double[]>("mat." + examID + ".L.100/15." + s.SchoolYear.EndYear + (alwaysSP ? ".gim" + (s.SchoolYear.StartYear - 1) : ""));
-                case SchoolType.Liceum_Czteroletnie:
+                case SchoolType.Technikum:
                     return ModelRegistry.Get<double[]>("mat." + examID + ".T.100/15." + s.SchoolYear.EndYear + (alwaysSP ? ".gim" + (s.SchoolYear.StartYear - 1) : ""));
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -23,7 +23,7 @@ namespace LORVAVEX.Modules.Importer.Models
         public ImportConfiguration()
         {
             ColumnMapping = new ObservableDictionary<string, TraitSelection>();
-            SchoolType = SchoolType.Primary;
+            SchoolType = SchoolType.Podstawowa;
         }
 
         /// <summary>

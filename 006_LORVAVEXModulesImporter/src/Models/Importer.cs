@@ -226,8 +226,8 @@ namespace LORVAVEX.Modules.Importer.Models
         /// <summary>
         /// Appends " 2", " 3" and so on until no school in Project has the name, compared
         /// case-insensitively. For example, "SP1" becomes "SP1 2" when "SP1" exists, and "SP1 3"
-        /// when that is taken too. A null base falls back to the default name, but the numbered
-        /// variants are built from the null base, giving " 2".
+        /// when that is taken too. A null base falls back to the default name, and the numbered
+        /// variants are built from that default.
         /// </summary>
         private string NewSchoolName(string baseName)
         {
@@ -237,7 +237,7 @@ namespace LORVAVEX.Modules.Importer.Models
             int i = 2;
             while (Project.Schools.Any(school=> string.Equals(school.Name, name, IgnoreCase)))
             {
-                name = baseName + " " + i++;
+                name = (baseName ?? "Nowa szkoła") + " " + i++;
             }
 
             return name;
@@ -546,9 +546,9 @@ namespace LORVAVEX.Modules.Importer.Models
 
                     if (!foundStudentCodeTrait || !matchedFoundStudentCodeTrait)
                     {
-                        string alertMessage = matchedFoundStudentCodeTrait
-                            ? LORVAVEX.Modules.Importer.Properties.Resources.Importer_Merge_Próbujesz_doimportować_dane_do_istniejącej_szkoły1
-                            : LORVAVEX.Modules.Importer.Properties.Resources.Importer_Merge_Próbujesz_doimportować_dane_do_istniejącej_szkoły2;
+                        string alertMessage = LORVAVEX.Modules.Importer.Properties.Resources.Importer_Merge_Próbujesz_doimportować_dane_do_istniejącej_szkoły1
+                            + (destinationSchoolYear.School.Name ?? destinationSchoolYear.School.Code) + Environment.NewLine
+                            + LORVAVEX.Modules.Importer.Properties.Resources.Importer_Merge_Próbujesz_doimportować_dane_do_istniejącej_szkoły2;
 
                         alertMessage += Environment.NewLine;
                         alertMessage += LORVAVEX.Common.Properties.Resources.ImporterMergeRedundantSchoolYearsConfirm;
@@ -744,7 +744,7 @@ namespace LORVAVEX.Modules.Importer.Models
                                             Resources.Importer_AddOne_Wynik_powyżej_maksimum__Upewnij_się_czy_kolumna__0__nie_jest_w_skali_procentowej_,
                                             tv.Trait.Name), "");
 
-                                    var response = MessageBox.Show(Resources.Importer_AddOne_MaxScoreExceeded,
+                                    var response = MessageBox.Show(String.Format(Resources.Importer_AddOne_MaxScoreExceeded, "procentowej"),
                                         Resources.WarningTitle, MessageBoxButton.YesNo,
                                         MessageBoxImage.Question);
                                     
@@ -809,7 +809,7 @@ namespace LORVAVEX.Modules.Importer.Models
             // added with replace set to false, so a class that is reused keeps its existing
             // traits.
             var c = schoolYear.Classes.FirstOrDefault(s => s.Symbol == lookupClassSymbol) ?? new Class(schoolYear, lookupClassSymbol, false);
-            c.SetTraits(GetImportedTraits(includeImporterTraits: false), replace: false);
+            c.SetTraits(GetImportedTraits(includeImporterTraits: false), clear: false);
 
             AddOne(c, traits, values);
         }
@@ -877,7 +877,7 @@ namespace LORVAVEX.Modules.Importer.Models
 
                 if (
                     tv.FirstOrDefault(tv1 => tv1.Trait == ImporterTraits.SchoolType) != null &&
-                    lookupType == SchoolType.None)
+                    lookupType == SchoolType.Unknown)
                 {
                     // Here the type column is used only when no type was configured.
                     lookupType = ResolveSchoolTypeFromTrait(GetSchoolTypeSuggestion(traits, values));
@@ -940,9 +940,9 @@ namespace LORVAVEX.Modules.Importer.Models
                     case "common.importer.schooltype.gim":
                         return SchoolType.Gimnazjum;
                     case "common.importer.schooltype.lo":
-                        return SchoolType.LiceumOgolnoksztalcace;
+                        return SchoolType.Liceum;
                     case "common.importer.schooltype.technikum":
-                        return SchoolType.Techinkum;
+                        return SchoolType.Technikum;
                     case "common.importer.schooltype.sp":
                         return SchoolType.Podstawowa;
                 }

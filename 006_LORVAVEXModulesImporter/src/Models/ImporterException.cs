@@ -10,11 +10,10 @@ namespace LORVAVEX.Modules.Importer.Models
         public static readonly string SchoolNamesAndSchoolCodesMustBeUnique = "School names and school codes must be unique";
 
         /// <summary>
-        /// The base message is the error and the extra text joined by a literal backslash followed
-        /// by n, not a newline; Error keeps only the first part, which is what the error dialog
-        /// shows next to Row.
+        /// The base message is the error and the extra text joined by a newline; Error keeps only
+        /// the first part, which is what the error dialog shows next to Row.
         /// </summary>
-        public ImporterException(string error, string msg = "") : base(error + "\\n" + msg)
+        public ImporterException(string error, string msg = "") : base(error + "\n" + msg)
         {
             Error = error;
         }

@@ -60,10 +60,10 @@ namespace LORVAVEX.Modules.Importer.Models
                 ValueType = typeof(SchoolType);
                 var names = new Dictionary<SchoolType, string[]>
                                 {
-                                    { LORVAVEX.Core.Models.SchoolType.Primary, new[] { "podstawowa", "podstawówka" } },
-                                    { LORVAVEX.Core.Models.SchoolType.LowerSecondary, new[] { "gimnazjum" } },
-                                    { LORVAVEX.Core.Models.SchoolType.Middle, new[] { "liceum" } },
-                                    { LORVAVEX.Core.Models.SchoolType.Vocational, new[] { "technikum" } },
+                                    { LORVAVEX.Core.Models.SchoolType.Podstawowa, new[] { "podstawowa", "podstawówka" } },
+                                    { LORVAVEX.Core.Models.SchoolType.Gimnazjum, new[] { "gimnazjum" } },
+                                    { LORVAVEX.Core.Models.SchoolType.Liceum, new[] { "liceum" } },
+                                    { LORVAVEX.Core.Models.SchoolType.Technikum, new[] { "technikum" } },
                                 };
                 // Flattens to keyword → type. ToDictionary throws on a duplicate keyword, so each
                 // keyword may belong to one type only.

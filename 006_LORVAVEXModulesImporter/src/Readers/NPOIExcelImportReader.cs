@@ -23,7 +23,7 @@ namespace LORVAVEX.Modules.Importer.Readers
 
 		public IWorkbook OpenFile()
 		{
-			if (Filename.EndsWith(".xls"))
+			if (Filename.EndsWith(".xls", StringComparison.OrdinalIgnoreCase))
 			{
 				using (FileStream stream = new FileStream(Filename, FileMode.Open, FileAccess.Read))
 				{

@@ -91,6 +91,11 @@ namespace LORVAVEX.Modules.Importer.Readers
 			return contentDoc;
 		}
 
+		private XmlNode GetTableNode(string dataset)
+		{
+			return GetTableNodes(_contentXml, _namespaceManager).Cast<XmlNode>().First(tableNode => tableNode.Attributes["table:name"].Value == dataset);
+		}
+
 		private DataTable GetSheet(XmlNode tableNode, XmlNamespaceManager nmsManager)
 		{
 			var sheet = new DataTable(tableNode.Attributes["table:name"].Value);
@@ -210,7 +215,7 @@ namespace LORVAVEX.Modules.Importer.Readers
 			OpenFile();
 			DataTable table = AsDataSet().Tables.Cast<DataTable>().FirstOrDefault(table1 => table1.TableName.Equals(dataset));
 
-			var columnNamesWithNullValues = GetColumnNamesWithNullValues().ToList();
+			var columnNamesWithNullValues = GetColumnNamesWithNullValues(dataset).ToList();
 
 			var cellsInRowToSkip = _isOdsFromExcel ? 1 : 0;
 			var numberOfEmptyHeaderNames = 0;
@@ -259,7 +264,7 @@ namespace LORVAVEX.Modules.Importer.Readers
 
 		public IEnumerable<string> GetColumnNames(string dataset)
 		{
-			return GetColumnNamesWithNullValues().Where(header => header != null);
+			return GetColumnNamesWithNullValues(dataset).Where(header => header != null);
 		}
 
 		public void Reset()
@@ -268,9 +273,9 @@ namespace LORVAVEX.Modules.Importer.Readers
 			_contentXml = null;
 		}
 
-		private IEnumerable<string> GetColumnNamesWithNullValues()
+		private IEnumerable<string> GetColumnNamesWithNullValues(string dataset)
 		{
-			var tableNode = GetTableNodes(_contentXml, _namespaceManager)[0];
+			var tableNode = GetTableNode(dataset);
 			var rows = tableNode.SelectNodes("table:table-row", _namespaceManager);
 			var headerCells = rows[0].SelectNodes("table:table-cell", _namespaceManager);
 
@@ -279,9 +284,9 @@ namespace LORVAVEX.Modules.Importer.Readers
 			return columnHeaders;
 		}
 
-		public bool IsAnyHeaderEmpty()
+		public bool IsAnyHeaderEmpty(string dataset)
 		{
-			var tableNode = GetTableNodes(_contentXml, _namespaceManager)[0];
+			var tableNode = GetTableNode(dataset);
 			var rows = tableNode.SelectNodes("table:table-row", _namespaceManager);
 			var headerCells = rows[0].SelectNodes("table:table-cell", _namespaceManager);
 

@@ -278,7 +278,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
         {
             // NotSchool and year 0 are the "choose" placeholders. Each is acceptable only when
             // that value comes from a mapped column instead.
-            IsImportEnabled = (_selectedSchoolType != SchoolType.NotSchool || ImportingMultipleSchoolTypes) &&
+            IsImportEnabled = (_selectedSchoolType != SchoolType.Unknown || ImportingMultipleSchoolTypes) &&
                               (_selectedSchoolYear != 0 || ImportingMultipleSchoolYears);
         }
 
@@ -308,7 +308,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
             // selection also switches ImportingMultipleSchoolYears off through its setter. The
             // column keeps its mapped trait.
             if (SchoolYearTraitSelection != null && SchoolYearTraitSelection.SelectedTrait.ID == Resources.GimYearTraitID
-                && SelectedSchoolType != SchoolType.JuniorHighSchool)
+                && SelectedSchoolType != SchoolType.Gimnazjum)
             {
                 SchoolYearTraitSelection = null;
             }
@@ -318,16 +318,16 @@ namespace LORVAVEX.Modules.Importer.ViewModels
         {
             switch (type)
             {
-                case SchoolType.Primary:
+                case SchoolType.Podstawowa:
                     return Resources.ImportViewModel_GetNewSchoolNameSuggestion_Nowa_Szkoła_Podstawowa;
 
-                case SchoolType.JuniorHighSchool:
+                case SchoolType.Gimnazjum:
                     return Resources.ImportViewModel_GetNewSchoolNameSuggestion_Nowe_Gimnazjum;
 
-                case SchoolType.HighSchool:
+                case SchoolType.Liceum:
                     return Resources.ImportViewModel_GetNewSchoolNameSuggestion_Nowe_Liceum;
 
-                case SchoolType.Technical:
+                case SchoolType.Technikum:
                     return Resources.ImportViewModel_GetNewSchoolNameSuggestion_Nowe_Technikum;
 
                 default:
@@ -551,10 +551,10 @@ namespace LORVAVEX.Modules.Importer.ViewModels
             // type remains Last() picks that type.
             return new ObservableCollection<AliasedItem<SchoolType>>
             {
-                new AliasedItem<SchoolType> { Alias = Resources.ImportViewModel_ImportViewModel_Wybierz_typ_szkoły_, Value = SchoolType.NotSchool },
-                new AliasedItem<SchoolType> { Alias = Resources.ImportViewModel_ImportViewModel_Gimnazjum, Value = SchoolType.JuniorHighSchool },
-                new AliasedItem<SchoolType> { Alias = Resources.ImportViewModel_ImportViewModel_Liceum, Value = SchoolType.HighSchool },
-                new AliasedItem<SchoolType> { Alias = Resources.ImportViewModel_ImportViewModel_Technikum, Value = SchoolType.Technical }
+                new AliasedItem<SchoolType> { Alias = Resources.ImportViewModel_ImportViewModel_Wybierz_typ_szkoły_, Value = SchoolType.Unknown },
+                new AliasedItem<SchoolType> { Alias = Resources.ImportViewModel_ImportViewModel_Gimnazjum, Value = SchoolType.Gimnazjum },
+                new AliasedItem<SchoolType> { Alias = Resources.ImportViewModel_ImportViewModel_Liceum, Value = SchoolType.Liceum },
+                new AliasedItem<SchoolType> { Alias = Resources.ImportViewModel_ImportViewModel_Technikum, Value = SchoolType.Technikum }
             };
         }
 
@@ -704,7 +704,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
             var availableSchoolTypes = new List<SchoolType>();
             // For NotSchool, years for every listed type are offered, including the placeholder
             // type itself.
-            if (SelectedSchoolType == SchoolType.NotSchool)
+            if (SelectedSchoolType == SchoolType.Unknown)
             {
                 availableSchoolTypes.AddRange(AvailableSchoolTypes.Select(st => st.Value));
             }
@@ -842,12 +842,12 @@ namespace LORVAVEX.Modules.Importer.ViewModels
                 //Wyciągamy dostępne typy szkóły
                 if (traitSelection.SelectedTrait.ID.StartsWith("mat.score.mma"))
                 {
-                    AvailableSchoolTypes.Remove(AvailableSchoolTypes.FirstOrDefault(s => s.Value == SchoolType.JuniorHighSchool));
+                    AvailableSchoolTypes.Remove(AvailableSchoolTypes.FirstOrDefault(s => s.Value == SchoolType.Gimnazjum));
                 }
                 if (traitSelection.SelectedTrait.ID.StartsWith("sp.score"))
                 {
-                    AvailableSchoolTypes.Remove(AvailableSchoolTypes.FirstOrDefault(s => s.Value == SchoolType.HighSchool));
-                    AvailableSchoolTypes.Remove(AvailableSchoolTypes.FirstOrDefault(s => s.Value == SchoolType.Technical));
+                    AvailableSchoolTypes.Remove(AvailableSchoolTypes.FirstOrDefault(s => s.Value == SchoolType.Liceum));
+                    AvailableSchoolTypes.Remove(AvailableSchoolTypes.FirstOrDefault(s => s.Value == SchoolType.Technikum));
                 }
             }
 
@@ -896,7 +896,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
             // The school-year trait is always a year source, while the gim-year trait counts only
             // for junior high. A gim-year column never displaces an existing school-year column.
             if (selection.SelectedTrait.ID == Resources.SchoolYearTraitID ||
-                (selection.SelectedTrait.ID == Resources.GimYearTraitID && SelectedSchoolType == SchoolType.JuniorHighSchool))
+                (selection.SelectedTrait.ID == Resources.GimYearTraitID && SelectedSchoolType == SchoolType.Gimnazjum))
             {
                 if (SchoolYearTraitSelection == null)
                     SchoolYearTraitSelection = selection;
@@ -926,12 +926,12 @@ namespace LORVAVEX.Modules.Importer.ViewModels
                 selection.SelectedTrait.ID == Resources.ClassTypeTrait_ClassTypeTrait_Typ_szkołyID)
             {
                 SchoolTypeTraitSelection = selection;
-                SelectedSchoolType = SchoolType.JuniorHighSchool;
+                SelectedSchoolType = SchoolType.Gimnazjum;
             }
             else if (SchoolTypeTraitSelection == selection)
             {
                 SchoolTypeTraitSelection = null;
-                SelectedSchoolType = SchoolType.NotSchool;
+                SelectedSchoolType = SchoolType.Unknown;
             }
 
             // The sources of type and year may have changed above.
@@ -963,8 +963,8 @@ namespace LORVAVEX.Modules.Importer.ViewModels
 
         private IImportReader GetReader()
         {
-            var extension = Path.GetExtension(ImportConfiguration.Filename);
-            // The extension, with its leading dot, is the locator key, e.g. ".xlsx".
+            var extension = Path.GetExtension(ImportConfiguration.Filename).ToLowerInvariant();
+            // The extension, with its leading dot and in lower case, is the locator key, e.g. ".xlsx".
             var reader = ServiceLocator.Current.GetInstance<IImportReader>(extension);
             reader.Filename = ImportConfiguration.Filename;
             return reader;
@@ -1091,8 +1091,8 @@ namespace LORVAVEX.Modules.Importer.ViewModels
         private void PerformImport()
         {
             // A new source is created for each import, and CancelProgress cancels whichever is
-            // newest. The continuation raises ImportFinished on the UI thread only when the token
-            // is not canceled. The validation path in DoImport cancels before returning false for
+            // newest. The continuation raises ImportFinished on the UI thread only when the import
+            // ran to completion and the token is not canceled. The validation path in DoImport cancels before returning false for
             // that reason, and the ImporterException path posts its cancel to the UI scheduler.
             _cancellationTokenSource = new CancellationTokenSource();
             // Must run on the UI thread, because the scheduler captures the current
@@ -1105,7 +1105,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
                 {
                     if (ImportFinished != null)
                         ImportFinished(this, null);
-                }, _cancellationTokenSource.Token, TaskContinuationOptions.NotOnCanceled, uiScheduler);
+                }, _cancellationTokenSource.Token, TaskContinuationOptions.OnlyOnRanToCompletion, uiScheduler);
         }
 
         /// <summary>
@@ -1139,7 +1139,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
 
                 //jeżeli importujemy szkołę gimnazjalną to musi być tak, ze mamy do wyboru albo wybór rocznika uczniów na podstawie symbolu klasy
                 //albo rocznika uczniów z pliku z wynikami
-                if (ImportConfiguration.SchoolType == SchoolType.JuniorHighSchool)
+                if (ImportConfiguration.SchoolType == SchoolType.Gimnazjum)
                 {
                     // For junior high, a gim-year column is imported as the school-year trait when
                     // no school-year column is mapped. This keeps a single year source.
@@ -1155,7 +1155,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
                     }
                 }
 
-                if (ImportConfiguration.SchoolType == SchoolType.JuniorHighSchool)
+                if (ImportConfiguration.SchoolType == SchoolType.Gimnazjum)
                 {
                     // Combined-sheet parts (gmp/gh) together with split parts and no school-year
                     // column cannot be imported. In that case the user is told on the UI thread

@@ -140,7 +140,7 @@ namespace LORVAVEX.Modules.Importer.Views
 
                 if (hresult == activityCodeError || hresult == fileCodeError)
                 {
-                    MessageBox.Show(this, Resources.ImporterWindow_OpenImportFile_, Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    MessageBox.Show(this, Resources.Importer_AddAll_Problem_z_odczytem_pliku_, Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
                 else
                 {

@@ -48,7 +48,7 @@ namespace LORVAVEX.Modules.Matura.Exams
         {
             get
             {
-                return ExamLevel.AddonFull;
+                return ExamLevel.Mat;
             }
         }
 

@@ -31,11 +31,11 @@ namespace LORVAVEX.Modules.Matura.Exams
 
         public Exam.ExamLevel Level
         {
-            get { return Exam.ExamLevel.Primary; }
+            get { return Exam.ExamLevel.Mat; }
         }
 
         /// <summary>
-        /// Needs a non-null SchoolYear. Returns -2 when no model exists for the end year. Otherwise
+        /// Needs a non-null SchoolYear. Returns -1 when no model exists for the end year. Otherwise
         /// it returns the model array length minus one, so a 51-entry array gives 50. The LO model
         /// key is used for every school type.
         /// </summary>
@@ -45,7 +45,7 @@ namespace LORVAVEX.Modules.Matura.Exams
             var modelRegistry = ServiceLocator.Current.GetInstance<IModelRegistry>();
             if (!modelRegistry.Exists("mat.mma-p.L.100/15." + year))
             {
-                return -2;
+                return -1;
             }
             return modelRegistry.Get<double[]>("mat.mma-p.L.100/15." + year).Length - 1;
         }

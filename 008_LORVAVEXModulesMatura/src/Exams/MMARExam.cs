@@ -73,7 +73,7 @@ namespace LORVAVEX.Modules.Matura.Exams
         {
             get
             {
-                return Exam.ExamLevel.AddonFull;
+                return Exam.ExamLevel.Mat;
             }
         }
 

@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 using LORVAVEX.Common.Processor;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Models.GroupMeasures;
-using LORVAVEX.Core.Models.ModelGroups;
+using static LORVAVEX.Core.Models.ModelGroups;
 
 namespace LORVAVEX.Modules.Matura.Measures
 {
@@ -37,7 +37,7 @@ namespace LORVAVEX.Modules.Matura.Measures
         /// </summary>
         public virtual SchoolType SchoolType
         {
-            get { return SchoolType.LO; }
+            get { return SchoolType.Liceum; }
         }
 
         #endregion

@@ -7,7 +7,7 @@ using LORVAVEX.Common.Processor;
 using LORVAVEX.Common.StudentGroupingControl;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Models.GroupMeasures;
-using LORVAVEX.Core.Models.ModelGroups;
+using static LORVAVEX.Core.Models.ModelGroups;
 using LORVAVEX.Core.Models.Traits;
 using LORVAVEX.Modules.Matura.Exams;
 using LORVAVEX.Modules.Matura.Properties;
@@ -70,7 +70,7 @@ namespace LORVAVEX.Modules.Matura.Measures
                 context.Sources.Any(source => isSourceGroupSchoolYearOrMore(source as SourceStudentGroup)))
             {
                 // Equal counts mean the group holds all the selected sources together.
-                if (context.Sources.Sum(g => g.StudentCount) == simpleGroup.StudentCount)
+                if (simpleGroup != null && context.Sources.Sum(g => g.StudentCount) == simpleGroup.StudentCount)
                 {
                     return result.Ci95;
                 }
@@ -129,7 +129,7 @@ namespace LORVAVEX.Modules.Matura.Measures
 
         public override object GetMeasure(IStudentGroup group, System.Action<Issue> issueCallback, object context)
         {
-            if (!MatMeasureUtil.MeasureValidForGroup(group, SchoolType.Technicum))
+            if (!MatMeasureUtil.MeasureValidForGroup(group, SchoolType.Technikum))
             {
                 return "-";
             }
@@ -165,7 +165,7 @@ namespace LORVAVEX.Modules.Matura.Measures
 
         public override object GetMeasure(IStudentGroup group, System.Action<Issue> issueCallback, object context)
         {
-            if (!MatMeasureUtil.MeasureValidForGroup(group, SchoolType.LO))
+            if (!MatMeasureUtil.MeasureValidForGroup(group, SchoolType.Liceum))
             {
                 return "-";
             }
@@ -177,7 +177,7 @@ namespace LORVAVEX.Modules.Matura.Measures
         /// </summary>
         public override SchoolType SchoolType
         {
-            get { return SchoolType.Technicum; }
+            get { return SchoolType.Technikum; }
         }
     }
 

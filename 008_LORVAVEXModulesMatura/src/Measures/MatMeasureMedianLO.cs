@@ -3,7 +3,7 @@
 using System;
 using System.Runtime.Serialization;
 using LORVAVEX.Core.Models;
-using LORVAVEX.Core.Models.GroupMeasures.DescriptiveStatistics;
+using static LORVAVEX.Core.Models.GroupMeasures.DescriptiveStatistics;
 using LORVAVEX.Modules.Matura.Properties;
 
 #endregion

@@ -7,12 +7,18 @@ namespace LORVAVEX.Modules.Matura.Measures
     public class MatMeasureUtil
     {
         /// <summary>
-        /// The direct cast throws for groups that are not SimpleStudentGroup. Returns false if the
-        /// single source or any combined source includes excludedType.
+        /// A group that is not a SimpleStudentGroup (a school year, school or class) is checked by
+        /// its own school types. Returns false if the single source or any combined source
+        /// includes excludedType.
         /// </summary>
         public static bool MeasureValidForGroup(IStudentGroup group, SchoolType excludedType)
         {
-            var typedGroup = (SimpleStudentGroup) group;
+            var typedGroup = group as SimpleStudentGroup;
+            if (typedGroup == null)
+            {
+                var source = group as IStudentSource;
+                return source == null || !source.SchoolTypes.Contains(excludedType);
+            }
             if (typedGroup.Source != null && typedGroup.Source.Source.SchoolTypes.Contains(excludedType))
             {
                 return false;

@@ -57,11 +57,11 @@ namespace LORVAVEX.Modules.Matura.Traits
         /// </summary>
         public CourseDurationEnum GetDuration(SchoolType type, bool extended)
         {
-            if (!extended && type == SchoolType.LO)
+            if (!extended && type == SchoolType.Liceum)
             {
                 return CourseDurationEnum.NormalLO;
             }
-            if (extended && type == SchoolType.Technicum)
+            if (extended && type == SchoolType.Technikum)
             {
                 return CourseDurationEnum.ExtendedT;
             }
@@ -70,7 +70,7 @@ namespace LORVAVEX.Modules.Matura.Traits
 
         public bool HasValueFor(Student student)
         {
-            return student.School == null || student.School.Type == SchoolType.LO || student.School.Type == SchoolType.Technicum;
+            return student.School == null || student.School.Type == SchoolType.Liceum || student.School.Type == SchoolType.Technikum;
         }
 
         #endregion

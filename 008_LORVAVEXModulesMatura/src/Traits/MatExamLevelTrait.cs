@@ -36,8 +36,8 @@ namespace LORVAVEX.Modules.Matura.Traits
         public object GetValue(Student student)
         {
             return student["mat.score.mma-p@raw"] == null
-                       ? (object) MatExamLevelEnum.R
-                       : student["mat.score.mma-r@raw"] == null ? (object) MatExamLevelEnum.P : MatExamLevelEnum.PandR;
+                       ? (object) MatExamLevelEnum.NotSpecified
+                       : student["mat.score.mma-r@raw"] == null ? (object) MatExamLevelEnum.Basic : MatExamLevelEnum.Expanded;
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace LORVAVEX.Modules.Matura.Traits
         /// </summary>
         public bool HasValueFor(Student student)
         {
-            return student.School == null || student.School.Type == SchoolType.LO || student.School.Type == SchoolType.Technicum;
+            return student.School == null || student.School.Type == SchoolType.Liceum || student.School.Type == SchoolType.Technikum;
         }
 
         #endregion

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using LORVAVEX.Core.Models;
-using LORVAVEX.Core.Models.ModelGroups;
+using static LORVAVEX.Core.Models.ModelGroups;
 using LORVAVEX.Core.Models.Traits;
 using LORVAVEX.Modules.Matura.Properties;
 
@@ -90,7 +90,7 @@ namespace LORVAVEX.Modules.Matura.Traits
         /// </summary>
         private object DefaultStartYear(Student student)
         {
-            return student.School != null && !(student.School.Type == SchoolType.LO || student.School.Type == SchoolType.Technicum)
+            return student.School != null && !(student.School.Type == SchoolType.Liceum || student.School.Type == SchoolType.Technikum)
                        ? null
                        : student.SchoolYear == null ? 2011 : (object)student.SchoolYear.StartYear;
         }

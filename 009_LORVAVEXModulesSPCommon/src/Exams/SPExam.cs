@@ -15,7 +15,7 @@ namespace LORVAVEX.Modules.SP.Common.Exams
 
         public override Exam.ExamLevel Level
         {
-            get { return Exam.ExamLevel.Primary; }
+            get { return Exam.ExamLevel.Sp; }
         }
         
         /// <summary>

@@ -61,7 +61,7 @@ namespace LORVAVEX.Modules.SP.Common.Traits
 		public bool HasValueFor(Student student)
 		{
 			// Schools that are not primary get no value, but a student without a school does.
-			return student["sp.score@100/15"] != null && (student.School == null || student.School.Type == SchoolType.Primary);
+			return student["sp.score@100/15"] != null && (student.School == null || student.School.Type == SchoolType.Gimnazjum);
 		}
 	}
 
@@ -87,7 +87,7 @@ namespace LORVAVEX.Modules.SP.Common.Traits
 		{
 			get
 			{
-                return new[] { SchoolType.Primary };
+                return new[] { SchoolType.Gimnazjum };
 			}
 		}
 

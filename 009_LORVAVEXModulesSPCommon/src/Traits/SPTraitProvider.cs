@@ -47,7 +47,7 @@ namespace LORVAVEX.Modules.SP.Common.Traits
 		/// </summary>
 		private void Init()
 		{
-			var yearTrait = StaticTrait.CreateIntTrait( "gim.sp_year", Resources.SPTraitProvider_Init_Rok_pisania_sprawdzianu);
+			var yearTrait = StaticTrait.CreateIntTrait( "gim.sp_year", Resources.SPTraitProvider_Init_Rok_pisania_sprawdzianu, null, null);
 			var dysTrait = StaticTrait.CreateYesNoTrait("sp.dyslexia", Resources.SPTraitProvider_Init_Dysleksja__SP_, Resources.SPTraitProvider_Init_Dysleksja__SP_, Resources.SPTraitProvider_Init_Brak_dysleksji__SP_);
 			// The same instance is listed as a trait and used by a grouping, so both refer to one
 			// trait.
@@ -77,7 +77,7 @@ namespace LORVAVEX.Modules.SP.Common.Traits
         /// </summary>
         private object DefaultStartYear(Student student)
         {
-            if (student.School != null && student.School.Type != SchoolType.Primary)
+            if (student.School != null && student.School.Type != SchoolType.Gimnazjum)
                 return null;
 
             if (student.SchoolYear == null)

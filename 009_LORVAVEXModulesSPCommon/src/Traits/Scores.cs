@@ -87,7 +87,7 @@ namespace LORVAVEX.Modules.SP.Common.Traits
         {
             if (s.SchoolYear == null) return null;
             string scaleName;
-            if (s.School.Type == SchoolType.SpecialSchool)
+            if (s.School.Type == SchoolType.Podstawowa)
             {
                 scaleName = "sp.sp.100/15." + s.SchoolYear.EndYear;
             }

@@ -26,7 +26,7 @@ namespace LORVAVEX.Modules.SP.OBUT.Exams
 
         public override ExamLevel Level
         {
-            get { return ExamLevel.Primary; }
+            get { return ExamLevel.Obut; }
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace LORVAVEX.Modules.SP.OBUT.Exams
 
         public Exam.ExamLevel Level
         {
-            get { return Exam.ExamLevel.Primary; }
+            get { return Exam.ExamLevel.Obut; }
         }
 
         /// <summary>

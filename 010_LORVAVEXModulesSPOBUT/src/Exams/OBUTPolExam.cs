@@ -24,7 +24,7 @@ namespace LORVAVEX.Modules.SP.OBUT.Exams
 
         public ExamLevel Level
         {            
-            get { return ExamLevel.ThirdGradePre2012; }
+            get { return ExamLevel.Obut; }
         }
 
         /// <summary>

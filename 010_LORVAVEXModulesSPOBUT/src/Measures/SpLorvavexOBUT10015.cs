@@ -79,7 +79,7 @@ namespace LORVAVEX.Modules.SP.OBUT.Measures
 
         public SchoolType SchoolType
         {
-            get { return SchoolType.Primary; }
+            get { return SchoolType.Podstawowa; }
         }
     }
 }

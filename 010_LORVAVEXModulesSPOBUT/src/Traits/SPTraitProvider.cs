@@ -129,7 +129,7 @@ namespace LORVAVEX.Modules.SP.OBUT.Traits
         /// </summary>
         public bool HasValueFor(Student student)
         {
-            return (student["obut.score.obut@100/15"] != null) && (student.School == null || student.School.Type == SchoolType.Primary);
+            return (student["obut.score.obut@100/15"] != null) && (student.School == null || student.School.Type == SchoolType.Podstawowa);
         }
 
         #endregion
@@ -162,7 +162,7 @@ namespace LORVAVEX.Modules.SP.OBUT.Traits
 
         public IEnumerable<SchoolType> AllowedSchoolTypes
         {
-            get { return new[] {SchoolType.Primary}; }
+            get { return new[] {SchoolType.Podstawowa}; }
         }
 
         /// <summary>

@@ -2,15 +2,10 @@ using System;
 using LORVAVEX.Common.Graph;
 using System.Windows;
 using System.Windows.Controls;
-using LORVAVEX.Common.GraphControl;
-using LORVAVEX.Common.GraphControl.ValueFilter;
-using LORVAVEX.Common.GraphControl.Interfaces;
 using Visifire.Commons;
-using LORVAVEX.Common.GraphControl.ValueFilter.Ranges;
 using Visifire.Charts;
 using LORVAVEX.Common.StudentGroupingControl;
 using LORVAVEX.Core.Models;
-using LORVAVEX.Core.Models.ResultSets;
 
 namespace LORVAVEX.Common.Graph.SimpleResultDistributionGraph
 {

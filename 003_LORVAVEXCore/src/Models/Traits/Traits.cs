@@ -172,9 +172,8 @@ namespace LORVAVEX.Core.Models.Traits {
 						coeff = 1;
 					}
 					decimal percentage;
-					// This overload uses the current culture, unlike the decimal and double
-					// traits, which parse with the invariant culture.
-					var result = decimal.TryParse(input, out percentage);
+					// Parsed with the invariant culture, like the decimal and double traits.
+					var result = decimal.TryParse(input, NumberStyles.Number, CultureInfo.InvariantCulture, out percentage);
 					percentage /= coeff;
 					// Always set output
 					output = percentage;
@@ -330,16 +329,15 @@ namespace LORVAVEX.Core.Models.Traits {
 
 		#endregion
 		/// <summary>
-		/// Builds a user trait ID, e.g. " Body Height " becomes "user.body_height"; dots are kept,
-		/// underscores are stripped after replacing spaces.
+		/// Builds a user trait ID, e.g. " Body Height " becomes "user.body_height"; dots and the
+		/// underscores that replace spaces are kept.
 		/// </summary>
 		public static string GetUserTraitID(string traitName)
 		{
 			traitName = traitName.Trim().ToLower();
 			traitName = traitName.Replace(' ', '_');
-			// Everything outside lowercase letters, digits and dots is removed, including the
-			// underscores just inserted.
-			traitName = Regex.Replace(traitName, "[^a-z0-9\\.]", ""); // Regex to remove characters that aren't valid in ID
+			// Everything outside lowercase letters, digits, dots and underscores is removed.
+			traitName = Regex.Replace(traitName, "[^a-z0-9\\._]", ""); // Regex to remove characters that aren't valid in ID
 			return "user." + traitName;
 		}
 		#region Equality

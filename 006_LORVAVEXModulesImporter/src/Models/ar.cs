@@ -1,0 +1,18 @@
+namespace LORVAVEX.Modules.Importer.Models
+{
+    /// <summary>
+    /// A read-only pair of a trait and the cell value read for it.
+    /// </summary>
+    internal class ar<T1, T2>
+    {
+        public ar(T1 trait, T2 value)
+        {
+            Trait = trait;
+            Value = value;
+        }
+
+        public T1 Trait { get; private set; }
+
+        public T2 Value { get; private set; }
+    }
+}
