@@ -1,6 +1,5 @@
 using LORVAVEX.Common.StudentGroupingControl;
 using LORVAVEX.Core.Models;
-using GongSolutions.Wpf.DragDrop.Utilities;
 using Microsoft.Practices.Prism.Commands;
 using System;
 using System.Collections.ObjectModel;
@@ -17,7 +16,6 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Application = System.Windows.Application;
-using Brushes = Visifire.Charts.Brushes;
 using DataFormats = System.Windows.DataFormats;
 using DragDrop = System.Windows.DragDrop;
 using Point = System.Windows.Point;
@@ -47,11 +45,7 @@ namespace LORVAVEX.Common
         public static readonly DependencyProperty NewGraphCommandProperty = DependencyProperty.Register("NewGraphCommand", typeof(DelegateCommand<PanelInfo>), typeof(SidebaredGraphControl), new PropertyMetadata(null));
         public static readonly DependencyProperty CopyToClipboardCommandProperty = DependencyProperty.Register("CopyToClipboardCommand", typeof(ICommand), typeof(SidebaredGraphControl), new PropertyMetadata(null));
         public static readonly DependencyProperty CalculatedScaleProperty = DependencyProperty.Register("CalculatedScale", typeof(double), typeof(SidebaredGraphControl), new PropertyMetadata((double)0));
-        /// <summary>
-        /// The registered name differs in case from the CLR property "SaveChartButtonText".
-        /// Bindings and GetValue go through this field, not the name.
-        /// </summary>
-        public static readonly DependencyProperty SaveChartButtonTextProperty = DependencyProperty.Register("SaveChartButtonTExt", typeof(string), typeof(SidebaredGraphControl), new PropertyMetadata(LORVAVEX.Common.Properties.Resources.SidebaredGraphControl_SaveChartButtonTextProperty_Zapisz_wykres_jako_obrazek));
+        public static readonly DependencyProperty SaveChartButtonTextProperty = DependencyProperty.Register("SaveChartButtonText", typeof(string), typeof(SidebaredGraphControl), new PropertyMetadata(LORVAVEX.Common.Properties.Resources.SidebaredGraphControl_SaveChartButtonTextProperty_Zapisz_wykres_jako_obrazek));
 
         public static DependencyProperty ShowExamListProperty = DependencyProperty.Register("ShowExamList", typeof(bool), typeof(SidebaredGraphControl), new PropertyMetadata(true));
 

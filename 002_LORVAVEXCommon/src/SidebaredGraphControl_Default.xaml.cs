@@ -7,6 +7,7 @@ namespace LORVAVEX.Common
         /// </summary>
         public SidebaredGraphControlDefault()
         {
+            InitializeComponent();
         }
     }
 }

@@ -2,7 +2,6 @@ using LORVAVEX.Core.Models.Traits;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using LORVAVEX.Core.Misc;
 using LORVAVEX.Core.Models;
 
 namespace LORVAVEX.Modules.Importer.Models

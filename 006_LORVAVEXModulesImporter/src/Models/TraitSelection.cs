@@ -1,6 +1,5 @@
 namespace LORVAVEX.Modules.Importer.Models {
     using LORVAVEX.Core.Models.Traits;
-    using Microsoft.Practices.Prism.ViewModel;
     using System.ComponentModel;
 
     /// <summary>

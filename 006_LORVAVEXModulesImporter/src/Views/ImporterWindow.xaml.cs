@@ -76,8 +76,8 @@ namespace LORVAVEX.Modules.Importer.Views
             var dialogService = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IDialogService>();
             dialogService.ShowDialog(new ErrorDialogViewModel()
             {
-                DetailedMessage = string.Format(Resources.ImporterWindow_ErrorMessageAction_, ie.Row, ie.Error),
-                ErrorMessage = Resources.ImporterWindow_OpenImportFile_Błąd_importu
+                DetailedMessage = string.Format(Properties.Resources.ImporterWindow_ErrorMessageAction_, ie.Row, ie.Error),
+                ErrorMessage = Properties.Resources.ImporterWindow_OpenImportFile_Błąd_importu
             });
         }
 
@@ -101,8 +101,8 @@ namespace LORVAVEX.Modules.Importer.Views
 
             var ofDialog = new Microsoft.Win32.OpenFileDialog
             {
-                Title = Resources.ImporterWindow_OpenImportFile_Wybierz_plik_do_importu___,
-                Filter = Resources.ImporterWindow_OpenImportFile_Wszystkie_osbługiwane_formaty___xls___xlsx___csv____xls___xlsx___csv
+                Title = Properties.Resources.ImporterWindow_OpenImportFile_Wybierz_plik_do_importu___,
+                Filter = Properties.Resources.ImporterWindow_OpenImportFile_Wszystkie_osbługiwane_formaty___xls___xlsx___csv____xls___xlsx___csv
             };
 
             // Cancelling the dialog leaves the configured file name unchanged.
@@ -120,12 +120,12 @@ namespace LORVAVEX.Modules.Importer.Views
             }
             catch (ImporterOldFormatException oldFormatException)
             {
-                MessageBox.Show(this, oldFormatException.Message, Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                MessageBox.Show(this, oldFormatException.Message, Properties.Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return false;
             }
             catch (ImporterException)
             {
-                MessageBox.Show(this, Resources.ImporterWindow_OpenImportFile_Nie_można_wczytać_pliku_do_importu__Plik_ma_zły_format_lub_jest_uszkodzony_, Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                MessageBox.Show(this, Properties.Resources.ImporterWindow_OpenImportFile_Nie_można_wczytać_pliku_do_importu__Plik_ma_zły_format_lub_jest_uszkodzony_, Properties.Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return false;
             }
             catch (System.IO.IOException ex)
@@ -140,11 +140,11 @@ namespace LORVAVEX.Modules.Importer.Views
 
                 if (hresult == activityCodeError || hresult == fileCodeError)
                 {
-                    MessageBox.Show(this, Resources.Importer_AddAll_Problem_z_odczytem_pliku_, Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    MessageBox.Show(this, Properties.Resources.Importer_AddAll_Problem_z_odczytem_pliku_, Properties.Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
                 else
                 {
-                    MessageBox.Show(this, Resources.ImporterWindow_OpenImportFile_Blad_odczytu, Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    MessageBox.Show(this, Properties.Resources.ImporterWindow_OpenImportFile_Blad_odczytu, Properties.Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
 
                 return false;
