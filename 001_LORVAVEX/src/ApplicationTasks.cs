@@ -82,6 +82,7 @@ namespace LORVAVEX
                 SaveProjectAs,
                 ExitCommand,
                 AddPanel,
+                CreateNewSchool,
                 CheckForApplicationUpdates,
                 ShowAnalysis
             }.SelectMany(cc => cc.RegisteredCommands.OfType<DelegateCommandBase>());

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using CommonParameters = LORVAVEX.Common.Properties.Resources;
 using System.Diagnostics;
 using LORVAVEX.Core.Messages;
-using LORVAVEX.ContentPicker.Settings;
 using LORVAVEX.Core.Workspace;
 using LORVAVEX.Modules.LCManager;
 
@@ -95,6 +94,9 @@ namespace LORVAVEX
         {
             RecentProjectsList.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
             RecentProjectsList.PlacementTarget = OpenButton;
+            // The list is read again on every opening, so newly used projects show.
+            var recentProjects = RecentProjectsList.GetBindingExpression(ItemsControl.ItemsSourceProperty);
+            if (recentProjects != null) recentProjects.UpdateTarget();
             RecentProjectsList.IsOpen = true;
         }
     }

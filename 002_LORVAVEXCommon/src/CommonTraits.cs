@@ -193,7 +193,7 @@ namespace LORVAVEX.Common
                           {
                               StaticTrait.CreateTextTrait("common.student_code", Resources.CommonTraits_Init_Kod_Ucznia),
                               StaticTrait.CreateTextTrait("common.student_name", Resources.CommonTraits_Init_Imie),
-                              StaticTrait.CreateIntTrait("common.lp", Resources.CommonTraits_Init_LP, 1),
+                              StaticTrait.CreateIntTrait("common.lp", Resources.CommonTraits_Init_LP, 1, null),
                               _sexTrait,
                           };
 

@@ -36,7 +36,7 @@ namespace LORVAVEX.Modules.Workspace
             var eventAggregator = ServiceLocator.Current.GetInstance<IEventAggregator>();
             var applicationTasks = ServiceLocator.Current.GetInstance<IApplicationTasks>();
             applicationTasks.CreateNewSchool.RegisterCommand(new DelegateCommand(
-                () => eventAggregator.GetEvent<SchoolCreatedEvent>().Publish(new SchoolCreatedMsg { School = new School(SchoolType.Unknown) }),
+                () => eventAggregator.GetEvent<SchoolCreatedEvent>().Publish(new SchoolCreatedMsg { School = new School(SchoolType.Unknown) { Project = shell.Project } }),
                 () => shell.Project != null));
             applicationTasks.ShowAnalysis.RegisterCommand(new DelegateCommand(
                 () => eventAggregator.GetEvent<ShowAnalysisEvent>().Publish(new ShowAnalysisOpeningMsg()),

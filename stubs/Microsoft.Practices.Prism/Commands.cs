@@ -21,6 +21,9 @@ namespace Microsoft.Practices.Prism.Commands
 
         public event EventHandler CanExecuteChanged;
 
+        /// <summary>Whether the command is the active one of its kind; only held.</summary>
+        public bool IsActive { get; set; }
+
         public void RaiseCanExecuteChanged()
         {
             var handler = CanExecuteChanged;

@@ -19,6 +19,9 @@ namespace Visifire.Charts
             DataPoints = new ObservableCollection<DataPoint>();
         }
 
+        /// <summary>The series' name, any text (the code names series by their legend texts).</summary>
+        public new string Name { get; set; }
+
         public IEnumerable DataSource
         {
             get { return (IEnumerable) GetValue(DataSourceProperty); }

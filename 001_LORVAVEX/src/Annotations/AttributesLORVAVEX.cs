@@ -1,4 +1,5 @@
 using System;
+using LORVAVEX.Core.Annotations;
 
 namespace LORVAVEX.Annotations
 {

@@ -180,6 +180,8 @@ namespace LORVAVEX.Updater
 
         private void OnPatchDownloadComplete(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A cancelled worker has no Result to read.
+            if (e.Cancelled) return;
             DownloadResult result = (DownloadResult)e.Result;
             if (result.Success == false)
             {
@@ -229,7 +231,7 @@ namespace LORVAVEX.Updater
 
                 using (Stream responseStream = response.GetResponseStream())
                 {
-                    string fileName = Path.GetFileName(response.Headers["Content-Disposition"].Split(new[] { "filename=" }, StringSplitOptions.None)[1]);
+                    string fileName = Path.GetFileName(response.Headers["Content-Disposition"].Split(new[] { "filename=" }, StringSplitOptions.None)[1].Trim('"'));
                     if (string.IsNullOrEmpty(fileName) || fileName == "." || fileName == "..")
                     {
                         throw new InvalidDataException("Invalid patch file name.");

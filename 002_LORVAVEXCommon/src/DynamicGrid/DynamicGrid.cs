@@ -364,7 +364,7 @@ namespace LORVAVEX.Common.DynamicGrid
             if ( ids.Contains( id ) || ( vm.Name != null && names.Contains( vm.Name.Trim() ) ) )
             {
                 _dialogService.ShowMessageBox( TraitAlreadyExists, NameReserved, MessageBoxButton.OK );
-                Name = "";
+                vm.Name = "";
                 return true;
             }
             return false;
@@ -680,6 +680,7 @@ namespace LORVAVEX.Common.DynamicGrid
                 return;
             }
 
+            _dataGrid.Columns.Clear();
             CreateContextMenuForReadOnlyColumns();
 
             AddPropertyColumns();
@@ -705,7 +706,9 @@ namespace LORVAVEX.Common.DynamicGrid
             }
 
             _dataGrid.ItemsSource = source;
+            _dataGrid.MouseDoubleClick -= AddTraitIfMissing;
             _dataGrid.MouseDoubleClick += AddTraitIfMissing;
+            StudentsSource.AllStudents.CollectionChanged -= OnStudentsCollectionChanged;
             StudentsSource.AllStudents.CollectionChanged += OnStudentsCollectionChanged;
             // Background priority hides the loading indicator only after the queued layout and
             // render work for the new columns and items has run.

@@ -180,13 +180,13 @@ namespace LORVAVEX.Common.DynamicGrid
 
             switch (TraitType.Value)
             {
-                case DynamicGrid.TraitType.Real:
+                case Common.DynamicGrid.TraitType.Real:
                     return new StaticTrait.DoubleTrait(id, Name);
-                case DynamicGrid.TraitType.Integer:
-                    return StaticTrait.CreateIntTrait(id, Name);
-                case DynamicGrid.TraitType.Text:
+                case Common.DynamicGrid.TraitType.Integer:
+                    return StaticTrait.CreateIntTrait(id, Name, null, null);
+                case Common.DynamicGrid.TraitType.Text:
                     return StaticTrait.CreateTextTrait(id, Name);
-                case DynamicGrid.TraitType.YesNo:
+                case Common.DynamicGrid.TraitType.YesNo:
                     return new StaticTrait.YesNoTrait(id, Name);
                 default:
                     throw new System.NotSupportedException();

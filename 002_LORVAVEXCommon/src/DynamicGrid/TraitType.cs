@@ -8,7 +8,7 @@ namespace LORVAVEX.Common.DynamicGrid
         /// Description text is meant for display in the trait type choices; the enum name is the
         /// stored value.
         /// </summary>
-        [Description("Libcza całkowita")]
+        [Description("Liczba całkowita")]
         Integer,
 
         [Description("Liczba rzeczywista")]

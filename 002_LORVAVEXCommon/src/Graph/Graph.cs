@@ -97,7 +97,7 @@ namespace LORVAVEX.Common.Graph
             {
                 if (Data.GroupingModel != null)
                 {
-                    StudentGroupingViewModel = new StudentGroupingControlViewModel(Data.GroupingModel, isGroupColoringVisible: false);
+                    StudentGroupingViewModel = new StudentGroupingControlViewModel(Data.GroupingModel);
                 }
 
                 _refreshHelper = new PanelRefreshHelper(RefreshGraph);
@@ -161,7 +161,7 @@ namespace LORVAVEX.Common.Graph
         private void CreateNewGraph(PanelInfo pi)
         {
             var pm = pi.CreateContext();
-            var schoolType = SchoolType.unknown;
+            var schoolType = SchoolType.Unknown;
 
             var sources = Data.GroupingModel.Sources[0];
             var firstStudent = sources.Students.FirstOrDefault();
@@ -552,7 +552,7 @@ namespace LORVAVEX.Common.Graph
                     if(level!=null)
                     return ((PanelModel)Data).Level.Value; 
                 }
-                return Exam.ExamLevel.junior_high_school;
+                return Exam.ExamLevel.Gim;
             }
             set
             {
@@ -1065,24 +1065,24 @@ namespace LORVAVEX.Common.Graph
             {
                 switch (Level)
                 {
-                    case Exam.ExamLevel.undefined:
+                    case Exam.ExamLevel.Undefined:
                         break;
-                    case Exam.ExamLevel.primary_school:
-                        if (sourceSchoolTypes.Any(st => st != SchoolType.primary_school))
+                    case Exam.ExamLevel.Sp:
+                        if (sourceSchoolTypes.Any(st => st != SchoolType.Podstawowa))
                         {
                             GenerateSchoolTypeMixUpIssue(isGim: false);
                         }
                         break;
-                    case Exam.ExamLevel.junior_high_school:
-                        if (sourceSchoolTypes.Any(st => st != SchoolType.junior_high_school))
+                    case Exam.ExamLevel.Gim:
+                        if (sourceSchoolTypes.Any(st => st != SchoolType.Gimnazjum))
                         {
                             GenerateSchoolTypeMixUpIssue(isGim: true);
                         }
                         break;
                     // At secondary level both checks can fire. One fires for any junior high
                     // school among the sources; the other for more than one distinct school type.
-                    case Exam.ExamLevel.secondary_school:
-                        if (sourceSchoolTypes.Any(st => st == SchoolType.junior_high_school))
+                    case Exam.ExamLevel.Mat:
+                        if (sourceSchoolTypes.Any(st => st == SchoolType.Gimnazjum))
                         {
                             GenerateSchoolTypeMixUpIssue(isGim: false);
                         }
@@ -1096,7 +1096,7 @@ namespace LORVAVEX.Common.Graph
                 }
             }
 
-            if (CanRaiseNoMmarIssue && SelectedExam != null && SelectedExam.Level == Exam.ExamLevel.secondary_school)
+            if (CanRaiseNoMmarIssue && SelectedExam != null && SelectedExam.Level == Exam.ExamLevel.Mat)
             {
                 GenerateNoMmarIssueIfNeeded();
             }
@@ -1486,12 +1486,12 @@ namespace LORVAVEX.Common.Graph
             if (!IsUserVisible(surface))
                 return;
 
+            if (Chart.ActualHeight<=0 || Chart.ActualWidth<=0)
+                return;
             Transform temp = surface.LayoutTransform;
             // The layout transform is removed while rendering, so the bitmap matches ActualWidth
             // by ActualHeight at 96 DPI.
             surface.LayoutTransform = null;
-            if (Chart.ActualHeight<=0 || Chart.ActualWidth<=0)
-                return;
             var bmp = new RenderTargetBitmap((int)Chart.ActualWidth, (int)Chart.ActualHeight, 96, 96, PixelFormats.Pbgra32);
             
             bmp.Render(surface);
@@ -1637,7 +1637,7 @@ namespace LORVAVEX.Common.Graph
         public void StudentCollectionChanged()
         {
             
-            SchoolType schoolType=SchoolType.unknown;
+            SchoolType schoolType=SchoolType.Unknown;
             if (StudentGroupingViewModel != null)
             {
                 var sg = StudentGroupingViewModel.Context.Sources;
@@ -1652,7 +1652,7 @@ namespace LORVAVEX.Common.Graph
                 }
                 else
                 {
-                    StudentGroupingViewModel.Level = Level = Exam.ExamLevel.undefined;
+                    StudentGroupingViewModel.Level = Level = Exam.ExamLevel.Undefined;
                     _lastSelectedExam = null;
                     Colors = null;
                     GroupsAndBrushes = null;
@@ -1664,17 +1664,17 @@ namespace LORVAVEX.Common.Graph
 
             switch (schoolType)
             {
-                case SchoolType.junior_high_school:
+                case SchoolType.Gimnazjum:
                     Data.TreeLevelIconPath =
                         "/LORVAVEX.Modules.Gimnazjum;Component/Resources/Icons/gimIcon.png";
                     Data.TreeLevelIconVisibility = true;
                     break;
-                case SchoolType.high_school:
+                case SchoolType.Liceum:
                     Data.TreeLevelIconPath =
                         "/LORVAVEX.Modules.Matura;Component/Resources/Icons/maturaIcon.png";
                     Data.TreeLevelIconVisibility = true;
                     break;
-                case SchoolType.technical_school: // technikum includes same matura exams
+                case SchoolType.Technikum: // technikum includes same matura exams
                     Data.TreeLevelIconPath =
                         "/LORVAVEX.Modules.Matura;Component/Resources/Icons/maturaIcon.png";
                     Data.TreeLevelIconVisibility = true;
@@ -1704,7 +1704,7 @@ namespace LORVAVEX.Common.Graph
             // ForceAllExitExams ignores the students' years and offers every exam except
             // primary_school and high_school levels.
             if (ForceAllExitExams)
-                AvailableExams = all.Where(e => e.Level != Exam.ExamLevel.primary_school && e.Level != Exam.ExamLevel.high_school).OrderByDescending(e => e.Rank).ToList();
+                AvailableExams = all.Where(e => e.Level != Exam.ExamLevel.Sp && e.Level != Exam.ExamLevel.Obut).OrderByDescending(e => e.Rank).ToList();
             else
                 AvailableExams = all
                     .Where(
@@ -1787,13 +1787,13 @@ namespace LORVAVEX.Common.Graph
                                     // any other value throws here.
                                     switch (Level)
                                     {
-                                        case Exam.ExamLevel.primary_school:
+                                        case Exam.ExamLevel.Sp:
                                             entryScoreTrait = "obut.score.obut@raw";
                                             break;
-                                        case Exam.ExamLevel.junior_high_school:
+                                        case Exam.ExamLevel.Gim:
                                             entryScoreTrait = "sp.score@raw";
                                             break;
-                                        case Exam.ExamLevel.secondary_school:
+                                        case Exam.ExamLevel.Mat:
                                             entryScoreTrait = "gim.score.gmp@raw";
                                             break;
                                         default:
@@ -1858,7 +1858,7 @@ namespace LORVAVEX.Common.Graph
         {
             var listYears = ListYears(sources);
             var scoreType = "";
-            if (Level == Exam.ExamLevel.secondary_school)
+            if (Level == Exam.ExamLevel.Mat)
             {
                 var sourceSchoolTypes = GetSourceSchoolTypes();
                 // The first distinct school type picks the suffix; types other than high and
@@ -1866,10 +1866,10 @@ namespace LORVAVEX.Common.Graph
                 var schoolType = sourceSchoolTypes.First();
                 switch (schoolType)
                 {
-                    case SchoolType.high_school:
+                    case SchoolType.Liceum:
                         scoreType = " " + Resources.Graph_ShortDescription_LO;
                         break;
-                    case SchoolType.technical_school:
+                    case SchoolType.Technikum:
                         scoreType = " " + Resources.Graph_ShortDescription_T;
                         break;
                 }
@@ -1901,16 +1901,16 @@ namespace LORVAVEX.Common.Graph
                                        bool includeScale10015)
         {
             var description = graphName;
-            if (SelectedExam.Level == Exam.ExamLevel.secondary_school)
+            if (SelectedExam.Level == Exam.ExamLevel.Mat)
             {
                 var sourceSchoolTypes = GetSourceSchoolTypes();
                 var schoolType = sourceSchoolTypes.First();
                 switch (schoolType)
                 {
-                    case SchoolType.high_school:
+                    case SchoolType.Liceum:
                         description += Resources.DescriptionLiceum;
                         break;
-                    case SchoolType.technical_school:
+                    case SchoolType.Technikum:
                     	description += Resources.DescriptionTechnikum;
                         break;
                 }
@@ -1965,7 +1965,7 @@ namespace LORVAVEX.Common.Graph
 
             if (sources.Count == 0)
             {
-                return new List<SchoolType> { SchoolType.junior_high_school };
+                return new List<SchoolType> { SchoolType.Gimnazjum };
             }
 
             IEnumerable<Class> classes = sources.Select(s => s.Source).OfType<Class>();

@@ -142,7 +142,7 @@ namespace LORVAVEX.Common.Processor
             if (s.SchoolYear.EndYear - entryYear > (s.School.CurriculumDuration + 1) ||
                 s.SchoolYear.EndYear - entryYear < s.School.CurriculumDuration)
             {
-                var examName = exam.Level == Exam.ExamLevel.Gimnazjum ?
+                var examName = exam.Level == Exam.ExamLevel.Mat ?
                     Resources.LORVAVEXProcessor_PredictedScore_egzaminu_gimnazjalnego : 
                     Resources.LORVAVEXProcessor_PredictedScore_sprawdzianu;
                 ReportDataIssue(string.Format(Resources.LORVAVEXProcessor_PredictedScore_Rok_pisania__0__niektórych_uczniów_jest_nieprawidłowy__, examName), DataIssue.IssueCodes.InvalidEntryYear, source: s.Class, group: group);
@@ -195,13 +195,13 @@ namespace LORVAVEX.Common.Processor
         {
             switch (exam.Level)
             {
-                case Exam.ExamLevel.None:
+                case Exam.ExamLevel.Undefined:
                     return null;
-                case Exam.ExamLevel.Szkoła:
+                case Exam.ExamLevel.Sp:
                     return "obut.score.obut@raw";
-                case Exam.ExamLevel.Podstawowa:
+                case Exam.ExamLevel.Gim:
                     return "sp.score@raw";
-                case Exam.ExamLevel.Gimnazjum:
+                case Exam.ExamLevel.Mat:
                     return "gim.score.gmp@raw";
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -216,13 +216,13 @@ namespace LORVAVEX.Common.Processor
         {
             switch (exam.Level)
             {
-                case Exam.ExamLevel.None:
+                case Exam.ExamLevel.Undefined:
                     return null;
-                case Exam.ExamLevel.Szkoła:
+                case Exam.ExamLevel.Sp:
                     return null;
-                case Exam.ExamLevel.Podstawowa:
+                case Exam.ExamLevel.Gim:
                     return "gim.sp_year";
-                case Exam.ExamLevel.Gimnazjum:
+                case Exam.ExamLevel.Mat:
                     return "mat.gim_year";
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -275,7 +275,7 @@ namespace LORVAVEX.Common.Processor
                     return ApplyCorrections(s, corrections, predictedScore, group, null, "sp.dyslexia");
                 case SchoolType.Gimnazjum:
                     return ApplyCorrections(s, corrections, predictedScore, group, "sp.dyslexia", "gim.dyslexia");
-                case SchoolType.LiceumOgólnokształcące:
+                case SchoolType.Liceum:
                 case SchoolType.Technikum:
                     return ApplyCorrections(s, corrections, predictedScore, group, "gim.dyslexia", "mat.dyslexia");
                 default:
@@ -295,7 +295,7 @@ namespace LORVAVEX.Common.Processor
             VerifyTraits(s, new[] { "common.student_sex", exitDyslexia, entryDyslexia }, group);
 
             var studentSexTrait = (StudentSex?)s["common.student_sex"];
-            if (studentSexTrait == StudentSex.Female)
+            if (studentSexTrait == StudentSex.K)
             {
                 predictedScore += corrections.Female;
             }

@@ -38,16 +38,16 @@ namespace LORVAVEX.Common.Processor
             }
 
             var examLevel = exam.Level.GetKey();
-            // Only mat exams get a specialization segment: ".L" for Technical schools and ".T"
+            // Only mat exams get a specialization segment: ".L" for Liceum and ".T"
             // otherwise.
-            var specialization = exam.Level == Exam.ExamLevel.mat ? (type == SchoolType.Technical ? ".L" : ".T") : "";
+            var specialization = exam.Level == Exam.ExamLevel.Mat ? (type == SchoolType.Liceum ? ".L" : ".T") : "";
             var key = string.Format("{3}.predicted.{0}{4}{1}.{2}", exam.ID, GetScaleSegment(scale), endYear, examLevel, specialization);
             
             if (endYear - startYear == School.GetCurriculumDuration(type) + 1)
             {
                 // A span one year longer than the curriculum adds ".gim" or ".sp" followed by the
                 // start year.
-                key += (exam.Level == Exam.ExamLevel.mat ? ".gim" : ".sp") + startYear;
+                key += (exam.Level == Exam.ExamLevel.Mat ? ".gim" : ".sp") + startYear;
             }
 
             return _models.Get<double[]>(key);
@@ -56,7 +56,7 @@ namespace LORVAVEX.Common.Processor
         public Corrections? Corrections(int startYear, int endYear, Exam exam, string scale, SchoolType type)
         {
             var examLevel = exam.Level.GetKey();
-            var specialization = exam.Level == Exam.ExamLevel.mat ? (type == SchoolType.Technical ? ".L" : ".T") : "";
+            var specialization = exam.Level == Exam.ExamLevel.Mat ? (type == SchoolType.Liceum ? ".L" : ".T") : "";
             var key = string.Format("{3}.corrections.{0}{4}{1}.{2}", exam.ID, GetScaleSegment(scale), endYear, examLevel, specialization);
             return _models.Get<Corrections?>(key);
         }

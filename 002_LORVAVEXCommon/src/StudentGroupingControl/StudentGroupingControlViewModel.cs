@@ -7,8 +7,8 @@ using System.Windows.Threading;
 using LORVAVEX.Common.StudentGroupingControl.Filters;
 using LORVAVEX.Core.Messages;
 using LORVAVEX.Core.Models;
-using LORVAVEX.Core.Models.Exam;
-using LORVAVEX.Core.Models.ModelGroups;
+using static LORVAVEX.Core.Models.Exam;
+using static LORVAVEX.Core.Models.ModelGroups;
 using LORVAVEX.Core.Models.Traits;
 using LORVAVEX.Core.Workspace;
 using Microsoft.Practices.Prism.Events;
@@ -329,10 +329,8 @@ namespace LORVAVEX.Common.StudentGroupingControl
 			// A trait-based grouping is offered only when a trait of its type exists among the
 			// sources or their students. Grouping types not listed here always pass.
 			var newGroupingsFromTraits = _traitRegistry.StudentGroupings
-				.Where(x => !(x is SchoolTypeStudentGrouping) || uniqueTraits.Any(y => y.Type == "Typ szko³y"))
-				.Where(x => !(x is SexStudentGrouping) || uniqueTraits.Any(y => y.Type == "P³eæ"))
-				.Where(x => !(x is MaturaStudentGrouping) || uniqueTraits.Any(y => y.Type == "Uczestnik ostatnich dwóch dni matury"))
-				.Where(x => !(x is ClassStudentGrouping) || uniqueTraits.Any(y => y.Type == "Klasa"))
+				.Where(x => !(x is CommonTraits.SexGrouping) || uniqueTraits.Any(y => y.Name == "P³eæ"))
+				.Where(x => !(x is ClassGrouping) || uniqueTraits.Any(y => y.Name == "Klasa"))
 				.ToList();
 
 			// This keeps the list non-empty, so the First() calls below and in OnSourcesChanged
@@ -676,15 +674,15 @@ namespace LORVAVEX.Common.StudentGroupingControl
 			}
 
 			var newSourceSchoolType = schoolTypes.First();
-			if (Level == ExamLevel.HighSchool && newSourceSchoolType != SchoolType.HighSchool)
+			if (Level == ExamLevel.Mat && newSourceSchoolType != SchoolType.Liceum)
 			{
 				return false;
 			}
-			if (Level == ExamLevel.Middle && newSourceSchoolType != SchoolType.Middle && newSourceSchoolType != SchoolType.Primary)
+			if (Level == ExamLevel.Gim && newSourceSchoolType != SchoolType.Gimnazjum && newSourceSchoolType != SchoolType.Podstawowa)
 			{
 				return false;
 			}
-			if (Level == ExamLevel.Primary && newSourceSchoolType != SchoolType.Primary)
+			if (Level == ExamLevel.Sp && newSourceSchoolType != SchoolType.Podstawowa)
 			{
 				return false;
 			}

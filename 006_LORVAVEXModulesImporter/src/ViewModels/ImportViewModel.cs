@@ -536,6 +536,8 @@ namespace LORVAVEX.Modules.Importer.ViewModels
             // implement it, or Cast throws InvalidCastException.
             AvailableTraits = ServiceLocator.Current.GetInstance<ITraitRegistry>().StaticTraits
                 .Concat<ITrait>(ImporterTraits.Traits).ToList();
+            // Offered first in each column's trait list, so a column can be left out of the import.
+            AvailableTraits.Insert(0, NothingTrait);
             SchoolTypeEnabled = true;
             IsImportEnabled = false;
             // CreateSchoolList yields four entries, so this selects NotSchool. Setting the type

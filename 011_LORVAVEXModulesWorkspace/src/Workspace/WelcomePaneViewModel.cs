@@ -26,6 +26,10 @@ namespace LORVAVEX.Modules.Workspace.Workspace {
         /// Constructor
         /// </summary>
         public WelcomePaneViewModel() {
+            // One fixed Guid for every welcome pane, so it has at most one tab, which is focused
+            // when the pane is opened again.
+            Guid = new Guid("5b0c7d62-3f1e-4a8e-9c1d-2e6f0a4b7c31");
+
             // Set internationalized strings
             AppTitle = Properties.Resources.AppName;
             WelcomeMessage = Properties.Resources.WelcomeMessage;

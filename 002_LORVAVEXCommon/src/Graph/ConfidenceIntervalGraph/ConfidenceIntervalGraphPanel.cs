@@ -10,10 +10,9 @@ using EnumTools;
 
 using LORVAVEX.Common.Processor;
 using LORVAVEX.Common.StudentGroupingControl;
-using LORVAVEX.Core.Math;
 using LORVAVEX.Core.Messages;
 using LORVAVEX.Core.Models;
-using LORVAVEX.Core.Models.ModelGroups;
+using static LORVAVEX.Core.Models.ModelGroups;
 using LORVAVEX.Core.Models.Traits;
 using LORVAVEX.Core.Utils;
 using LORVAVEX.Core.Workspace;
@@ -29,7 +28,7 @@ namespace LORVAVEX.Common.Graph.ConfidenceIntervalGraph
 	{
 		private double _trendLineHeight;
 
-		public ConfidenceIntervalGraphPanel(Model model) : base(model)
+		public ConfidenceIntervalGraphPanel(Model model) : base((IGraphModel)model)
         {
 			// In the designer the model and services are unavailable, so the constructor returns
 			// before any setup.
@@ -87,7 +86,7 @@ namespace LORVAVEX.Common.Graph.ConfidenceIntervalGraph
 				AvailableExams = availableExams.OrderByDescending(e => e.Rank).ToList();
 				// These high school exams are left out of the averages list, even when students
 				// have scores in them.
-				if (Level == Exam.ExamLevel.HighSchool)
+				if (Level == Exam.ExamLevel.Mat)
 				{
 					AvailableExams = AvailableExams.Where(e => 
 							e.ID != "gm-m" && e.ID != "gm-p" && 
@@ -370,7 +369,7 @@ namespace LORVAVEX.Common.Graph.ConfidenceIntervalGraph
 		{
 			// Elementary level always uses 90%. Otherwise 95% is used only for whole school year,
 			// school or project groups. User groupings stay at 90%.
-			if( Level == Exam.ExamLevel.Elementary )
+			if( Level == Exam.ExamLevel.Sp )
 				return Ci90CIBar;
 
 			var ssg = group as SimpleStudentGroup;
@@ -670,7 +669,7 @@ namespace LORVAVEX.Common.Graph.ConfidenceIntervalGraph
 										|| pi.Tag != requiredTag )
 									return false;
 								if( filterSp )
-									return pi.Level != Exam.ExamLevel.Elementary;
+									return pi.Level != Exam.ExamLevel.Sp;
 								return true;
 							});
 
@@ -696,7 +695,7 @@ namespace LORVAVEX.Common.Graph.ConfidenceIntervalGraph
 			{
 				// Outside middle school the 100/15 scale is always reported as selected, whatever
 				// value is stored.
-				get => Level != Exam.ExamLevel.MiddleSchool || _scale10015Selected;
+				get => Level != Exam.ExamLevel.Gim || _scale10015Selected;
 				set
 				{
 					if( _scale10015Selected == value ) return;

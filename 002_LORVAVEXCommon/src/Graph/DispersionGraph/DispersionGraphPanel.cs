@@ -133,7 +133,7 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
         /// Data; outside it every bindable property casts Data to Model.
         /// </summary>
         public DispersionGraphPanel(Model model)
-            : base(model)
+            : base((IGraphModel)model)
         {
             if (IsInDesignMode())
             {
@@ -328,15 +328,15 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
                 var exams = ServiceLocator.Current.GetAllInstances<Exam>();
                 switch (Level)
                 {
-                    case Exam.ExamLevel.SP:
+                    case Exam.ExamLevel.Sp:
                         // Single throws if the container holds no exam with this ID or more than
                         // one.
                         _entryExam = exams.Single(e => e.ID.Equals("obut"));
                         return _entryExam;
-                    case Exam.ExamLevel.GIM:
+                    case Exam.ExamLevel.Gim:
                         _entryExam = exams.Single(e => e.ID.Equals("sp"));
                         return _entryExam;
-                    case Exam.ExamLevel.MAT:
+                    case Exam.ExamLevel.Mat:
                         _entryExam = exams.Single(e => e.ID.Equals("gmp"));
                         return _entryExam;
                     default:
@@ -760,11 +760,11 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
             {
                 case SchoolType.Gimnazjum:
                     return mod.Get<double[]>("sp.100/15." + year);
-                case SchoolType.GimnazjumMatematycznoPrzyrodnicze:
+                case SchoolType.Liceum:
                     return mod.Get<double[]>("mat.gmp.L.100/15." + year);
-                case SchoolType.GimnazjumTechniczne:
+                case SchoolType.Technikum:
                     return mod.Get<double[]>("mat.gmp.T.100/15." + year);
-                case SchoolType.SzkolaPodstawowa:
+                case SchoolType.Podstawowa:
                     return mod.Get<double[]>("sp.obut.100/15." + year);
                 default:
                     throw new ArgumentOutOfRangeException("schoolType");
@@ -781,11 +781,11 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
             {
                 case SchoolType.Gimnazjum:
                     return mod.Get<double[]>("gim." + SelectedExam.ID + ".100/15." + year);
-                case SchoolType.GimnazjumMatematycznoPrzyrodnicze:
+                case SchoolType.Liceum:
                     return mod.Get<double[]>("mat.mma.L.100/15." + year);
-                case SchoolType.GimnazjumTechniczne:
+                case SchoolType.Technikum:
                     return mod.Get<double[]>("mat.mma.T.100/15." + year);
-                case SchoolType.SzkolaPodstawowa:
+                case SchoolType.Podstawowa:
                     return mod.Get<double[]>("sp.sp.100/15." + year);
                 default:
                     throw new ArgumentOutOfRangeException("schoolType");
@@ -887,7 +887,7 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
                     {
                         tooltipExitScaleOrig = string.Format("({0} {1})", Convert.ToDouble(st[EntryExam.GetExitScoreTrait("raw", "")]), LORVAVEX.Common.Properties.Resources.PointAbbreviation);
 
-                        if (Level == Exam.ExamLevel.MAT)
+                        if (Level == Exam.ExamLevel.Mat)
                         {
                             // The extended part may be absent and then shows "-"; the basic part
                             // converts null to 0.

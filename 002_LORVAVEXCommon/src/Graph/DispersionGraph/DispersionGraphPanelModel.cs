@@ -96,7 +96,7 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
                                     // Always true here, so SP entries for this model are never
                                     // matched.
                                     if (filterSp)
-                                        return pi.Level != Exam.ExamLevel.SP;
+                                        return pi.Level != Exam.ExamLevel.Sp;
                                     return true;
                                 }
                                 return false;
@@ -157,7 +157,7 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
                 get
                 {
                     // Levels other than GIM always report the 100/15 scale, whatever was stored.
-                    if (Level != Exam.ExamLevel.GIM) return true;
+                    if (Level != Exam.ExamLevel.Gim) return true;
                     return _scale10015Selected;
                 }
                 set

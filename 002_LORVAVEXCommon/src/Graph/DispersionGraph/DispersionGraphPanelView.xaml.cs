@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using LORVAVEX.Core.ViewModels.PresentationLogic;
 using Visifire.Charts;
 
 namespace LORVAVEX.Common.Graph.DispersionGraph

@@ -4,14 +4,12 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Media;
-using LORVAVEX.Common.Graph.ResidualDistributionGraph.ResidualDistributionGraph.HelperClasses;
 using LORVAVEX.Common.Processor;
 using LORVAVEX.Common.Properties;
 using LORVAVEX.Common.StudentGroupingControl;
 using LORVAVEX.Core;
-using LORVAVEX.Core.Helpers;
 using LORVAVEX.Core.Models;
-using LORVAVEX.Core.Models.Exam;
+using static LORVAVEX.Core.Models.Exam;
 using LORVAVEX.Core.Services;
 using LORVAVEX.Core.Workspace;
 using Microsoft.Practices.ServiceLocation;
@@ -26,7 +24,7 @@ namespace LORVAVEX.Common.Graph.ResidualDistributionGraph
         private const int PointCount = 100;
         private IModelRegistry _modelRegistry;
 
-        public ResidualDistributionGraphPanel(Model model) : base(model)
+        public ResidualDistributionGraphPanel(Model model) : base((IGraphModel)model)
 
         {
             // The designer gets a bare instance, with no view, chart or events.
@@ -245,7 +243,7 @@ namespace LORVAVEX.Common.Graph.ResidualDistributionGraph
 
                 // This check runs after the density is computed. Returning here adds no series for
                 // the group.
-                if (!VerifyIfDrawable(studentGroup, renderNullAsZero: true)) return;
+                if (!VerifyIfDrawable(studentGroup, isGraph: true)) return;
             }
 
 
@@ -283,13 +281,13 @@ namespace LORVAVEX.Common.Graph.ResidualDistributionGraph
             // Only these three levels have a model name prefix; any other level throws.
             switch (Level)
             {
-                case ExamLevel.Primary:
+                case ExamLevel.Sp:
                     prefix = "sp.";
                     break;
-                case ExamLevel.Gymnasium:
+                case ExamLevel.Gim:
                     prefix = "gim.";
                     break;
-                case ExamLevel.Highschool:
+                case ExamLevel.Mat:
                     prefix = "mat.";
                     break;
                 default:
@@ -299,9 +297,9 @@ namespace LORVAVEX.Common.Graph.ResidualDistributionGraph
             var sourceSchoolType = GetSourceSchoolTypes();
 
             // For high school, the inner segment depends on whether the source school types
-            // include TechnicalHighschool. Other levels add no segment.
-            var mathType = Level == ExamLevel.Highschool
-                ? (sourceSchoolType.Contains(SchoolType.TechnicalHighschool))
+            // include Liceum. Other levels add no segment.
+            var mathType = Level == ExamLevel.Mat
+                ? (sourceSchoolType.Contains(SchoolType.Liceum))
                     ? "L."
                     : "T."
                 : "";
@@ -365,7 +363,7 @@ namespace LORVAVEX.Common.Graph.ResidualDistributionGraph
         private void RenderAvgLine(Chart chart, IStudentGroup studentGroup, double avg, GraphMetadata m, Brush color)
         {
             //Render a thin line showing average on the chart
-            if (!VerifyIfDrawable(studentGroup, renderNullAsZero: false)) return;
+            if (!VerifyIfDrawable(studentGroup, isGraph: false)) return;
 
             var summary = string.Format(Resources.ResidualDistributionGraphPanel_RenderAvgLine_Średnia_reszt,
                 studentGroup.Label, avg);
@@ -496,7 +494,7 @@ namespace LORVAVEX.Common.Graph.ResidualDistributionGraph
                         .Single(
                             pi =>
                                 pi.ContextType == typeof (Model) &&
-                                (!filterSp || pi.Level != ExamLevel.Primary));
+                                (!filterSp || pi.Level != ExamLevel.Sp));
 
                     return _panelInfo;
                 }
@@ -556,7 +554,7 @@ namespace LORVAVEX.Common.Graph.ResidualDistributionGraph
                 {
                     // Outside Gymnasium the 100/15 scale is always reported, whatever was stored.
                     // The setter still stores the value.
-                    if (Level != ExamLevel.Gymnasium) return true;
+                    if (Level != ExamLevel.Gim) return true;
                     return _scale10015Selected;
                 }
                 set

@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Media;
-using LORVAVEX.Common.Annotations;
 using LORVAVEX.Common.Helpers;
 using LORVAVEX.Common.Processor;
 using LORVAVEX.Common.Properties;
@@ -28,7 +27,7 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 		private const int PointCount = 201;
 
 		public ResultDistributionGraphPanel(Model model)
-			: base(model)
+			: base((IGraphModel)model)
 		{
 			// In the designer no view or chart is built, so Chart and View stay unset.
 			if (IsInDesignMode())
@@ -359,7 +358,7 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 					_panelInfo =
 						ServiceLocator.Current.GetAllInstances<IPanelProvider>()
 									  .SelectMany(pp => pp.PanelInfos)
-									  .Single(pi => pi.ContextType == typeof(ResultDistributionGraphPanel.Model) && (!filterSP || pi.Level != LORVAVEX.Core.Models.Exam.ExamLevel.SchoolProfile));
+									  .Single(pi => pi.ContextType == typeof(ResultDistributionGraphPanel.Model) && (!filterSP || pi.Level != LORVAVEX.Core.Models.Exam.ExamLevel.Sp));
 					return _panelInfo;
 				}
 			}

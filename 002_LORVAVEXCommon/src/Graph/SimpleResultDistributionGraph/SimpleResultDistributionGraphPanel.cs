@@ -19,7 +19,7 @@ namespace LORVAVEX.Common.Graph.SimpleResultDistributionGraph
         private const int PointCount = 201;
 
         public SimpleResultDistributionGraphPanel(Model model)
-            : base(model)
+            : base((IGraphModel)model)
         {
             if (IsInDesignMode())
                 return;

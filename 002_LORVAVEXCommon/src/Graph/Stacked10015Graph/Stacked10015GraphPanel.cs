@@ -122,7 +122,7 @@ namespace LORVAVEX.Common.Graph.Stacked10015Graph
         #endregion
 
         public Stacked10015GraphPanel(Model model)
-            : base(model)
+            : base((IGraphModel)model)
         {
             // In the designer no services or exams exist, so the panel stays empty.
             if (IsInDesignMode())
@@ -399,7 +399,7 @@ namespace LORVAVEX.Common.Graph.Stacked10015Graph
             var issue = new DataIssue
                 {
                     Actions = new List<Tuple<String,Action>>(),
-                    Code = DataIssue.IssueCodes.EntryResultMissing,
+                    Code = DataIssue.IssueCodes.ExitResultMissing,
                     Group = studentGroup,
                     Container = studentGroup.Students.First(s => s[scoreTrait] == null).Class,
                     Message = string.Format(Resources.Stacked10015GraphPanel_GenerateNoScoreIssue_Wynik__0__nie_jest_podany_dla_niektórych_uczniów_, SelectedExam.ShortName),
@@ -430,10 +430,10 @@ namespace LORVAVEX.Common.Graph.Stacked10015Graph
                 case Exam.ExamLevel.Sp:
                     AvailableExams = ex.Where(e => e.ID.Equals("sp")).ToList();
                     break;
-                case Exam.ExamLevel.Gmp:
+                case Exam.ExamLevel.Gim:
                     AvailableExams = ex.Where(e => e.ID.Equals("gmp")).ToList();
                     break;
-                case Exam.ExamLevel.Maturalny:
+                case Exam.ExamLevel.Mat:
                     AvailableExams = ex;
                     break;
                 default:
@@ -496,8 +496,8 @@ namespace LORVAVEX.Common.Graph.Stacked10015Graph
                     if (_panelInfo != null) return _panelInfo;
                     bool filterSp = true;
                     // Single throws unless exactly one provider entry matches this model type at a
-                    // non-Obut level.
-                    _panelInfo = ServiceLocator.Current.GetAllInstances<IPanelProvider>().SelectMany(pp => pp.PanelInfos).Single(pi => pi.ContextType == typeof(Model) && (!filterSp || pi.Level != Exam.ExamLevel.Obut)); ;
+                    // non-SP level.
+                    _panelInfo = ServiceLocator.Current.GetAllInstances<IPanelProvider>().SelectMany(pp => pp.PanelInfos).Single(pi => pi.ContextType == typeof(Model) && (!filterSp || pi.Level != Exam.ExamLevel.Sp)); ;
                     return _panelInfo;
                 }
             }

@@ -6,7 +6,6 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
-using LORVAVEX.Core.Statistics;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Common.StudentGroupingControl;
 
