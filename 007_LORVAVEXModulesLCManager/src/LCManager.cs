@@ -33,6 +33,7 @@ namespace LORVAVEX.Modules.LCManager
 		private readonly IShellViewModel _shellViewModel;
 		private readonly IDialogService _dialogService;
 		private readonly ProjectCreatedEvent _projectCreatedEvent;
+		private readonly ProjectOpenedEvent _projectOpenedEvent;
 		private readonly ProjectOpeningEvent _projectOpeningEvent;
 		private readonly ProjectSavedEvent _projectSavedEvent;
 
@@ -71,7 +72,7 @@ namespace LORVAVEX.Modules.LCManager
 			_dialogService = dialogService;
 			_projectPersistenceProvider = projectPersistenceProvider;
 			_projectCreatedEvent = eventAggregator.GetEvent<ProjectCreatedEvent>();
-			eventAggregator.GetEvent<ProjectOpenedEvent>();
+			_projectOpenedEvent = eventAggregator.GetEvent<ProjectOpenedEvent>();
 			_projectSavedEvent = eventAggregator.GetEvent<ProjectSavedEvent>();
 			_projectOpeningEvent = eventAggregator.GetEvent<ProjectOpeningEvent>();
 
@@ -173,8 +174,12 @@ namespace LORVAVEX.Modules.LCManager
 				{
 					case MessageBoxResult.Yes:
 						// The save runs on a worker task, so the caller must not proceed now; it
-						// resumes from ProjectSavedEvent.
-						SaveProject(closing);
+						// resumes from ProjectSavedEvent. A save that never starts (the Save As
+						// dialog was cancelled) cancels the caller's action.
+						if (!SaveProject(closing))
+						{
+							return false;
+						}
 						return null;
 					case MessageBoxResult.No:
 						// Discarding changes also drops the autosave, so a later open does not
@@ -333,7 +338,7 @@ namespace LORVAVEX.Modules.LCManager
 			// the UI dispatcher captured before the task started.
 			_dispatcher.BeginInvoke((Action)(() => _shellViewModel.Project = project));
 
-			_dispatcher.BeginInvoke((Action)(() => (_projectCreatedEvent).Publish(new ProjectCreatedMsg { Project = _shellViewModel.Project })));
+			_dispatcher.BeginInvoke((Action)(() => (_projectOpenedEvent).Publish(new ProjectOpenedMsg { Project = _shellViewModel.Project })));
 			_dispatcher.BeginInvoke((Action)(() => _progressWindowViewModel.Closed = true), DispatcherPriority.Background);
 
 			// A project restored from an autosave differs from its file on disk, so it is marked
@@ -438,20 +443,26 @@ namespace LORVAVEX.Modules.LCManager
 
 			var task = Task.Factory.StartNew(() =>
 												 {
-													 _projectPersistenceProvider.SaveToFile(_shellViewModel.Project, tempFileName, token, _dispatcher, isAutoSave);
+													 bool saved = _projectPersistenceProvider.SaveToFile(_shellViewModel.Project, tempFileName, token, _dispatcher, isAutoSave);
 													 // DoAutosave stops the timer, and it is restarted
 													 // only after a save has completed, so two autosaves
 													 // never overlap.
 													 _timer.Start();
+													 return saved;
 												 }, token, TaskCreationOptions.None, TaskScheduler.Default);
 
 			if (!isAutoSave)
 			{
-				// Runs after both normal and faulted completion of the save task.
+				// Runs after both normal and faulted completion of the save task; only a save that
+				// succeeded marks the project clean and drops the autosave.
 				task.ContinueWith(x =>
 									  {
-										  _shellViewModel.ProjectDirty = false;
 										  _progressWindowViewModel.Closed = true;
+										  if (x.Status != TaskStatus.RanToCompletion || !x.Result)
+										  {
+											  return;
+										  }
+										  _shellViewModel.ProjectDirty = false;
 										  _dispatcher.BeginInvoke((Action)(() => (_projectSavedEvent).Publish(new ProjectSavedMsg { Project = _shellViewModel.Project })));
 
 										  //Save to actual filename was successful, delete autosave
@@ -543,6 +554,11 @@ namespace LORVAVEX.Modules.LCManager
 			if (project != null && project.Filename != null)
 			{
 				SaveToFile(true);
+			}
+			else
+			{
+				// Nothing to save now; the timer runs on so a project saved later is autosaved.
+				_timer.Start();
 			}
 		}
 	}

@@ -228,9 +228,9 @@ namespace LORVAVEX.Modules.Workspace
         /// </summary>
         void OnProjectOpened(ProjectOpenedMsg projectOpenedMsg)
         {
-            RegisterWorkspace();
+            // An opened project replaces the old one's tabs as a created one does.
+            OnProjectCreated(new ProjectCreatedMsg { Project = projectOpenedMsg.Project });
             RecentlyUsedProjects.StoreProjectData(projectOpenedMsg.Project);
-            ReopenTabs(projectOpenedMsg.Project);
         }
 
         /// <summary>
@@ -622,6 +622,8 @@ namespace LORVAVEX.Modules.Workspace
                 {
                     @class.Traits.Add(staticTrait);
                 }
+                // The traits are added once; the class's next tab must not add them again.
+                @class.IsCreationFromTree = false;
                 var schoolGuid = @class.School.Guid;
                 if(_workspaceViewModel.Tabs.Any(tab => schoolGuid.Equals(tab.Tag)))
                 {

@@ -22,5 +22,15 @@ namespace LORVAVEX.Panels.Other
 			this.measureMenu.PlacementTarget = this.addSeriesButton;
 			this.measureMenu.IsOpen = true;
 		}
+
+		public event MeasureSelectedHandler MeasureSelected;
+
+		// A click on a measure item (not on a category) raises MeasureSelected with its measure.
+		private void MeasureClick(object sender, RoutedEventArgs e)
+		{
+			var selection = ((FrameworkElement)e.OriginalSource).DataContext as MeasureSelection;
+			if (selection != null && this.MeasureSelected != null)
+				this.MeasureSelected(this, selection.Measure);
+		}
 	}
 }

@@ -20,6 +20,16 @@ namespace LORVAVEX.Panels.Other
             measureMenu.PlacementTarget = addButton;
             measureMenu.IsOpen = true;
         }
+
+        public event MeasureSelectedHandler MeasureSelected;
+
+        // A click on a measure item (not on a category) raises MeasureSelected with its measure.
+        void MeasureClick(object sender, RoutedEventArgs e)
+        {
+            var selection = ((FrameworkElement)e.OriginalSource).DataContext as MeasureSelection;
+            if (selection != null && MeasureSelected != null)
+                MeasureSelected(this, selection.Measure);
+        }
     }
 
 }

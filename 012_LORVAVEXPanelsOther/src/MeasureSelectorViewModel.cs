@@ -236,12 +236,12 @@ namespace LORVAVEX.Panels.Other
         // Remove empty categories (without members)
         public void RemoveEmptyCategories(List<object> elements)
         {
-            // Remove all categories without members
-            elements.RemoveAll(e => e is MeasureCategory && !((MeasureCategory)e).NestedMeasures.Any());
-
-            // Call recursively for rest
+            // Call recursively first, so a category left with only empty categories is empty too
             foreach (var cat in elements.OfType<MeasureCategory>())
                 RemoveEmptyCategories(cat.NestedMeasures);
+
+            // Remove all categories without members
+            elements.RemoveAll(e => e is MeasureCategory && !((MeasureCategory)e).NestedMeasures.Any());
         }
 
         #endregion

@@ -52,13 +52,13 @@ namespace LORVAVEX.Panels.Other
 
 				switch (SelectedExam.Level)
 				{
-					case Exam.ExamLevel.Obut:
+					case Exam.ExamLevel.Sp:
 						_entryExam = exams.Single(e => e.ID.Equals("obut"));
 						break;
-					case Exam.ExamLevel.Sp:
+					case Exam.ExamLevel.Gim:
 						_entryExam = exams.Single(e => e.ID.Equals("sp"));
 						break;
-					case Exam.ExamLevel.Gmp:
+					case Exam.ExamLevel.Mat:
 						_entryExam = exams.Single(e => e.ID.Equals("gmp"));
 						break;
 					default:
@@ -315,9 +315,9 @@ namespace LORVAVEX.Panels.Other
 				}
 			}
 
-			private StudentGroupingControl.StudentGroupingControlModel _groupingModel;
+			private Common.StudentGroupingControl.StudentGroupingControlModel _groupingModel;
 
-			public StudentGroupingControl.StudentGroupingControlModel GroupingModel
+			public Common.StudentGroupingControl.StudentGroupingControlModel GroupingModel
 			{
 				get { return _groupingModel; }
 				set
@@ -512,7 +512,7 @@ namespace LORVAVEX.Panels.Other
 			}
 		}
 
-		public PredictionCurvePanel(Model model) : base(model)
+		public PredictionCurvePanel(Model model) : base((IGraphModel)model)
 		{
 			if (IsInDesignMode()) return;
 
@@ -619,13 +619,13 @@ namespace LORVAVEX.Panels.Other
 
 			switch (SelectedExam.Level)
 			{
-				case Exam.ExamLevel.Obut:
+				case Exam.ExamLevel.Sp:
 					XAxisLabel = String.Format(Resources.PredictionCurvePanelGraphAxis, Resources.OBUT) + inSkali10015;
 					break;
-				case Exam.ExamLevel.Sp:
+				case Exam.ExamLevel.Gim:
 					XAxisLabel = String.Format(Resources.PredictionCurvePanelGraphAxis, Resources.SP) + inSkali10015;
 					break;
-				case Exam.ExamLevel.Gmp:
+				case Exam.ExamLevel.Mat:
 					XAxisLabel = String.Format(Resources.PredictionCurvePanelGraphAxis, Resources.GMP) + inSkali10015;
 					break;
 				default:
@@ -675,7 +675,7 @@ namespace LORVAVEX.Panels.Other
 
 		private void UpdateMatTypeSelectionVisibility()
 		{
-			if (SelectedExam.Level == Exam.ExamLevel.Gmp)
+			if (SelectedExam.Level == Exam.ExamLevel.Mat)
 			{
 				MatTypeSelectionVisibility = Visibility.Visible;
 			}
@@ -739,49 +739,49 @@ namespace LORVAVEX.Panels.Other
 		}
 
 		/// <summary>
-		/// For the Gmp level, LOSelected chooses between the two school types. Egz falls back to
-		/// Przedszkole, as Obut does.
+		/// For the Mat level, LOSelected chooses between the two school types. Obut falls back to
+		/// Podstawowa, as Sp does.
 		/// </summary>
 		private SchoolType GetSchoolType()
 		{
 			switch (SelectedExam.Level)
 			{
-				case Exam.ExamLevel.Obut:
-					return SchoolType.Przedszkole;
 				case Exam.ExamLevel.Sp:
 					return SchoolType.Podstawowa;
-				case Exam.ExamLevel.Gmp:
+				case Exam.ExamLevel.Gim:
+					return SchoolType.Gimnazjum;
+				case Exam.ExamLevel.Mat:
 					if (!LOSelected)
 					{
-						return SchoolType.Gimnazjum;
+						return SchoolType.Technikum;
 					}
-					return SchoolType.ZawodowaGlowna;
-				case Exam.ExamLevel.Egz:
-					return SchoolType.Przedszkole;
+					return SchoolType.Liceum;
+				case Exam.ExamLevel.Obut:
+					return SchoolType.Podstawowa;
 				default:
 					throw new ArgumentOutOfRangeException();
 			}
 		}
 
 		/// <summary>
-		/// This returns the same school type as GetSchoolType for the Gmp, Sp and Obut levels, and
-		/// it returns Przedszkole for every other level.
+		/// This returns the same school type as GetSchoolType for the Mat, Gim and Sp levels, and
+		/// it returns Podstawowa for every other level.
 		/// </summary>
 		public override IList<SchoolType> GetSourceSchoolTypes()
 		{
-			if (SelectedExam.Level == Exam.ExamLevel.Gmp)
+			if (SelectedExam.Level == Exam.ExamLevel.Mat)
 			{
 				if (!LOSelected)
 				{
-					return new List<SchoolType> {SchoolType.Gimnazjum};
+					return new List<SchoolType> {SchoolType.Technikum};
 				}
 				else
-					return new List<SchoolType> {SchoolType.ZawodowaGlowna};
+					return new List<SchoolType> {SchoolType.Liceum};
 			}
-			else if(SelectedExam.Level == Exam.ExamLevel.Sp)
-				return new List<SchoolType>() { SchoolType.Podstawowa };
+			else if(SelectedExam.Level == Exam.ExamLevel.Gim)
+				return new List<SchoolType>() { SchoolType.Gimnazjum };
 
-			return new List<SchoolType> { SchoolType.Przedszkole };
+			return new List<SchoolType> { SchoolType.Podstawowa };
 		}
 		private void RenderPredictionCurve(string scaleSelected, int year, Chart chart, SchoolType schoolType, string labelPostfix, CurveType type, Metadata metadata, bool secondYear)
 		{
@@ -864,10 +864,8 @@ namespace LORVAVEX.Panels.Other
 			}
 
 			// On the 100/15 scale, the x values come from the entry model array and are indexed by
-			// the same positions as the scores. Otherwise the x values are the raw indexes from
-			// firstNonEqual, and that list has one element fewer than the plotted range, so
-			// xValues[firstNonEqualFromRight] relies on the 100/15 branch.
-			var points = Scale10015Selected ? entry10015Model.ToList() : Enumerable.Range(firstNonEqual, firstNonEqualFromRight - firstNonEqual).Select(n => (double)n).ToList();
+			// the same positions as the scores. Otherwise the x values are the raw indexes.
+			var points = Scale10015Selected ? entry10015Model.ToList() : Enumerable.Range(0, scores.Length).Select(n => (double)n).ToList();
 			var xValues = points;
 			var yValues = scores;
 
@@ -905,13 +903,13 @@ namespace LORVAVEX.Panels.Other
 
 			switch (schoolType)
 			{
-				case SchoolType.Przedszkole:
-					return registry.Get<double[]>("sp.obut.100/15." + year);
 				case SchoolType.Podstawowa:
-					return registry.Get<double[]>("sp.100/15." + year);
-				case SchoolType.ZawodowaGlowna:
-					return registry.Get<double[]>("mat.gmp.L.100/15." + year);
+					return registry.Get<double[]>("sp.obut.100/15." + year);
 				case SchoolType.Gimnazjum:
+					return registry.Get<double[]>("sp.100/15." + year);
+				case SchoolType.Liceum:
+					return registry.Get<double[]>("mat.gmp.L.100/15." + year);
+				case SchoolType.Technikum:
 					return registry.Get<double[]>("mat.gmp.T.100/15." + year);
 				default:
 					throw new ArgumentOutOfRangeException("schoolType");

@@ -1,13 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using LORVAVEX.Common.StudentGroupingControl;
-using LORVAVEX.Core.CommonStudentGrouping;
-using LORVAVEX.Core.Interfaces;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Models.GroupMeasures;
 using LORVAVEX.Core.Services;
-using LORVAVEX.Core.Util;
-using LORVAVEX.Panels.Other.Printing;
 
 namespace LORVAVEX.Panels.Other
 {

@@ -71,8 +71,13 @@ namespace LORVAVEX.Core.Models
 
         public ProgressWindowViewModel()
         {
-            // A no-op command means the bound cancel button never sees a null command.
-            CancelCommand = new RelayCommand(x => { });
+            // The cancel button cancels the work through the source handed out with this view
+            // model and closes the window, which a cancelled load leaves open.
+            CancelCommand = new RelayCommand(x =>
+            {
+                CancellationSource.Cancel();
+                Closed = true;
+            });
             Title = Resources.ProgressWindowViewModel_ProgressWindowViewModel_Proszę_czekać___;
         }
 

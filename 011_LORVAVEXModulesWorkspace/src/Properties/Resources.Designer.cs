@@ -53,7 +53,7 @@ namespace LORVAVEX.Modules.Workspace.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Opis grafu wyników średnich.
+        ///   Looks up a localized string similar to Graf wyników średnich.
         /// </summary>
         public static string AverageGraph {
             get {
@@ -62,7 +62,7 @@ namespace LORVAVEX.Modules.Workspace.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Opis grafu przedziałów ufności.
+        ///   Looks up a localized string similar to Graf przedziałów ufności.
         /// </summary>
         public static string ConfidenceIntervalGraph {
             get {
@@ -71,7 +71,7 @@ namespace LORVAVEX.Modules.Workspace.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Opis grafu rozrzutu wyników.
+        ///   Looks up a localized string similar to Graf rozrzutu wyników.
         /// </summary>
         public static string DispersionGraph {
             get {
@@ -143,7 +143,7 @@ namespace LORVAVEX.Modules.Workspace.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Graf skumulowany 100/15.
+        ///   Looks up a localized string similar to Graf potencjałów.
         /// </summary>
         public static string Stacked10015GraphName {
             get {

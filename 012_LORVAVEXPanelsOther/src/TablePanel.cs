@@ -1,0 +1,325 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Windows;
+using LORVAVEX.Common.Graph;
+using LORVAVEX.Common.StudentGroupingControl;
+using LORVAVEX.Core.Models;
+using LORVAVEX.Core.Models.GroupMeasures;
+using LORVAVEX.Panels.Other.Properties;
+using Microsoft.Practices.Prism.Commands;
+using Microsoft.Win32;
+using Visifire.Charts;
+
+namespace LORVAVEX.Panels.Other
+{
+	/// <summary>
+	/// Table of measures: one row per student group of the grouping control, one column per
+	/// selected measure. The same table goes to the screen (FlowDocumentTableBuilder) and to a CSV
+	/// file (CsvBuilder).
+	/// </summary>
+	public class TablePanel : Graph
+	{
+		private readonly TablePanelView _view;
+
+		public TablePanel(Model model) : base((IGraphModel)model)
+		{
+			if (IsInDesignMode()) return;
+
+			GraphName = Resources.Model_Model_Tabela;
+			ShowMakeOtherGraphOption = false;
+			// The table draws no chart, but the base refresh clears the series and snapshots the
+			// Chart, so it gets one that is never shown.
+			Chart = new Chart();
+
+			MeasureSelector = new MeasureSelectorViewModel();
+			ExportCsvCommand = new DelegateCommand(ExportCsv);
+
+			_view = new TablePanelView
+			{
+				DataContext = this,
+				AccumulatorControl = { ViewModel = StudentGroupingViewModel }
+			};
+			View = _view;
+		}
+
+		public TablePanel(PanelModel model) : this((Model)model)
+		{
+		}
+
+		public ObservableCollection<IGroupMeasure> Measures
+		{
+			get { return ((Model)Data).Measures; }
+		}
+
+		public MeasureSelectorViewModel MeasureSelector { get; private set; }
+
+		public DelegateCommand ExportCsvCommand { get; private set; }
+
+		public void AddMeasure(IGroupMeasure measure)
+		{
+			Measures.Add(measure);
+			((Model)Data).OnPropertyChanged("Measures");
+			RequestRefresh();
+		}
+
+		public void RemoveMeasure(IGroupMeasure measure)
+		{
+			Measures.Remove(measure);
+			((Model)Data).OnPropertyChanged("Measures");
+			RequestRefresh();
+		}
+
+		public override void MakeGraph(List<IStudentGroup> groups, List<int> sourceYears)
+		{
+			MeasureSelector.UpdateMeasureAvailability(
+				groups.SelectMany(g => g.Students).Select(s => s.School.Type).Distinct().ToList(),
+				sourceYears);
+
+			CalculateAndRenderTable(new FlowDocumentTableBuilder(_view), groups);
+		}
+
+		/// <summary>
+		/// Header: group name, number of students, then the measure names. Each row: the group's
+		/// label (its description as the tooltip), its student count, then each measure's value.
+		/// </summary>
+		private void CalculateAndRenderTable(ITableBuilder builder, IEnumerable<IStudentGroup> groups)
+		{
+			List<IGroupMeasure> measures = Measures.ToList();
+
+			builder.Clear();
+			builder.AddHeader(new[] { Resources.TablePanel_CalculateAndRenderTable_Nazwa_grupy, Resources.NumberOfStudents }
+				.Concat(measures.Select(m => m.Name))
+				.ToArray());
+
+			foreach (IStudentGroup group in groups)
+			{
+				builder.AddRow(new[] { group.Label, group.StudentCount.ToString() }
+					.Concat(measures.Select(m => Convert.ToString(m.GetMeasure(group, TempIssues.Add, null))))
+					.ToArray(), new[] { group.Description });
+			}
+		}
+
+		private void ExportCsv()
+		{
+			var dialog = new SaveFileDialog { Filter = Resources.CSVformat };
+			if (dialog.ShowDialog() != true) return;
+
+			var csv = new CsvBuilder();
+			CalculateAndRenderTable(csv, (SelectedStudentGroups ?? Enumerable.Empty<IStudentGroup>()).Where(g => g.Students.Any()));
+
+			try
+			{
+				File.WriteAllText(dialog.FileName, csv.Content.ToString(), Encoding.UTF8);
+			}
+			catch (IOException e)
+			{
+				MessageBox.Show(String.Format(Resources.ExportError, e.Message), Resources.ExportWriteError);
+				return;
+			}
+			catch (UnauthorizedAccessException e)
+			{
+				MessageBox.Show(String.Format(Resources.ExportError, e.Message), Resources.ExportWriteError);
+				return;
+			}
+
+			MessageBox.Show(Resources.SuccessfullExport);
+		}
+
+		[DataContract]
+		public class Model : PanelModel, IGraphModel, IRelatablePanelModel
+		{
+			private bool _autoScaleSelected;
+			private string _description;
+			private StudentGroupingControlModel _groupingModel;
+			private double _minAxisY;
+			private double _maxAxisY;
+			private string _selectedExamID;
+			private bool _scale10015Selected;
+			private double _minAxisX;
+			private double _maxAxisX;
+			private ObservableCollection<IGroupMeasure> _measures;
+
+			public Model()
+			{
+				Name = Resources.Model_Model_Tabela;
+				Description = Resources.Model_Model_Opis_tabeli;
+				GroupingModel = new StudentGroupingControlModel();
+				Measures = new ObservableCollection<IGroupMeasure>();
+				Scale10015Selected = true;
+				AutoScaleSelected = true;
+			}
+
+			public override object Clone()
+			{
+				// The grouping model and the measure list are copied so the clone's selection stays
+				// separate from this one.
+				var model = (Model)MemberwiseClone();
+				model.GroupingModel = GroupingModel.Clone();
+				model.Measures = new ObservableCollection<IGroupMeasure>(Measures);
+				return model;
+			}
+
+			public void CopyFromRelatedPanel(PanelModel related, SchoolType schoolType)
+			{
+				var graphRelated = related as IGraphModel;
+				if (graphRelated != null)
+				{
+					GroupingModel = graphRelated.GroupingModel.Clone();
+					Level = related.Level;
+					SelectedExamID = graphRelated.SelectedExamID;
+					Scale10015Selected = graphRelated.Scale10015Selected;
+				}
+			}
+
+			[DataMember]
+			public ObservableCollection<IGroupMeasure> Measures
+			{
+				get { return _measures; }
+				set
+				{
+					_measures = value;
+					OnPropertyChanged("Measures");
+				}
+			}
+
+			[DataMember]
+			public bool AutoScaleSelected
+			{
+				get { return _autoScaleSelected; }
+				set
+				{
+					_autoScaleSelected = value;
+					OnPropertyChanged("AutoScaleSelected");
+				}
+			}
+
+			[DataMember]
+			public string Description
+			{
+				get { return _description; }
+				set
+				{
+					_description = value;
+					OnPropertyChanged("Description");
+				}
+			}
+
+			[DataMember(Name = "Accumulator")]
+			public StudentGroupingControlModel GroupingModel
+			{
+				get { return _groupingModel; }
+				set
+				{
+					_groupingModel = value;
+					OnPropertyChanged("GroupingModel");
+				}
+			}
+
+			[DataMember]
+			public double MinAxisY
+			{
+				get { return _minAxisY; }
+				set
+				{
+					_minAxisY = value;
+					OnPropertyChanged("MinAxisY");
+				}
+			}
+
+			[DataMember]
+			public double MaxAxisY
+			{
+				get { return _maxAxisY; }
+				set
+				{
+					_maxAxisY = value;
+					OnPropertyChanged("MaxAxisY");
+				}
+			}
+
+			public override PanelInfo PanelInfo
+			{
+				get { return OtherPanelProvider.PanelInfoList.First(pi => pi.ContextType == typeof(Model)); }
+			}
+
+			[DataMember]
+			public string SelectedExamID
+			{
+				get { return _selectedExamID; }
+				set
+				{
+					_selectedExamID = value;
+					OnPropertyChanged("SelectedExamID");
+				}
+			}
+
+			[DataMember]
+			public bool Scale10015Selected
+			{
+				get { return _scale10015Selected; }
+				set
+				{
+					_scale10015Selected = value;
+					OnPropertyChanged("Scale10015Selected");
+				}
+			}
+
+			public double MinAxisX
+			{
+				get { return _minAxisX; }
+				set
+				{
+					_minAxisX = value;
+					OnPropertyChanged("MinAxisX");
+				}
+			}
+
+			public double MaxAxisX
+			{
+				get { return _maxAxisX; }
+				set
+				{
+					_maxAxisX = value;
+					OnPropertyChanged("MaxAxisX");
+				}
+			}
+
+			public Uri HelpUri { get { return new Uri(Common.Properties.Resources.UrlAddress + Common.Properties.Resources.UrlWskazniki); } }
+
+			string IGraphModel.ShortDescription
+			{
+				get { return ShortDescription; }
+				set { ShortDescription = value; }
+			}
+
+			string IGraphModel.TreeLevelIconPath
+			{
+				get { return TreeLevelIconPath; }
+				set { TreeLevelIconPath = value; }
+			}
+
+			bool IGraphModel.TreeLevelIconVisibility
+			{
+				get { return TreeLevelIconVisibility; }
+				set { TreeLevelIconVisibility = value; }
+			}
+
+			string IGraphModel.TempBitmapInString
+			{
+				get { return TempBitmapInString; }
+				set { TempBitmapInString = value; }
+			}
+
+			System.Windows.Media.Imaging.BitmapImage IGraphModel.TempBitmap
+			{
+				get { return TempBitmap; }
+				set { TempBitmap = value; }
+			}
+		}
+	}
+}
