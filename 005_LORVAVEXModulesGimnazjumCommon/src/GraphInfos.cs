@@ -14,8 +14,8 @@ using LORVAVEX.Common.Graph.SimpleResultDistributionGraph;
 namespace LORVAVEX.Modules.Gimnazjum.Common
 {
 	/// <summary>
-	/// Exported through MEF as an IPanelProvider. Every panel listed is at level Undefined in the
-	/// Common category, and each context model is created with that same level.
+	/// Exported through MEF as an IPanelProvider. Every panel listed is at level Common in the
+	/// TableAndGraph category, and each context model is created with that same level.
 	/// </summary>
 	[Export(typeof(IPanelProvider))]
 	public class GraphInfos : IPanelProvider

@@ -444,9 +444,9 @@ namespace LORVAVEX.Modules.LCManager
 			var task = Task.Factory.StartNew(() =>
 												 {
 													 bool saved = _projectPersistenceProvider.SaveToFile(_shellViewModel.Project, tempFileName, token, _dispatcher, isAutoSave);
-													 // DoAutosave stops the timer, and it is restarted
-													 // only after a save has completed, so two autosaves
-													 // never overlap.
+													 // DoAutosave stops the timer, and when it saves, the
+													 // timer is restarted only after the save has completed,
+													 // so two autosaves never overlap.
 													 _timer.Start();
 													 return saved;
 												 }, token, TaskCreationOptions.None, TaskScheduler.Default);

@@ -35,12 +35,12 @@ namespace LORVAVEX.Modules.SP.OBUT
         /// <summary>
         /// This is one static list shared by every instance. In each entry, CreateContext builds
         /// the model and CreateControl builds the view from that model, and ContextType must name
-        /// the type CreateContext returns. Every entry sets Sp both on the PanelInfo and
+        /// the type CreateContext returns. Every entry sets TwelfthGrade both on the PanelInfo and
         /// on the created model, so keep the two in step. The two ConfidenceIntervalGraphPanel
         /// entries differ only in the bool passed to Model and in the "average" Tag. The
         /// (StudentGroupingControlModel)null cast selects the DispersionGraphPanel.Model
         /// constructor overload that takes a grouping model. Category puts the first five entries
-        /// under Common and the last two under Others.
+        /// under Graphs and the last two under Analyzes.
         /// </summary>
         public static readonly List<PanelInfo> PanelInfoList = new List<PanelInfo>
         { 

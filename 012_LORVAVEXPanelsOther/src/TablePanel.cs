@@ -131,7 +131,7 @@ namespace LORVAVEX.Panels.Other
 		}
 
 		[DataContract]
-		public class Model : PanelModel, IGraphModel, IRelatablePanelModel
+		public class Model : PanelModel, IGraphModel
 		{
 			private bool _autoScaleSelected;
 			private string _description;
@@ -162,18 +162,6 @@ namespace LORVAVEX.Panels.Other
 				model.GroupingModel = GroupingModel.Clone();
 				model.Measures = new ObservableCollection<IGroupMeasure>(Measures);
 				return model;
-			}
-
-			public void CopyFromRelatedPanel(PanelModel related, SchoolType schoolType)
-			{
-				var graphRelated = related as IGraphModel;
-				if (graphRelated != null)
-				{
-					GroupingModel = graphRelated.GroupingModel.Clone();
-					Level = related.Level;
-					SelectedExamID = graphRelated.SelectedExamID;
-					Scale10015Selected = graphRelated.Scale10015Selected;
-				}
 			}
 
 			[DataMember]
@@ -290,36 +278,6 @@ namespace LORVAVEX.Panels.Other
 			}
 
 			public Uri HelpUri { get { return new Uri(Common.Properties.Resources.UrlAddress + Common.Properties.Resources.UrlWskazniki); } }
-
-			string IGraphModel.ShortDescription
-			{
-				get { return ShortDescription; }
-				set { ShortDescription = value; }
-			}
-
-			string IGraphModel.TreeLevelIconPath
-			{
-				get { return TreeLevelIconPath; }
-				set { TreeLevelIconPath = value; }
-			}
-
-			bool IGraphModel.TreeLevelIconVisibility
-			{
-				get { return TreeLevelIconVisibility; }
-				set { TreeLevelIconVisibility = value; }
-			}
-
-			string IGraphModel.TempBitmapInString
-			{
-				get { return TempBitmapInString; }
-				set { TempBitmapInString = value; }
-			}
-
-			System.Windows.Media.Imaging.BitmapImage IGraphModel.TempBitmap
-			{
-				get { return TempBitmap; }
-				set { TempBitmap = value; }
-			}
 		}
 	}
 }

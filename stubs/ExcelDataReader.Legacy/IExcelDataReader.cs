@@ -1,10 +1,10 @@
-// Stand-in for ExcelDataReader 2.x's Excel.IExcelDataReader: a data reader over a workbook that can also give the
-// whole workbook as a DataSet. Only the members LORVAVEX calls, written from its callers.
+// Stand-in for ExcelDataReader 2.x's Excel.IExcelDataReader: a reader over a workbook that gives the whole
+// workbook as a DataSet. Only the members LORVAVEX calls, written from its callers.
 using System.Data;
 
 namespace Excel
 {
-    public interface IExcelDataReader : IDataReader
+    public interface IExcelDataReader
     {
         /// <summary>
         /// When true, AsDataSet takes each sheet's first row as the column names.
@@ -15,5 +15,7 @@ namespace Excel
         /// One DataTable per sheet, named after the sheet.
         /// </summary>
         DataSet AsDataSet();
+
+        void Close();
     }
 }

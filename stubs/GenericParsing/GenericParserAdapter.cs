@@ -54,10 +54,6 @@ namespace LORVAVEX.Modules.Importer.Readers.GenericParsing
                 configuration.Quote = TextQualifier.Value;
                 configuration.Escape = TextQualifier.Value;
             }
-            else
-            {
-                configuration.Mode = CsvMode.NoEscape;
-            }
             if (MaxBufferSize > 0)
             {
                 configuration.MaxFieldSize = MaxBufferSize;

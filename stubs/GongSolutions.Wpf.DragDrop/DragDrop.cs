@@ -69,24 +69,11 @@ namespace GongSolutions.Wpf.DragDrop
         {
             get { return typeof(DropTargetInsertionAdorner); }
         }
-
-        public static Type Highlight
-        {
-            get { return typeof(DropTargetHighlightAdorner); }
-        }
     }
 
     public class DropTargetInsertionAdorner : DropTargetAdorner
     {
         public DropTargetInsertionAdorner(UIElement adornedElement)
-            : base(adornedElement)
-        {
-        }
-    }
-
-    public class DropTargetHighlightAdorner : DropTargetAdorner
-    {
-        public DropTargetHighlightAdorner(UIElement adornedElement)
             : base(adornedElement)
         {
         }

@@ -9,7 +9,6 @@ namespace Microsoft.Practices.ServiceLocation
     {
         TService GetInstance<TService>();
         TService GetInstance<TService>(string key);
-        object GetInstance(Type serviceType, string key);
         IEnumerable<TService> GetAllInstances<TService>();
     }
 

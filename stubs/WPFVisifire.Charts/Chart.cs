@@ -2,7 +2,6 @@
 // the series, axes and legends collections and the plot area's left-click event. It holds what the code
 // gives it and draws nothing. Only the members LORVAVEX uses, written from its callers.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -14,14 +13,14 @@ namespace Visifire.Charts
     {
         public Chart()
         {
-            Series = new DataSeriesCollection();
+            Series = new ObservableCollection<DataSeries>();
             AxesX = new ChartElementCollection<Axis>();
             AxesY = new ChartElementCollection<Axis>();
             Legends = new ChartElementCollection<Legend>();
             PlotArea = new PlotArea();
         }
 
-        public DataSeriesCollection Series { get; private set; }
+        public ObservableCollection<DataSeries> Series { get; private set; }
 
         // Settable, as the markup compiler's first pass takes a get-only collection property of a
         // referenced assembly for an unsettable one (MC3080); the XAML still adds to the collection.
@@ -39,15 +38,6 @@ namespace Visifire.Charts
         {
             base.OnMouseLeftButtonDown(e);
             PlotArea.OnMouseLeftButtonDown(this, e);
-        }
-    }
-
-    public class DataSeriesCollection : ObservableCollection<DataSeries>
-    {
-        public void AddRange(IEnumerable<DataSeries> series)
-        {
-            foreach (var s in series)
-                Add(s);
         }
     }
 

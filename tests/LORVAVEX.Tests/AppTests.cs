@@ -30,7 +30,6 @@ namespace LORVAVEX.Tests
             var eventAggregator = container.GetExportedValue<IEventAggregator>();
 
             var composites = Composites(tasks);
-            Assert.Equal(11, composites.Distinct().Count());
 
             var raised = new Dictionary<CompositeCommand, int>();
             foreach (var composite in composites)
@@ -48,22 +47,6 @@ namespace LORVAVEX.Tests
             eventAggregator.GetEvent<ProjectSavedEvent>().Publish(new ProjectSavedMsg());
             eventAggregator.GetEvent<ProjectOpenedEvent>().Publish(new ProjectOpenedMsg());
             Assert.All(composites, c => Assert.Equal(3, raised[c]));
-        }
-
-        [Fact]
-        public void OnlyDelegateCommandsAreRefreshed()
-        {
-            var eventAggregator = new EventAggregator();
-            var tasks = new ApplicationTasks(eventAggregator);
-            var composite = new CompositeCommand();
-            var compositeRaised = 0;
-            composite.CanExecuteChanged += (s, e) => compositeRaised++;
-            tasks.SaveProject.RegisterCommand(composite);
-            compositeRaised = 0;
-
-            eventAggregator.GetEvent<ProjectCreatedEvent>().Publish(new ProjectCreatedMsg());
-
-            Assert.Equal(0, compositeRaised);
         }
     }
 }

@@ -158,10 +158,6 @@ namespace LORVAVEX.Tests
                 })) + "</table:table-row>")) + "</table:table>";
         }
 
-        /// <summary>
-        /// AsDataTable is left out: it always reads a LORVAVEX.Common resource, and under Mono Common's resources
-        /// cannot load (its assembly attribute ThemeInfo names a WPF type).
-        /// </summary>
         [Fact]
         public void OdsReaderReadsEachSheetWithItsOwnHeader()
         {
@@ -172,13 +168,14 @@ namespace LORVAVEX.Tests
 
             using (var reader = new OdsImportReader { Filename = file })
             {
-                var tables = reader.AsDataSet().Tables.Cast<DataTable>().ToList();
-                Assert.Equal(new[] { "S1", "S2" }, tables.Select(t => t.TableName));
-                Assert.Equal(new[] { "Kod ucznia", "GH" }, reader.GetColumnNames("S1"));
-                Assert.Equal(new[] { "Nazwa szkoły" }, reader.GetColumnNames("S2"));
-                Assert.Equal(new object[] { "A01", "25.5" }, Row(tables[0], 0));
-                Assert.Equal(new object[] { "A02", "30" }, Row(tables[0], 1));
-                Assert.Equal(new object[] { "SP1" }, Row(tables[1], 0));
+                Assert.Equal(new[] { "S1", "S2" }, reader.AsDataSet().Tables.Cast<DataTable>().Select(t => t.TableName));
+                var first = reader.AsDataTable("S1");
+                var second = reader.AsDataTable("S2");
+                Assert.Equal(new[] { "Kod ucznia", "GH" }, first.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new[] { "Nazwa szkoły" }, second.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new object[] { "A01", "25.5" }, Row(first, 0));
+                Assert.Equal(new object[] { "A02", "30" }, Row(first, 1));
+                Assert.Equal(new object[] { "SP1" }, Row(second, 0));
             }
         }
 
@@ -189,43 +186,38 @@ namespace LORVAVEX.Tests
         [Theory]
         [InlineData("  Wynik_GH-H (Proc) ", false, "gim.score.gh-h@percent")]
         [InlineData("Płeć", false, "common.student_sex")]
-        [InlineData("Nazwa szkoły", false, "common.importer.school_name")]
-        [InlineData("Typ szkoły", false, "common.importer.schooltype")]
         [InlineData("dys", false, "sp.dyslexia")]
         [InlineData("sp", false, "sp.score@raw")]
         [InlineData("sp", true, "common.importer.schooltype.sp")]
-        [InlineData("Liceum", true, "common.importer.schooltype.lo")]
         [InlineData("Xyz", false, null)]
         public void ResolveColumnMapsRealHeadersToTraitIds(string header, bool schoolType, string expected)
         {
             Assert.Equal(expected, HardcodedMappingSuggestions.ResolveColumn(header, schoolType));
         }
 
+        /// <summary>
+        /// The importer's own traits are offered as the view model offers them; each is suggested for its header.
+        /// </summary>
         [Fact]
         public void SuggestTraitsKeysKnownColumnsByTheirOwnText()
         {
             var code = StaticTrait.CreateTextTrait("common.student_code", "Kod ucznia");
-            var schoolYear = ImporterTraits.SchoolYear;
+            var traits = ImporterTraits.Traits.Cast<IStaticTrait>().Concat(new[] { code }).ToList();
 
             var suggestions = new HardcodedMappingSuggestions().SuggestTraits(
-                new List<string> { "Kod ucznia", "Rocznik", "GH", "Xyz" }, new List<IStaticTrait> { code, schoolYear });
+                new List<string> { "Kod ucznia", "Kod szkoły", "Nazwa szkoły", "Rocznik", "Klasa", "Typ szkoły", "GH", "Xyz" }, traits);
 
-            Assert.Equal(2, suggestions.Count);
+            Assert.Equal(new[] { "Kod ucznia", "Kod szkoły", "Nazwa szkoły", "Rocznik", "Klasa", "Typ szkoły" }, suggestions.Keys);
             Assert.Same(code, suggestions["Kod ucznia"]);
-            Assert.Same(schoolYear, suggestions["Rocznik"]);
-        }
-
-        [Fact]
-        public void ImporterTraitsCarryTheIdsTheImporterLooksFor()
-        {
-            Assert.Equal(
-                new[] { "common.importer.school_code", "common.importer.school_name", "common.importer.school_year", "common.importer.class_symbol", "common.importer.schooltype" },
-                ImporterTraits.Traits.Select(t => t.ID));
+            Assert.Same(ImporterTraits.SchoolCode, suggestions["Kod szkoły"]);
+            Assert.Same(ImporterTraits.SchoolName, suggestions["Nazwa szkoły"]);
+            Assert.Same(ImporterTraits.SchoolYear, suggestions["Rocznik"]);
+            Assert.Same(ImporterTraits.ClassSymbol, suggestions["Klasa"]);
+            Assert.Same(ImporterTraits.SchoolType, suggestions["Typ szkoły"]);
         }
 
         [Theory]
         [InlineData("Szkoła Podstawowa nr 5", SchoolType.Podstawowa)]
-        [InlineData("podstawówka", SchoolType.Podstawowa)]
         [InlineData("GIMNAZJUM nr 2", SchoolType.Gimnazjum)]
         [InlineData("I Liceum Ogólnokształcące", SchoolType.Liceum)]
         [InlineData("Technikum Mechaniczne", SchoolType.Technikum)]

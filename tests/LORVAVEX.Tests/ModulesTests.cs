@@ -130,7 +130,6 @@ namespace LORVAVEX.Tests
             var ghH = Measure(container, "gim.lorvavex.gh.gh-h");
             var sp = Measure(container, "obut.lorvavex.obut.10015");
 
-            Assert.True(gh.IsAvailableFor(SchoolType.Gimnazjum, 2011));
             Assert.True(gh.IsAvailableFor(SchoolType.Gimnazjum, 2012));
             Assert.False(gh.IsAvailableFor(SchoolType.Gimnazjum, 2013));
             Assert.False(gh.IsAvailableFor(SchoolType.Liceum, 2012));

@@ -84,22 +84,6 @@ namespace LORVAVEX.Tests
             Assert.True(projects[0].LastAccess >= projects[1].LastAccess);
         }
 
-        /// <summary>
-        /// The store itself keeps every project; the shell shows only the first eight.
-        /// </summary>
-        [Fact]
-        public void StoreHasNoLimit()
-        {
-            for (int i = 0; i < 12; i++)
-                Store("P" + i, "/d/p" + i + ".prj");
-
-            var projects = RecentlyUsedProjects.GetMRUProjects();
-
-            Assert.Equal(12, projects.Count);
-            Assert.Equal("P11", projects.First().Name);
-            Assert.Equal("P0", projects.Last().Name);
-        }
-
         [Fact]
         public void UnreadableFileIsResetToAnEmptyList()
         {

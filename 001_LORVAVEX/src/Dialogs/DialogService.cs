@@ -36,16 +36,10 @@ namespace LORVAVEX.Dialogs
         /// <summary>
         /// Runs the action registered for the view model's type, then shows its view modally. The
         /// progress window is the exception: it is shown without blocking and closes when its view
-        /// model turns Closed. Calls from worker threads are run on the UI thread.
+        /// model turns Closed.
         /// </summary>
         public bool? ShowDialog(IDialogViewModel viewModel)
         {
-            var dispatcher = Application.Current.Dispatcher;
-            if (!dispatcher.CheckAccess())
-            {
-                return (bool?)dispatcher.Invoke(new Func<bool?>(() => ShowDialog(viewModel)));
-            }
-
             Action<IDialogViewModel> action;
             if (_actions.TryGetValue(viewModel.GetType(), out action))
             {

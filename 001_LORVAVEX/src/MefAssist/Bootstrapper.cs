@@ -31,8 +31,14 @@ namespace LORVAVEX.MefAssist
             base.ConfigureAggregateCatalog();
 
             AggregateCatalog.Catalogs.Add(new AssemblyCatalog(typeof(Bootstrapper).Assembly));
-            // The libraries and modules (LORVAVEX.*.dll) lie beside the executable.
-            AggregateCatalog.Catalogs.Add(new DirectoryCatalog(AppDomain.CurrentDomain.BaseDirectory, "LORVAVEX.*.dll"));
+            // Modules are initialised in catalog order: the workspace's before LCManager's, which opens a project
+            // given on the command line.
+            foreach (var name in new[] { "LORVAVEX.Core", "LORVAVEX.Common", "LORVAVEX.Modules.Gimnazjum.Common", "LORVAVEX.Modules.Gimnazjum",
+                                         "LORVAVEX.Modules.Matura", "LORVAVEX.Modules.SP.Common", "LORVAVEX.Modules.SP.OBUT", "LORVAVEX.Panels.Other",
+                                         "LORVAVEX.Modules.Importer", "LORVAVEX.Modules.Workspace", "LORVAVEX.Modules.LCManager" })
+            {
+                AggregateCatalog.Catalogs.Add(new AssemblyCatalog(Assembly.Load(name)));
+            }
         }
 
         protected override DependencyObject CreateShell()
@@ -55,10 +61,11 @@ namespace LORVAVEX.MefAssist
             _splash.Message = Resources.Bootstrapper_PrepareAllMethods_Optymalizacja_wydajności___;
             PrepareAllMethods();
 
-            InitializeUpdater();
-
             _splash.Close();
             Application.Current.MainWindow.Show();
+
+            // After the shell is shown, as the updater dialog is owned by it.
+            InitializeUpdater();
         }
 
         /// <summary>

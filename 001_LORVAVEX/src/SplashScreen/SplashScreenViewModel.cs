@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Reflection;
+using LORVAVEX.Annotations;
 using LORVAVEX.Core.Annotations;
 using MultiEventCommandBinder;
 

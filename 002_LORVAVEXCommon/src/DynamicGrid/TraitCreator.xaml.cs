@@ -8,7 +8,7 @@ namespace LORVAVEX.Common.DynamicGrid
     public partial class TraitCreator : Window
     {
         /// <summary>
-        /// Window holding only the TraitName text box. It has no logic beyond loading its XAML.
+        /// Window for the new trait's name (TraitName) and type. It has no logic beyond loading its XAML.
         /// </summary>
         public TraitCreator()
         {

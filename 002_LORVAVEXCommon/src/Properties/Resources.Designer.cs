@@ -66,6 +66,15 @@ namespace LORVAVEX.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Dodaj ucznia.
+        /// </summary>
+        public static string AddStudentText {
+            get {
+                return ResourceManager.GetString("AddStudentText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Dodaj cechę.
         /// </summary>
         public static string AddTraitText {
@@ -116,6 +125,15 @@ namespace LORVAVEX.Common.Properties {
         public static string BoolInclusionTextValueConverter_Convert__filtr_wyklucza {
             get {
                 return ResourceManager.GetString("BoolInclusionTextValueConverter_Convert__filtr_wyklucza", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Anuluj.
+        /// </summary>
+        public static string Cancel {
+            get {
+                return ResourceManager.GetString("Cancel", resourceCulture);
             }
         }
         

@@ -9,7 +9,6 @@ namespace LORVAVEX.Common.StudentGroupingControl
     /// </summary>
     public class ClassNodeViewModel : INotifyPropertyChanged, ICheck
     {
-        private readonly SchoolYearNodeViewModel _schoolYearNode;
         private bool _isChecked;
 
         public ClassNodeViewModel(Class @class, SchoolYearNodeViewModel schoolYearNode)
@@ -18,13 +17,8 @@ namespace LORVAVEX.Common.StudentGroupingControl
             {
                 throw new ArgumentNullException("class");
             }
-            if (schoolYearNode == null)
-            {
-                throw new ArgumentNullException("schoolYearNode");
-            }
 
             Class = @class;
-            _schoolYearNode = schoolYearNode;
         }
 
         public Class Class { get; private set; }
@@ -32,14 +26,6 @@ namespace LORVAVEX.Common.StudentGroupingControl
         public string Name
         {
             get { return Class.Label; }
-        }
-
-        /// <summary>
-        /// Read from the parent node on every access, like the parent's own Context.
-        /// </summary>
-        public StudentGroupingControlViewModel Context
-        {
-            get { return _schoolYearNode.Context; }
         }
 
         public bool IsChecked

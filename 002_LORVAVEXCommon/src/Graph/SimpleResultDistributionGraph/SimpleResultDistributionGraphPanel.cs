@@ -202,7 +202,7 @@ namespace LORVAVEX.Common.Graph.SimpleResultDistributionGraph
 
                     _panelInfo = ServiceLocator.Current.GetAllInstances<IPanelProvider>()
                         .SelectMany(pp => pp.PanelInfos)
-                        .First(pi => pi.ContextType == typeof(SimpleResultDistributionGraphPanel.Model) && pi.Level == Level);
+                        .First(pi => pi.ContextType == typeof(SimpleResultDistributionGraphPanel.Model) && pi.Level != LORVAVEX.Core.Models.Exam.ExamLevel.Sp);
                     return _panelInfo;
                 }
             }

@@ -173,7 +173,7 @@ namespace LORVAVEX.Core.Models.Traits {
 					}
 					decimal percentage;
 					// Parsed with the invariant culture, like the decimal and double traits.
-					var result = decimal.TryParse(input, NumberStyles.Number, CultureInfo.InvariantCulture, out percentage);
+					var result = decimal.TryParse(input, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite, CultureInfo.InvariantCulture, out percentage);
 					percentage /= coeff;
 					// Always set output
 					output = percentage;
