@@ -48,7 +48,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				CreateControl = m => new DispersionGraphPanel(m).View,
 				ContextType = typeof(DispersionGraphPanel.Model),
 				Level = Exam.ExamLevel.Undefined,
-				Category = Category.Common,
+				Category = Category.TableAndGraph,
 			},
 			new PanelInfo
 			{
@@ -61,7 +61,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				CreateControl = m => new ConfidenceIntervalGraphPanel(m).View,
 				ContextType = typeof(ConfidenceIntervalGraphPanel.Model),
 				Level = Exam.ExamLevel.Undefined,
-				Category = Category.Common,
+				Category = Category.TableAndGraph,
 			},
 			new PanelInfo
 			{
@@ -75,7 +75,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				ContextType = typeof(ConfidenceIntervalGraphPanel.Model),
 				Level = Exam.ExamLevel.Undefined,
 				Tag = "average",
-				Category = Category.Common,
+				Category = Category.TableAndGraph,
 			},
 			new PanelInfo
 			{
@@ -88,7 +88,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				CreateControl = m => new Stacked10015GraphPanel(m).View,
 				ContextType = typeof(Stacked10015GraphPanel.Model),
 				Level = Exam.ExamLevel.Undefined,
-				Category = Category.Common,
+				Category = Category.TableAndGraph,
 			},
 			new PanelInfo
 			{
@@ -101,7 +101,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				CreateControl = m => new ResidualDistributionGraphPanel(m).View,
 				ContextType = typeof(ResidualDistributionGraphPanel.Model),
 				Level = Exam.ExamLevel.Undefined,
-				Category = Category.Common,
+				Category = Category.TableAndGraph,
 			},
 			new PanelInfo
 			{
@@ -114,7 +114,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				CreateContext = () => new ResultDistributionGraphPanel.Model { Level = Exam.ExamLevel.Undefined },
 				CreateControl = m => new ResultDistributionGraphPanel(m).View,
 				Level = Exam.ExamLevel.Undefined,
-				Category = Category.Common,
+				Category = Category.TableAndGraph,
 			},
 			new PanelInfo
 			{
@@ -127,7 +127,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common
 				CreateContext = () => new SimpleResultDistributionGraphPanel.Model { Level = Exam.ExamLevel.Undefined },
 				CreateControl = m => new SimpleResultDistributionGraphPanel(m).View,
 				Level = Exam.ExamLevel.Undefined,
-				Category = Category.Common,
+				Category = Category.TableAndGraph,
 			},
 		};
 

@@ -58,7 +58,7 @@ namespace LORVAVEX.Modules.SP.OBUT
                     CreateContext = () => new ResultDistributionGraphPanel.Model { Level = ExamLevel.Sp },
                     CreateControl = m => new ResultDistributionGraphPanel(m).View,
                     Level = ExamLevel.Sp,
-                    Category = Category.Common
+                    Category = Category.Graphs
                 },
             new PanelInfo
                 {
@@ -73,7 +73,7 @@ namespace LORVAVEX.Modules.SP.OBUT
                     CreateControl = m => new ConfidenceIntervalGraphPanel(m).View,
                     ContextType = typeof(ConfidenceIntervalGraphPanel.Model),
                     Level = ExamLevel.Sp,
-                    Category = Category.Common
+                    Category = Category.Graphs
                 },
             new PanelInfo
                 {
@@ -87,7 +87,7 @@ namespace LORVAVEX.Modules.SP.OBUT
                     CreateControl = m => new ConfidenceIntervalGraphPanel(m).View,
                     ContextType = typeof(ConfidenceIntervalGraphPanel.Model),
                     Level = ExamLevel.Sp,
-                    Category = Category.Common,
+                    Category = Category.Graphs,
                     Tag = "average"
                 },
             new PanelInfo
@@ -102,7 +102,7 @@ namespace LORVAVEX.Modules.SP.OBUT
                         { Level = ExamLevel.Sp },
                     CreateControl = m => new SimpleResultDistributionGraphPanel(m).View,
                     Level = ExamLevel.Sp,
-                    Category = Category.Common
+                    Category = Category.Graphs
                 },
             new PanelInfo
                 {
@@ -116,7 +116,7 @@ namespace LORVAVEX.Modules.SP.OBUT
                     CreateControl = m => new Stacked10015GraphPanel(m).View,
                     ContextType = typeof(Stacked10015GraphPanel.Model),
                     Level = ExamLevel.Sp,
-                    Category = Category.Common
+                    Category = Category.Graphs
                     
                 },
             new PanelInfo
@@ -131,7 +131,7 @@ namespace LORVAVEX.Modules.SP.OBUT
                     CreateControl = m => new DispersionGraphPanel(m).View,
                     ContextType = typeof(DispersionGraphPanel.Model),
                     Level = ExamLevel.Sp,
-                    Category = Category.Others
+                    Category = Category.Analyzes
                 },
             new PanelInfo
                 {
@@ -145,7 +145,7 @@ namespace LORVAVEX.Modules.SP.OBUT
                     CreateControl = m => new ResidualDistributionGraphPanel(m).View,
                     ContextType = typeof(ResidualDistributionGraphPanel.Model),
                     Level = ExamLevel.Sp,
-                    Category = Category.Others
+                    Category = Category.Analyzes
                 }
         };
 

@@ -73,7 +73,7 @@ namespace LORVAVEX.Panels.Other
                                                                                           m => new TablePanel(m).View,
                                                                                       ContextType =
                                                                                           typeof (TablePanel.Model),
-                                                                                      Category = Category.Others
+                                                                                      Category = Category.Comparison
                                                                                   },
                                                                               new PanelInfo
                                                                                   {
@@ -97,7 +97,7 @@ namespace LORVAVEX.Panels.Other
                                                                                       ContextType =
                                                                                           typeof (
                                                                                           PredictionCurvePanel.Model),
-                                                                                      Category = Category.Others
+                                                                                      Category = Category.Comparison
                                                                                   }
                                                                           };
     }

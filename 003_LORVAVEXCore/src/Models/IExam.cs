@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 namespace LORVAVEX.Core.Models
 {
     /// <summary>
-    /// Exam category; the Description texts are what the user interface shows.
+    /// Exam category, and the category of an analysis panel; the Description texts are what the user interface shows.
     /// </summary>
     public enum Category
     {
@@ -36,7 +36,31 @@ namespace LORVAVEX.Core.Models
         /// Common availability.
         /// </summary>
         [Description("Wykresy")]
-        Common
+        Common,
+
+        /// <summary>
+        /// Panels that show a table and a graph.
+        /// </summary>
+        [Description("Tabele i wykresy")]
+        TableAndGraph,
+
+        /// <summary>
+        /// Panels that show graphs.
+        /// </summary>
+        [Description("Wykresy")]
+        Graphs,
+
+        /// <summary>
+        /// Panels that analyse the results.
+        /// </summary>
+        [Description("Analizy")]
+        Analyzes,
+
+        /// <summary>
+        /// Panels that compare groups.
+        /// </summary>
+        [Description("Porównania")]
+        Comparison
     }
 
     /// <summary>
