@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Practices.ServiceLocation;
@@ -33,15 +32,11 @@ namespace Microsoft.Practices.Prism.Regions
         void Add(object view);
 
         void Remove(object view);
-
-        void Activate(object view);
     }
 
-    public interface IRegionCollection : IEnumerable<IRegion>
+    public interface IRegionCollection
     {
         IRegion this[string regionName] { get; }
-
-        bool ContainsRegionWithName(string regionName);
     }
 
     public interface IRegionManager
@@ -82,22 +77,14 @@ namespace Microsoft.Practices.Prism.Regions
         /// </summary>
         public void Add(object view)
         {
-            if (view == null) throw new ArgumentNullException("view");
-            if (Views.Contains(view)) throw new InvalidOperationException("The view is already in region " + Name + ".");
             Views.Add(view);
             if (ActiveView == null) ActiveView = view;
         }
 
         public void Remove(object view)
         {
-            if (!Views.Remove(view)) throw new ArgumentException("The view is not in region " + Name + ".");
+            Views.Remove(view);
             if (ReferenceEquals(ActiveView, view)) ActiveView = null;
-        }
-
-        public void Activate(object view)
-        {
-            if (!Views.Contains(view)) throw new ArgumentException("The view is not in region " + Name + ".");
-            ActiveView = view;
         }
     }
 
@@ -109,27 +96,11 @@ namespace Microsoft.Practices.Prism.Regions
         {
             get
             {
-                if (regionName == null) throw new ArgumentNullException("regionName");
                 IRegion region;
                 if (!regions.TryGetValue(regionName, out region))
                     regions[regionName] = region = new Region(regionName);
                 return region;
             }
-        }
-
-        public bool ContainsRegionWithName(string regionName)
-        {
-            return regions.ContainsKey(regionName);
-        }
-
-        public IEnumerator<IRegion> GetEnumerator()
-        {
-            return regions.Values.ToList().GetEnumerator();
-        }
-
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -180,8 +151,6 @@ namespace Microsoft.Practices.Prism.Regions
         /// </summary>
         public static IRegionManager RegisterViewWithRegion(this IRegionManager regionManager, string regionName, Func<object> getContentDelegate)
         {
-            if (regionManager == null) throw new ArgumentNullException("regionManager");
-            if (getContentDelegate == null) throw new ArgumentNullException("getContentDelegate");
             regionManager.Regions[regionName].Add(getContentDelegate());
             return regionManager;
         }
