@@ -1,54 +1,20 @@
 using System;
-using System.Globalization;
-using System.Windows.Controls;
 using System.Windows.Data;
 
 namespace LORVAVEX.Common.Converters
 {
     /// <summary>
-    /// Text is parsed with the thread's current culture, not the culture argument. Validate and
-    /// ConvertBack both do this, so they agree.
+    /// Decimal text, parsed with the thread's current culture.
     /// </summary>
     [ValueConversion(typeof(string), typeof(Decimal))]
-    internal class TextToDecimalConverter : ValidationRule, IValueConverter
+    internal class TextToDecimalConverter : TextToNumberConverter
     {
-        #region IValueConverter Members
-
-        public object Convert(object value, Type targetType,
-                              object parameter, CultureInfo culture)
+        protected override bool TryParse(string text, out object number)
         {
-            if (value == null)
-                return "";
-
-            return value.ToString();
-        }
-
-        public object ConvertBack(object value, Type targetType,
-                                  object parameter, CultureInfo culture)
-        {
-            var text = value as string;
-            // Empty or non-numeric text goes back unchanged as a string, so the binding still
-            // receives the user's text.
-            if (string.IsNullOrEmpty(text))
-                return value;
-
-            if (Validate(value, culture).IsValid)
-                return Decimal.Parse(text);
-
-            return value;
-        }
-
-        #endregion
-
-        public override ValidationResult Validate(object value, CultureInfo cultureInfo)
-        {
-            decimal val;
-            var text = value as string;
-            // Empty text is never a valid number.
-            if (string.IsNullOrEmpty(text))
-                return new ValidationResult(false, null);
-
-            return new ValidationResult(Decimal.TryParse(text, out val), null);
+            decimal parsed;
+            var result = Decimal.TryParse(text, out parsed);
+            number = parsed;
+            return result;
         }
     }
 }

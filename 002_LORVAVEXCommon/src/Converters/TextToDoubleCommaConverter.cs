@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Windows.Controls;
 using System.Windows.Data;
 
 namespace LORVAVEX.Common.Converters
@@ -10,43 +9,14 @@ namespace LORVAVEX.Common.Converters
     /// separator of the thread's current culture.
     /// </summary>
     [ValueConversion(typeof(string), typeof(Double))]
-    internal class TextToDoubleCommaConverter : ValidationRule, IValueConverter
+    internal class TextToDoubleCommaConverter : TextToNumberConverter
     {
-        #region IValueConverter Members
-
-        public object Convert(object value, Type targetType,
-                              object parameter, CultureInfo culture)
+        protected override bool TryParse(string text, out object number)
         {
-            if (value == null)
-                return "";
-
-            return value.ToString();
-        }
-
-        public object ConvertBack(object value, Type targetType,
-                                  object parameter, CultureInfo culture)
-        {
-            var text = value as string;
-            // Text that is not a number goes back unchanged as a string.
-            if (string.IsNullOrEmpty(text))
-                return value;
-
-            if (Validate(value, culture).IsValid)
-                return Double.Parse(Normalize(text));
-
-            return value;
-        }
-
-        #endregion
-
-        public override ValidationResult Validate(object value, CultureInfo cultureInfo)
-        {
-            double val;
-            var text = value as string;
-            if (string.IsNullOrEmpty(text))
-                return new ValidationResult(false, null);
-
-            return new ValidationResult(Double.TryParse(Normalize(text), out val), null);
+            double parsed;
+            var result = Double.TryParse(Normalize(text), out parsed);
+            number = parsed;
+            return result;
         }
 
         private static string Normalize(string text)
