@@ -24,7 +24,7 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 		/// Number of sample points along the X axis. InferGraphMetadata spaces them over 200 equal
 		/// steps, so both the first and last point fall exactly on Xmin and Xmax.
 		/// </summary>
-		private const int PointCount = 201;
+		internal const int PointCount = 201;
 
 		public ResultDistributionGraphPanel(Model model)
 			: base((IGraphModel)model)
@@ -119,7 +119,7 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 				UpdateAxis(Chart, mData.Ymax, 0, mData.Xmax, mData.Xmin);
 		}
 
-		private void UpdateAxis(Visifire.Charts.Chart chart, double maxY, double minY, double maxX, double minX)
+		internal static void UpdateAxis(Visifire.Charts.Chart chart, double maxY, double minY, double maxX, double minX)
 		{
 			chart.AxesY[0].AxisMaximum = maxY;
 			chart.AxesY[0].AxisMinimum = minY;

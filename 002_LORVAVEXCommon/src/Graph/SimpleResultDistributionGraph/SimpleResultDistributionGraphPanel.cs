@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Media;
+using LORVAVEX.Common.Graph.ResultDistributionGraph;
 using LORVAVEX.Common.Properties;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Workspace;
@@ -16,8 +17,6 @@ namespace LORVAVEX.Common.Graph.SimpleResultDistributionGraph
     /// </summary>
     public class SimpleResultDistributionGraphPanel : Graph
     {
-        private const int PointCount = 201;
-
         public SimpleResultDistributionGraphPanel(Model model)
             : base((IGraphModel)model)
         {
@@ -71,18 +70,9 @@ namespace LORVAVEX.Common.Graph.SimpleResultDistributionGraph
             }
 
             if (!AutoScaleSelected)
-                UpdateAxis(Chart, MaxAxisY, MinAxisY, MaxAxisX, MinAxisX);
+                ResultDistributionGraphPanel.UpdateAxis(Chart, MaxAxisY, MinAxisY, MaxAxisX, MinAxisX);
             else
-                UpdateAxis(Chart, mData.Ymax, 0, mData.Xmax, mData.Xmin);
-        }
-
-        private void UpdateAxis(Visifire.Charts.Chart chart, double maxY, double minY, double maxX, double minX)
-        {
-            chart.AxesY[0].AxisMaximum = maxY;
-            chart.AxesY[0].AxisMinimum = minY;
-            chart.AxesX[0].AxisMaximum = maxX;
-            chart.AxesX[0].AxisMinimum = minX;
-            chart.AxesY[0].AxisLabels.Enabled = false;
+                ResultDistributionGraphPanel.UpdateAxis(Chart, mData.Ymax, 0, mData.Xmax, mData.Xmin);
         }
 
         private void RenderAvgLine(Visifire.Charts.Chart chart, GraphMetaData metadata, IStudentGroup group, double avgValue, Brush color)
@@ -161,10 +151,10 @@ namespace LORVAVEX.Common.Graph.SimpleResultDistributionGraph
             double max = System.Math.Floor(values.Max() + 20.0);
             mData.Xmax = max - max % 10;
 
-            mData.Xvalues = Enumerable.Range(0, PointCount)
+            mData.Xvalues = Enumerable.Range(0, ResultDistributionGraphPanel.PointCount)
                 .Select(j =>
                 {
-                    double x = mData.Xmin + j * ((mData.Xmax - mData.Xmin) / (PointCount - 1));
+                    double x = mData.Xmin + j * ((mData.Xmax - mData.Xmin) / (ResultDistributionGraphPanel.PointCount - 1));
                     return new CustomDataSeries { Id = j.ToString(CultureInfo.InvariantCulture), Text = x.ToString("F1"), XValue = x };
                 }).ToList();
             return mData;
