@@ -123,11 +123,16 @@ namespace LORVAVEX.Modules.LCManager
 			_applicationTasks.CreateNewProject.RegisterCommand(new DelegateCommand(NewProject));
 			_applicationTasks.OpenProject.RegisterCommand(new DelegateCommand(OpenProject));
 			// The handler is subscribed before the dirty check so that, on a null result, it runs
-			// after the save completes; on true or false it is removed again so it cannot fire on
-			// a later save.
+			// after the save completes and removes itself; on true or false it is removed at once.
+			// Either way it cannot fire on a later save.
 			_applicationTasks.OpenProjectFile.RegisterCommand(new DelegateCommand<string>(s =>
 			{
-				Action<ProjectSavedMsg> action = x => OpenProjectFile(x, s);
+				Action<ProjectSavedMsg> action = null;
+				action = x =>
+				{
+					_projectSavedEvent.Unsubscribe(action);
+					OpenProjectFile(x, s);
+				};
 				_projectSavedEvent.Subscribe(action);
 
 				bool? result = CheckDirtyState();
@@ -228,6 +233,7 @@ namespace LORVAVEX.Modules.LCManager
 
 		private void OpenProject(ProjectSavedMsg msg)
 		{
+			_projectSavedEvent.Unsubscribe(OpenProject);
 			_dispatcher = Dispatcher.CurrentDispatcher;
 
 			CancellationTokenSource source = new CancellationTokenSource();
@@ -282,8 +288,8 @@ namespace LORVAVEX.Modules.LCManager
 		{
 
 			Action<ProjectSavedMsg> action = OpenProject;
-			// Subscribe first so a save chosen in the dirty check can resume the open; remove it
-			// on every other path.
+			// Subscribe first so a save chosen in the dirty check can resume the open; it removes
+			// itself when it runs, and it is removed on every other path.
 			_projectSavedEvent.Subscribe(action);
 
 			bool? result = CheckDirtyState();

@@ -1077,6 +1077,15 @@ namespace LORVAVEX.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Usuń ucznia.
+        /// </summary>
+        public static string RemoveStudentText {
+            get {
+                return ResourceManager.GetString("RemoveStudentText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Usuń cechę.
         /// </summary>
         public static string RemoveTraitText {

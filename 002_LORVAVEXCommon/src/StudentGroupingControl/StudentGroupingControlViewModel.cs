@@ -329,7 +329,7 @@ namespace LORVAVEX.Common.StudentGroupingControl
 			// A trait-based grouping is offered only when a trait of its type exists among the
 			// sources or their students. Grouping types not listed here always pass.
 			var newGroupingsFromTraits = _traitRegistry.StudentGroupings
-				.Where(x => !(x is CommonTraits.SexGrouping) || uniqueTraits.Any(y => y.Name == "P³eæ"))
+				.Where(x => !(x is CommonTraits.SexGrouping) || uniqueTraits.Any(y => y.Name == "Płeć"))
 				.Where(x => !(x is ClassGrouping) || uniqueTraits.Any(y => y.Name == "Klasa"))
 				.ToList();
 
@@ -383,7 +383,7 @@ namespace LORVAVEX.Common.StudentGroupingControl
 			var groupingHasSeparateOutput = Context.IsSeparate;
 			var isMoreThanOne = Context.Sources.Count > 1;
 			var isGrouped = !(Context.CurrentStudentGrouping is NoGrouping);
-			var isGroupedBySource = Context.CurrentStudentGroupingName == "Klasa" || Context.CurrentStudentGroupingName == "Rocznik" || Context.CurrentStudentGroupingName == "Szko³a";
+			var isGroupedBySource = Context.CurrentStudentGroupingName == "Klasa" || Context.CurrentStudentGroupingName == "Rocznik" || Context.CurrentStudentGroupingName == "Szkoła";
 			foreach (var source in allSources)
 			{
 				var groups = Context.CurrentStudentGrouping.Group(source, Context.ShortDescriptions).ToList();

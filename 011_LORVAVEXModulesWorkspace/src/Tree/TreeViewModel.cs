@@ -1,7 +1,9 @@
+using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows.Input;
+using System.Windows.Threading;
 using LORVAVEX.Core.Messages;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Workspace;
@@ -15,13 +17,15 @@ namespace LORVAVEX.Modules.Workspace.Tree
     /// <summary>
     /// Builds the project tree: project, then the schools directory with schools, school years and
     /// classes, then the analyses directory with its groups and analyses. The tree is built again
-    /// whenever schools, years, classes or analyses are added or removed.
+    /// whenever schools, years, classes or analyses are added or removed, and when the project's
+    /// structure changes as after an import.
     /// </summary>
     [Export(typeof(ITreeViewModel))]
     public class TreeViewModel : ITreeViewModel
     {
         private readonly IEventAggregator _eventAggregator;
         private readonly IShellViewModel _shell;
+        private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
 
         [ImportingConstructor]
         public TreeViewModel(IShellViewModel shell, IEventAggregator eventAggregator)
@@ -41,6 +45,13 @@ namespace LORVAVEX.Modules.Workspace.Tree
             _eventAggregator.GetEvent<PanelCreatedEvent>().Subscribe(x => Initialize());
             _eventAggregator.GetEvent<PanelRemovedEvent>().Subscribe(x => Initialize());
             _eventAggregator.GetEvent<PanelCopiedEvent>().Subscribe(x => Initialize());
+            // The importer publishes for the project from its worker thread; a property change such
+            // as the student count is no change of structure.
+            _eventAggregator.GetEvent<DataChangedEvent>().Subscribe(x =>
+            {
+                if (x.Source is Project && x.PropertyChangedEventArgs == null)
+                    _dispatcher.BeginInvoke((Action)Initialize);
+            });
 
             // The tree is made while the first project is being created, after that project's
             // ProjectCreatedEvent has gone out, so it is built here.
