@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using LORVAVEX.Common;
 using LORVAVEX.Common.Processor;
+using LORVAVEX.Common.StudentGroupingControl;
 using LORVAVEX.Common.StudentGroupingControl.Filters;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Models.Traits;
@@ -197,6 +198,18 @@ namespace LORVAVEX.Tests
 
             students[2][sex.ID] = StudentSex.K;
             Assert.Equal(2, grouping.Group(group, true).Count());
+        }
+
+        [Fact]
+        public void GroupingListOffersTheSexGroupingForAClassWithTheSexTrait()
+        {
+            var students = Students(2);
+            var context = new StudentGroupingControlModel();
+            context.Sources.Add(new SourceStudentGroup { Source = WithTraits(students, "common.student_sex"), Students = students });
+
+            var groupings = new StudentGroupingControlViewModel(context).StudentGroupings;
+
+            Assert.Contains(groupings, g => g is CommonTraits.SexGrouping);
         }
 
         private static readonly string[] GimPredictionTraits = { "common.student_sex", "gim.sp_year", "sp.score@raw", "sp.dyslexia", "gim.dyslexia" };
