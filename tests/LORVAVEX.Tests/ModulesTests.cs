@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using LORVAVEX.Common;
@@ -25,41 +24,16 @@ namespace LORVAVEX.Tests
     public class ModulesTests
     {
         /// <summary>
-        /// The repository ships no Matura model, so the Matura tests bring the two scales the Matura exams
-        /// read (raw points to 100/15; their lengths fix the maxima 100 and 50).
-        /// </summary>
-        [Export(typeof(IModelProvider))]
-        public class MaturaScales : IModelProvider
-        {
-            public IDictionary<string, object> Models
-            {
-                get
-                {
-                    return new Dictionary<string, object>
-                    {
-                        { "mat.mma.L.100/15.2014", Enumerable.Range(0, 101).Select(i => 55 + 0.9 * i).ToArray() },
-                        { "mat.mma-p.L.100/15.2014", Enumerable.Range(0, 51).Select(i => 55 + 1.8 * i).ToArray() }
-                    };
-                }
-            }
-
-            public IEnumerable<Tuple<SchoolType, int, bool>> SchoolTypeYears
-            {
-                get { return new[] { Tuple.Create(SchoolType.Liceum, 2014, true) }; }
-            }
-        }
-
-        /// <summary>
         /// Every part of Core, Common and the five modules, as the program composes them. The measures'
         /// shared processors keep the first registry they see, so every test composes the same parts.
         /// </summary>
-        private static CompositionContainer Compose()
+        internal static CompositionContainer Compose()
         {
             return Composition.Compose(new[]
             {
                 typeof(Student), typeof(EventAggregator), typeof(LORVAVEXProcessor), typeof(Model2012),
                 typeof(GHExam), typeof(MMAExam), typeof(SPExam), typeof(OBUTExam)
-            }, typeof(MaturaScales));
+            });
         }
 
         private static IGroupMeasure Measure(CompositionContainer container, string id)
@@ -67,7 +41,7 @@ namespace LORVAVEX.Tests
             return container.GetExportedValues<IGroupMeasure>().Single(m => m.ID == id);
         }
 
-        private static Class NewClass(SchoolType type, int endYear)
+        internal static Class NewClass(SchoolType type, int endYear)
         {
             var clazz = new Class(new SchoolYear(new School(type), endYear), 'A');
             // A class holds one of each score's raw and percent traits: here the raw one.
@@ -93,6 +67,16 @@ namespace LORVAVEX.Tests
             return NewStudent(clazz, common.Concat(values).ToArray());
         }
 
+        /// <summary>
+        /// The value-added measure's text: the mean residual and its 90% half-width.
+        /// </summary>
+        private static string ValueAdded(List<double> residuals)
+        {
+            var mean = residuals.Average();
+            var sd = Math.Sqrt(residuals.Sum(r => (r - mean) * (r - mean)) / (residuals.Count - 1));
+            return string.Format("{0:F1} ± {1:F1}", mean, 1.64 * sd / Math.Sqrt(residuals.Count));
+        }
+
         [Fact]
         public void GimnazjumValueAddedIsTheMeanResidualWithItsNinetyPercentHalfWidth()
         {
@@ -110,9 +94,7 @@ namespace LORVAVEX.Tests
                 GimStudent(clazz, entry, "gim.score.gh@raw", exit);
                 residuals.Add(scale[exit] - predicted[entry]);
             }
-            var mean = residuals.Average();
-            var sd = Math.Sqrt(residuals.Sum(r => (r - mean) * (r - mean)) / (residuals.Count - 1));
-            Assert.Equal(string.Format("{0:F1} ± {1:F1}", mean, 1.64 * sd / Math.Sqrt(residuals.Count)), measure.GetMeasure(clazz, null, null));
+            Assert.Equal(ValueAdded(residuals), measure.GetMeasure(clazz, null, null));
 
             Assert.Null(measure.GetMeasure(new SimpleStudentGroup { Students = new Student[0] }, null, null));
 
@@ -120,6 +102,50 @@ namespace LORVAVEX.Tests
             for (var i = 0; i < 10; i++)
                 GimStudent(noExit, 20);
             Assert.Equal("-", measure.GetMeasure(noExit, null, null));
+        }
+
+        [Fact]
+        public void MaturaValueAddedOfALiceum2015ClassComesFromTheShippedTables()
+        {
+            var container = Compose();
+            var measure = Measure(container, "mat.lorvavex.mma.L.10015");
+            var models = container.GetExportedValue<IModelRegistry>();
+            var predicted = models.Get<double[]>("mat.predicted.mma.L.100/15.2015");
+            var scale = models.Get<double[]>("mat.mma.L.100/15.2015");
+
+            var clazz = NewClass(SchoolType.Liceum, 2015);
+            var residuals = new List<double>();
+            for (var i = 0; i < 12; i++)
+            {
+                int gmm = 10 + 3 * i, gmp = 20 + i % 4, mmap = 15 + 2 * i, mmar = i * i % 40;
+                NewStudent(clazz, "common.student_sex", StudentSex.M, "gim.dyslexia", false, "mat.dyslexia", false,
+                    "gim.score.gm-m@raw", gmm, "gim.score.gm-p@raw", gmp, "mat.score.mma-p@raw", mmap, "mat.score.mma-r@raw", mmar);
+                residuals.Add(scale[mmap + mmar] - predicted[gmm + gmp]);
+            }
+            Assert.Equal(ValueAdded(residuals), measure.GetMeasure(clazz, null, null));
+        }
+
+        [Fact]
+        public void SpValueAddedOfAPodstawowa2012ClassTakesOBUTAsItsEntry()
+        {
+            var container = Compose();
+            var measure = Measure(container, "obut.lorvavex.obut.10015");
+            var models = container.GetExportedValue<IModelRegistry>();
+            var predicted = models.Get<double[]>("sp.predicted.sp.100/15.2012");
+            var scale = models.Get<double[]>("sp.sp.100/15.2012");
+
+            var clazz = NewClass(SchoolType.Podstawowa, 2012);
+            // Like an imported Podstawowa file, the class has no SP-year column.
+            clazz.SetTraits(clazz.Traits.Where(t => t.ID != "gim.sp_year").ToList());
+            var residuals = new List<double>();
+            for (var i = 0; i < 12; i++)
+            {
+                int pol = 5 + i, mat = 20 - i % 5, sp = 12 + 2 * i;
+                NewStudent(clazz, "common.student_sex", StudentSex.K, "sp.dyslexia", false,
+                    "obut.score.obut.pol@raw", pol, "obut.score.obut.mat@raw", mat, "sp.score@raw", sp);
+                residuals.Add(scale[sp] - predicted[pol + mat]);
+            }
+            Assert.Equal(ValueAdded(residuals), measure.GetMeasure(clazz, null, null));
         }
 
         [Fact]
@@ -148,15 +174,15 @@ namespace LORVAVEX.Tests
             var average = Measure(container, "mat.score.mma-p@raw.avg.lo");
             var median = Measure(container, "mat.score.mma-p@raw.median.lo");
 
-            var liceum = NewClass(SchoolType.Liceum, 2014);
+            var liceum = NewClass(SchoolType.Liceum, 2015);
             foreach (var score in new[] { 10, 20, 25, 45 })
                 NewStudent(liceum, "mat.score.mma-p@raw", score);
             Assert.Equal(string.Format("{0:F1}", 25.0), average.GetMeasure(liceum, null, null));
             Assert.Equal(string.Format("{0:F1}", 22.5), median.GetMeasure(liceum, null, null));
-            Assert.True(average.IsAvailableFor(SchoolType.Liceum, 2014));
-            Assert.False(average.IsAvailableFor(SchoolType.Technikum, 2014));
+            Assert.True(average.IsAvailableFor(SchoolType.Liceum, 2015));
+            Assert.False(average.IsAvailableFor(SchoolType.Technikum, 2016));
 
-            var technikum = NewClass(SchoolType.Technikum, 2014);
+            var technikum = NewClass(SchoolType.Technikum, 2016);
             NewStudent(technikum, "mat.score.mma-p@raw", 30);
             Assert.Equal("-", average.GetMeasure(technikum, null, null));
             Assert.Equal("-", median.GetMeasure(technikum, null, null));
@@ -191,7 +217,7 @@ namespace LORVAVEX.Tests
             Func<string, IExam> exam = id => exams.First(e => e.ID == id);
             var gim2012 = NewStudent(NewClass(SchoolType.Gimnazjum, 2012));
             var gim2011 = NewStudent(NewClass(SchoolType.Gimnazjum, 2011));
-            var liceum = NewStudent(NewClass(SchoolType.Liceum, 2014));
+            var liceum = NewStudent(NewClass(SchoolType.Liceum, 2015));
 
             Assert.Equal(50, exam("gm-m").GetMax(gim2012));
             Assert.Equal(100, exam("gh").GetMax(gim2012));

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Models.Traits;
 using LORVAVEX.Core.Services;
@@ -59,6 +61,42 @@ namespace LORVAVEX.Common.Processor
             var specialization = exam.Level == Exam.ExamLevel.Mat ? (type == SchoolType.Liceum ? ".L" : ".T") : "";
             var key = string.Format("{3}.corrections.{0}{4}{1}.{2}", exam.ID, GetScaleSegment(scale), endYear, examLevel, specialization);
             return _models.Get<Corrections?>(key);
+        }
+
+        /// <summary>
+        /// The plain rule of the shipped model tables (not the published coefficients): raw score
+        /// i of max points is 100 + 15 * (i - max / 2) / (max / 6) on the 100/15 scale.
+        /// </summary>
+        public static double[] Scale10015(int max)
+        {
+            var scale = new double[max + 1];
+            for (var i = 0; i <= max; i++)
+                scale[i] = 100 + 15 * (i - max / 2.0) / (max / 6.0);
+            return scale;
+        }
+
+        /// <summary>
+        /// The predicted 100/15 exit score by raw entry score: it keeps 0.7 of the entry score's
+        /// distance from the middle.
+        /// </summary>
+        public static double[] Predicted10015(int entryMax)
+        {
+            return Scale10015(entryMax).Select(entry => 100 + 0.7 * (entry - 100)).ToArray();
+        }
+
+        /// <summary>
+        /// Index 0 holds the residuals from -3 to 3 standard deviations, index 1 their density.
+        /// </summary>
+        public static double[][] NormalCurve(double sd)
+        {
+            var x = new double[61];
+            var y = new double[61];
+            for (var i = 0; i < x.Length; i++)
+            {
+                x[i] = (i - 30) * sd / 10;
+                y[i] = Math.Exp(-x[i] * x[i] / (2 * sd * sd)) / (sd * Math.Sqrt(2 * Math.PI));
+            }
+            return new[] { x, y };
         }
 
         private static string GetScaleSegment(string scale)

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using LORVAVEX.Common.Processor;
 
@@ -8,9 +7,9 @@ namespace LORVAVEX.Modules.Gimnazjum.Model
     {
         /// <summary>
         /// Builds the Gimnazjum 2012 tables. The published model coefficients are not part of this
-        /// repository: every table here follows one plain rule. A raw score's 100/15 value is
-        /// 100 + 15 * (score - max / 2) / (max / 6). The predicted exit score keeps 0.7 of the
-        /// entry (SP) score's distance from the middle, on the exit exam's scale. There are no
+        /// repository: every table here follows one plain rule (ModelHelpers). A raw score's 100/15
+        /// value is 100 + 15 * (score - max / 2) / (max / 6). The predicted exit score keeps 0.7 of
+        /// the entry (SP) score's distance from the middle, on the exit exam's scale. There are no
         /// corrections, and the residual curves are normal with a standard deviation of 12 on
         /// the 100/15 scale. The SP maximum is 40; the four exam parts have a maximum of 50 each,
         /// so GH and GMP have 100.
@@ -26,18 +25,16 @@ namespace LORVAVEX.Modules.Gimnazjum.Model
             var models = new Dictionary<string, object>();
 
             foreach (var suffix in suffixes)
-                models["sp.100/15." + year + suffix] = Scale10015(spMax);
+                models["sp.100/15." + year + suffix] = ModelHelpers.Scale10015(spMax);
 
             foreach (var exam in exams)
             {
                 var id = exam.Key;
                 var max = exam.Value;
-                models["gim." + id + ".100/15." + year] = Scale10015(max);
+                models["gim." + id + ".100/15." + year] = ModelHelpers.Scale10015(max);
                 models["gim.corrections." + id + ".100/15." + year] = new Corrections();
-                models["gim.residuals." + id + ".10015." + year] = NormalCurve(12);
-                var predicted10015 = new double[spMax + 1];
-                for (var i = 0; i <= spMax; i++)
-                    predicted10015[i] = 100 + 0.7 * (Value10015(i, spMax) - 100);
+                models["gim.residuals." + id + ".10015." + year] = ModelHelpers.NormalCurve(12);
+                var predicted10015 = ModelHelpers.Predicted10015(spMax);
                 foreach (var suffix in suffixes)
                     models["gim.predicted." + id + ".100/15." + year + suffix] = predicted10015;
 
@@ -45,7 +42,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Model
                 if (id != "gh" && id != "gmp")
                     continue;
                 models["gim.corrections." + id + "." + year] = new Corrections();
-                models["gim.residuals." + id + "." + year] = NormalCurve(12 * max / 90.0);
+                models["gim.residuals." + id + "." + year] = ModelHelpers.NormalCurve(12 * max / 90.0);
                 var predictedRaw = new double[spMax + 1];
                 for (var i = 0; i <= spMax; i++)
                     predictedRaw[i] = max * (0.5 + 0.7 * ((double)i / spMax - 0.5));
@@ -54,34 +51,6 @@ namespace LORVAVEX.Modules.Gimnazjum.Model
             }
 
             return _models = models;
-        }
-
-        private static double Value10015(int score, int max)
-        {
-            return 100 + 15 * (score - max / 2.0) / (max / 6.0);
-        }
-
-        private static double[] Scale10015(int max)
-        {
-            var scale = new double[max + 1];
-            for (var i = 0; i <= max; i++)
-                scale[i] = Value10015(i, max);
-            return scale;
-        }
-
-        /// <summary>
-        /// Index 0 holds the residuals from -3 to 3 standard deviations, index 1 their density.
-        /// </summary>
-        private static double[][] NormalCurve(double sd)
-        {
-            var x = new double[61];
-            var y = new double[61];
-            for (var i = 0; i < x.Length; i++)
-            {
-                x[i] = (i - 30) * sd / 10;
-                y[i] = Math.Exp(-x[i] * x[i] / (2 * sd * sd)) / (sd * Math.Sqrt(2 * Math.PI));
-            }
-            return new[] { x, y };
         }
     }
 }
