@@ -22,5 +22,10 @@ namespace LORVAVEX.Panels.Other
 		{
 			this.Content.AppendLine(string.Join(";", values));
 		}
+
+		public override string ToString()
+		{
+			return this.Content.ToString();
+		}
 	}
 }

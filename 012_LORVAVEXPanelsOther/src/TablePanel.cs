@@ -7,6 +7,7 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Windows;
 using LORVAVEX.Common.Graph;
+using LORVAVEX.Common.Processor;
 using LORVAVEX.Common.StudentGroupingControl;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Models.GroupMeasures;
@@ -19,8 +20,8 @@ namespace LORVAVEX.Panels.Other
 {
 	/// <summary>
 	/// Table of measures: one row per student group of the grouping control, one column per
-	/// selected measure. The same table goes to the screen (FlowDocumentTableBuilder) and to a CSV
-	/// file (CsvBuilder).
+	/// selected measure. The same table goes to the screen (FlowDocumentTableBuilder), to a CSV
+	/// file or the clipboard as text (CsvBuilder) and to an HTML file (HtmlBuilder).
 	/// </summary>
 	public class TablePanel : Graph
 	{
@@ -38,6 +39,9 @@ namespace LORVAVEX.Panels.Other
 
 			MeasureSelector = new MeasureSelectorViewModel();
 			ExportCsvCommand = new DelegateCommand(ExportCsv);
+			ExportHtmlCommand = new DelegateCommand(ExportHtml);
+			CopyCommand = new DelegateCommand(Copy);
+			CopyImageCommand = new DelegateCommand(CopyImage);
 
 			_view = new TablePanelView
 			{
@@ -60,6 +64,27 @@ namespace LORVAVEX.Panels.Other
 
 		public DelegateCommand ExportCsvCommand { get; private set; }
 
+		public DelegateCommand ExportHtmlCommand { get; private set; }
+
+		public DelegateCommand CopyCommand { get; private set; }
+
+		public DelegateCommand CopyImageCommand { get; private set; }
+
+		private string _description;
+
+		/// <summary>
+		/// The school year, or years, of the students the table shows.
+		/// </summary>
+		public string Description
+		{
+			get { return _description; }
+			private set
+			{
+				_description = value;
+				OnPropertyChanged("Description");
+			}
+		}
+
 		public void AddMeasure(IGroupMeasure measure)
 		{
 			Measures.Add(measure);
@@ -80,7 +105,26 @@ namespace LORVAVEX.Panels.Other
 				groups.SelectMany(g => g.Students).Select(s => s.School.Type).Distinct().ToList(),
 				sourceYears);
 
+			Description = GenerateDescription(sourceYears);
+			// Students of different years in one table make no sense; the link leads to the help.
+			if (sourceYears.Count > 1)
+				TempIssues.Add(new DataIssue
+				{
+					Message = Resources.TablePanel_MixedYearsIssue,
+					Code = DataIssue.IssueCodes.MixedYears,
+					IsHyperlinkVisible = true,
+					HyperlinkText = Resources.LearnMoreText,
+					HyperlinkCommand = ReadMoreCommand
+				});
+
 			CalculateAndRenderTable(new FlowDocumentTableBuilder(_view), groups);
+		}
+
+		private static string GenerateDescription(IList<int> sourceYears)
+		{
+			return sourceYears.Count == 1
+				? String.Format(Resources.TablePanel_GenerateDescription_Rocznik__0_, sourceYears[0])
+				: String.Format(Resources.TablePanel_GenerateDescription_Roczniki__0_, String.Join(", ", sourceYears));
 		}
 
 		/// <summary>
@@ -106,15 +150,40 @@ namespace LORVAVEX.Panels.Other
 
 		private void ExportCsv()
 		{
-			var dialog = new SaveFileDialog { Filter = Resources.CSVformat };
+			SaveTable(new CsvBuilder(), Resources.CSVformat, Resources.SuccessfullExport);
+		}
+
+		private void ExportHtml()
+		{
+			SaveTable(new HtmlBuilder(), Resources.HTMLformat, Resources.SuccessfullSave);
+		}
+
+		private void Copy()
+		{
+			Clipboard.SetText(RenderTable(new CsvBuilder()).ToString());
+		}
+
+		private void CopyImage()
+		{
+			Clipboard.SetImage(Common.SidebaredGraphControl.ExportToPng(Path.Combine(Path.GetTempPath(), "table.png"), _view.flowDocSrollView));
+		}
+
+		private ITableBuilder RenderTable(ITableBuilder builder)
+		{
+			CalculateAndRenderTable(builder, (SelectedStudentGroups ?? Enumerable.Empty<IStudentGroup>()).Where(g => g.Students.Any()));
+			return builder;
+		}
+
+		private void SaveTable(ITableBuilder builder, string filter, string successMessage)
+		{
+			var dialog = new SaveFileDialog { Filter = filter };
 			if (dialog.ShowDialog() != true) return;
 
-			var csv = new CsvBuilder();
-			CalculateAndRenderTable(csv, (SelectedStudentGroups ?? Enumerable.Empty<IStudentGroup>()).Where(g => g.Students.Any()));
+			RenderTable(builder);
 
 			try
 			{
-				File.WriteAllText(dialog.FileName, csv.Content.ToString(), Encoding.UTF8);
+				File.WriteAllText(dialog.FileName, builder.ToString(), Encoding.UTF8);
 			}
 			catch (IOException e)
 			{
@@ -127,7 +196,7 @@ namespace LORVAVEX.Panels.Other
 				return;
 			}
 
-			MessageBox.Show(Resources.SuccessfullExport);
+			MessageBox.Show(successMessage);
 		}
 
 		[DataContract]

@@ -120,6 +120,22 @@ namespace LORVAVEX.Tests
         }
 
         [Fact]
+        public void HtmlBuilder_WritesHeaderThenRows_WithTheDescriptionAsTheFirstCellsTitle()
+        {
+            // The calls CalculateAndRenderTable makes, in its order; text is HTML-encoded (WebUtility
+            // writes Latin-1 letters such as ó as numeric references).
+            var html = new HtmlBuilder();
+            html.Clear();
+            html.AddHeader(new[] { "Nazwa grupy", "Liczba uczniów", "A<B" });
+            html.AddRow(new[] { "1A", "25", "101,5" }, new[] { "klasa \"1A\"" });
+
+            Assert.Equal("<html><head><meta charset=\"utf-8\"></head><body><table border=\"1\">" +
+                "<tr><th>Nazwa grupy</th><th>Liczba uczni&#243;w</th><th>A&lt;B</th></tr>" + Environment.NewLine +
+                "<tr><td title=\"klasa &quot;1A&quot;\">1A</td><td>25</td><td>101,5</td></tr>" + Environment.NewLine +
+                "</table></body></html>", html.ToString());
+        }
+
+        [Fact]
         public void MeasureSelector_NestsMeasuresUnderLongestCategoryPrefix()
         {
             var selector = BuildSelector(new[] { "A", "AB", "C" },
