@@ -616,6 +616,15 @@ namespace LORVAVEX.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to 100 pośrodku osi.
+        /// </summary>
+        public static string Force100AtCenterLabel {
+            get {
+                return ResourceManager.GetString("Force100AtCenterLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Wynik .
         /// </summary>
         public static string GimResult {
@@ -978,6 +987,15 @@ namespace LORVAVEX.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Stwórz inny wykres.
+        /// </summary>
+        public static string MakeOtherGraphLabel {
+            get {
+                return ResourceManager.GetString("MakeOtherGraphLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to większe lub równe.
         /// </summary>
         public static string MoreOrEqualTo {
@@ -1050,6 +1068,15 @@ namespace LORVAVEX.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Krzywa przewidywanego wyniku.
+        /// </summary>
+        public static string PredictedCurveLabel {
+            get {
+                return ResourceManager.GetString("PredictedCurveLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to  przewidywany.
         /// </summary>
         public static string PredictedResultEnd {
@@ -1073,6 +1100,15 @@ namespace LORVAVEX.Common.Properties {
         public static string Probability {
             get {
                 return ResourceManager.GetString("Probability", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Dowiedz się więcej....
+        /// </summary>
+        public static string ReadMoreText {
+            get {
+                return ResourceManager.GetString("ReadMoreText", resourceCulture);
             }
         }
         
@@ -1118,6 +1154,15 @@ namespace LORVAVEX.Common.Properties {
         public static string ResidualDistributionGraphPanel_RenderGraphSeries_Rozkład_krajowy {
             get {
                 return ResourceManager.GetString("ResidualDistributionGraphPanel_RenderGraphSeries_Rozkład_krajowy", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rozsuń nakładające się punkty.
+        /// </summary>
+        public static string ResultDispersionLabel {
+            get {
+                return ResourceManager.GetString("ResultDispersionLabel", resourceCulture);
             }
         }
         
@@ -1257,6 +1302,15 @@ namespace LORVAVEX.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Dopasuj skalę do danych.
+        /// </summary>
+        public static string ScaleToMyDataLabel {
+            get {
+                return ResourceManager.GetString("ScaleToMyDataLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Szkoła.
         /// </summary>
         public static string SchoolTrait_Name_Szkoła {
@@ -1325,6 +1379,15 @@ namespace LORVAVEX.Common.Properties {
         public static string SexGrouping_Group_Pozostałe {
             get {
                 return ResourceManager.GetString("SexGrouping_Group_Pozostałe", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rozróżnij grupy kształtem.
+        /// </summary>
+        public static string ShapesLabel {
+            get {
+                return ResourceManager.GetString("ShapesLabel", resourceCulture);
             }
         }
         
@@ -1595,6 +1658,15 @@ namespace LORVAVEX.Common.Properties {
         public static string UrlWynikiPrzewidywane {
             get {
                 return ResourceManager.GetString("UrlWynikiPrzewidywane", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Staniny.
+        /// </summary>
+        public static string UseStaninesLabel {
+            get {
+                return ResourceManager.GetString("UseStaninesLabel", resourceCulture);
             }
         }
     }
