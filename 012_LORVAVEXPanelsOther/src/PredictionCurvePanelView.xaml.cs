@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
 using Visifire.Charts;
@@ -17,6 +18,18 @@ namespace LORVAVEX.Panels.Other
         }
 
         public Common.SidebaredGraphControl SidebaredGraph { get; set; }
+
+        /// <summary>
+        /// Selects every year or every curve of the list the button carries in its Tag.
+        /// </summary>
+        private void SelectAll_OnClick(object sender, RoutedEventArgs e)
+        {
+            foreach (var item in (IEnumerable)((FrameworkElement)sender).Tag)
+            {
+                if (item is PredictionCurvePanel.YearSelection year) year.Selected = true;
+                if (item is PredictionCurvePanel.CurveSelection curve) curve.Selected = true;
+            }
+        }
 
         private void Axis_OnZoom(object sender, AxisZoomEventArgs e)
         {
