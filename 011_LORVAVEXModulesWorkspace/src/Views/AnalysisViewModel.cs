@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using LORVAVEX.Core.Messages;
 using LORVAVEX.Core.Models;
 using Microsoft.Practices.Prism.Commands;
@@ -12,9 +13,10 @@ namespace LORVAVEX.Modules.Workspace.Views
     /// The analysis (presenter) view: the project's panels, one page each, and the page last
     /// shown.
     /// </summary>
-    public class AnalysisViewModel : IGuid
+    public class AnalysisViewModel : IGuid, INotifyPropertyChanged
     {
         private bool _isInFullScreen;
+        private ObservableCollection<PanelModel> _panelsToBeDisplayed;
 
         public AnalysisViewModel()
         {
@@ -54,7 +56,20 @@ namespace LORVAVEX.Modules.Workspace.Views
 
         public ObservableCollection<PanelModel> AllPanels { get; set; }
 
-        public ObservableCollection<PanelModel> PanelsToBeDisplayed { get; set; }
+        /// <summary>
+        /// Replaced on every opening of the view, so the list shown is told of the new one.
+        /// </summary>
+        public ObservableCollection<PanelModel> PanelsToBeDisplayed
+        {
+            get { return _panelsToBeDisplayed; }
+            set
+            {
+                _panelsToBeDisplayed = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("PanelsToBeDisplayed"));
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public DelegateCommand FullScreen { get; private set; }
 
