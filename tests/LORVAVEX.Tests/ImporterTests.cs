@@ -17,7 +17,6 @@ using Xunit;
 
 namespace LORVAVEX.Tests
 {
-    [Collection(Composition.Collection)]
     public class ImporterTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "lorvavex-importer-" + Guid.NewGuid().ToString("N"));
@@ -281,24 +280,6 @@ namespace LORVAVEX.Tests
 
             var e = Assert.Throws<IOException>(() => new ExcelImportReader { Filename = file }.AsDataSet());
             Assert.Equal("It's not an Excel file", e.Message);
-        }
-
-        /// <summary>
-        /// The importer converts a cell through its trait (a refused value is stored as null) and then
-        /// compares it with the maximum of the trait's exam (mma-p for this trait).
-        /// </summary>
-        [Fact]
-        public void MaturaRawScoreWithinTheMaximumIsKeptAndOneAboveIsRefused()
-        {
-            var container = ModulesTests.Compose();
-            var clazz = ModulesTests.NewClass(SchoolType.Liceum, 2015);
-            var student = new Student(clazz);
-            var trait = (IStaticTrait)clazz.TraitRegistry["mat.score.mma-p@raw"];
-            var exam = container.GetExportedValues<IExam>().Single(e => e.ID == "mma-p");
-
-            Assert.Equal(50, trait.Convert("50", student));
-            Assert.Equal(50, exam.GetMax(student));
-            Assert.Throws<FormatException>(() => trait.Convert("51", student));
         }
 
         [Fact]

@@ -101,6 +101,19 @@ namespace LORVAVEX.Tests
         }
 
         [Fact]
+        public void ImportKeepsAMaturaScoreWithinTheMaximumAndRefusesOneAbove()
+        {
+            Compose();
+            var configuration = new ImportConfiguration { SchoolName = "I LO", SchoolType = SchoolType.Liceum, SchoolYear = 2015 };
+
+            var student = Import("Kod ucznia;Klasa;MMA P;MMA R\r\nA01;A;50;20\r\n", configuration).AllStudents.Single();
+            Assert.Equal(50, student["mat.score.mma-p@raw"]);
+            Assert.Equal(20, student["mat.score.mma-r@raw"]);
+
+            Assert.Throws<ImporterException>(() => Import("Kod ucznia;Klasa;MMA P\r\nA01;A;51\r\n", new ImportConfiguration { SchoolName = "I LO", SchoolType = SchoolType.Liceum, SchoolYear = 2015 }));
+        }
+
+        [Fact]
         public void SavedProjectOpensWithItsSchoolsStudentsAndAnalyses()
         {
             var container = Compose();
