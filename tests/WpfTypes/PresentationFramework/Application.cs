@@ -8,5 +8,10 @@ namespace System.Windows
         {
             get { return null; }
         }
+
+        public System.Collections.IDictionary Properties
+        {
+            get { return null; }
+        }
     }
 }
