@@ -51,7 +51,7 @@ namespace LORVAVEX.Tests
             var container = Composition.Compose(new[] { typeof(Modules.LCManager.LCManager), typeof(EventAggregator) },
                                                 typeof(ApplicationTasks), typeof(Shell), typeof(Dialogs), typeof(Files));
             var file = Path.GetTempFileName();
-            var project = (Project)FormatterServices.GetUninitializedObject(typeof(Project));
+            var project = new Project();
             project.Filename = file;
             var shell = container.GetExportedValue<IShellViewModel>();
             shell.Project = project;
