@@ -4,6 +4,7 @@ using LORVAVEX.Core.Services;
 using LORVAVEX.Core.Workspace;
 using LORVAVEX.Modules.Workspace.Views;
 using LORVAVEX.Modules.Workspace.Workspace;
+using LORVAVEX.Modules.Workspace.Workspace.PanelSelection;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
@@ -30,13 +31,16 @@ namespace LORVAVEX.Modules.Workspace
 
             ServiceLocator.Current.GetInstance<IDialogService>().RegisterView<ConfirmRemoveDialogView, ConfirmRemoveDialog>();
 
-            // The workspace's own application tasks: a new school in the current project, and the
-            // analysis (presenter) view.
+            // The workspace's own application tasks: a new school in the current project, the
+            // current project's analyses tab (to add an analysis), and the analysis (presenter) view.
             var shell = ServiceLocator.Current.GetInstance<IShellViewModel>();
             var eventAggregator = ServiceLocator.Current.GetInstance<IEventAggregator>();
             var applicationTasks = ServiceLocator.Current.GetInstance<IApplicationTasks>();
             applicationTasks.CreateNewSchool.RegisterCommand(new DelegateCommand(
                 () => eventAggregator.GetEvent<SchoolCreatedEvent>().Publish(new SchoolCreatedMsg { School = new School(SchoolType.Unknown) { Project = shell.Project } }),
+                () => shell.Project != null));
+            applicationTasks.AddPanel.RegisterCommand(new DelegateCommand(
+                () => eventAggregator.GetEvent<OpenDocumentEvent>().Publish(new DocumentMsg { Document = new PanelsDirectory { Name = WorkspaceController.PanelsName, Panels = shell.Project.PanelModels } }),
                 () => shell.Project != null));
             applicationTasks.ShowAnalysis.RegisterCommand(new DelegateCommand(
                 () => eventAggregator.GetEvent<ShowAnalysisEvent>().Publish(new ShowAnalysisOpeningMsg()),

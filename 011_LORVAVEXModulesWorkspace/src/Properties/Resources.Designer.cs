@@ -44,6 +44,15 @@ namespace LORVAVEX.Modules.Workspace.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Dodaj analizę.
+        /// </summary>
+        public static string AddAnalysis {
+            get {
+                return ResourceManager.GetString("AddAnalysis", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Kalkulator LORVAVEX.
         /// </summary>
         public static string AppName {
