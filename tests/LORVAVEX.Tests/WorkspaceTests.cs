@@ -2,9 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using LORVAVEX.Core.Messages;
 using LORVAVEX.Core.Models;
+using LORVAVEX.Core.Workspace;
 using LORVAVEX.Modules.Workspace;
 using LORVAVEX.Modules.Workspace.Version;
+using LORVAVEX.Modules.Workspace.Workspace.PanelSelection;
+using Microsoft.Practices.Prism.Events;
 using Xunit;
 
 namespace LORVAVEX.Tests
@@ -118,6 +122,34 @@ namespace LORVAVEX.Tests
 
             var oldest = VersionInfoList.VersionInfos.Last();
             Assert.Equal(new[] { "Moduł maturalny" }, oldest.NewFunctionalityList);
+        }
+    }
+
+    /// <summary>
+    /// The Analyses tab composed as the program composes it. The WorkspaceController, which on PanelCreatedEvent
+    /// adds the panel to the project (into the message's group, or the root group), cannot load under Mono (its
+    /// fields hold AvalonDock tabs and a MetroWindow), so the test ends at the event it receives.
+    /// </summary>
+    [Collection(Composition.Collection)]
+    public class PanelSelectionTests
+    {
+        [Fact]
+        public void AnalysesTabOffersEveryProvidersPanelTypeAndCreatesTheChosenOne()
+        {
+            var container = ProjectTests.Compose();
+            var offered = container.GetExportedValues<IPanelProvider>().SelectMany(p => p.PanelInfos).ToList();
+            var directory = new PanelsDirectory();
+
+            Assert.Equal(offered, directory.PanelTypes.SelectMany(g => g).OrderBy(offered.IndexOf));
+            Assert.All(directory.PanelTypes, g => Assert.All(g, info => Assert.Equal(g.Key, info.Category)));
+
+            PanelCreatedMsg created = null;
+            container.GetExportedValue<IEventAggregator>().GetEvent<PanelCreatedEvent>().Subscribe(msg => created = msg);
+            var chosen = offered.Last();
+            directory.CreatePanel.Execute(chosen);
+
+            Assert.IsType(chosen.ContextType, created.Panel);
+            Assert.Null(created.Group);
         }
     }
 }
