@@ -84,6 +84,15 @@ namespace LORVAVEX.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Zaznacz wszystkie.
+        /// </summary>
+        public static string AllCheckedLabel {
+            get {
+                return ResourceManager.GetString("AllCheckedLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Automatyczna skala.
         /// </summary>
         public static string AutoScaleLabel {
@@ -269,6 +278,15 @@ namespace LORVAVEX.Common.Properties {
         public static string Contains {
             get {
                 return ResourceManager.GetString("Contains", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Kopiuj wykres do schowka.
+        /// </summary>
+        public static string CopyToClipboardText {
+            get {
+                return ResourceManager.GetString("CopyToClipboardText", resourceCulture);
             }
         }
         
@@ -906,6 +924,15 @@ namespace LORVAVEX.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Każda seria danych osobno.
+        /// </summary>
+        public static string IsSeparateLabel {
+            get {
+                return ResourceManager.GetString("IsSeparateLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to mniejsze lub równe.
         /// </summary>
         public static string LessOrEqualTo {
@@ -1046,6 +1073,24 @@ namespace LORVAVEX.Common.Properties {
         public static string OdsImportReader_AsDataTable_EmptyHeader {
             get {
                 return ResourceManager.GetString("OdsImportReader_AsDataTable_EmptyHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OK.
+        /// </summary>
+        public static string OkText {
+            get {
+                return ResourceManager.GetString("OkText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Wystarczy jeden z filtrów (LUB).
+        /// </summary>
+        public static string OrFiltersLabel {
+            get {
+                return ResourceManager.GetString("OrFiltersLabel", resourceCulture);
             }
         }
         
@@ -1284,6 +1329,15 @@ namespace LORVAVEX.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Zapisz wykres w wysokiej rozdzielczości.
+        /// </summary>
+        public static string SaveImageHiResText {
+            get {
+                return ResourceManager.GetString("SaveImageHiResText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to 100/15.
         /// </summary>
         public static string Scale10015 {
@@ -1401,6 +1455,15 @@ namespace LORVAVEX.Common.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Krótkie opisy.
+        /// </summary>
+        public static string ShortDescriptionsLabel {
+            get {
+                return ResourceManager.GetString("ShortDescriptionsLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Te dane są już przedstawione na wykresie..
         /// </summary>
         public static string SidebaredGraphControl_Drop_DataExistWarning {
@@ -1442,6 +1505,15 @@ namespace LORVAVEX.Common.Properties {
         public static string SidebaredGraphControl_SaveImage_Obraz_PNG___png {
             get {
                 return ResourceManager.GetString("SidebaredGraphControl_SaveImage_Obraz_PNG___png", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Wybierz serie danych.
+        /// </summary>
+        public static string SourcePickerTitle {
+            get {
+                return ResourceManager.GetString("SourcePickerTitle", resourceCulture);
             }
         }
         
