@@ -35,6 +35,10 @@ namespace LORVAVEX.SplashScreen
                         new System.Action(_splashScreen.Close));
                 }; //gwarancja konca wątku
 
+                if (ViewModel.Closed)
+                    _splashScreen.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                        new System.Action(_splashScreen.Close));
+
                 System.Windows.Threading.Dispatcher.Run();
             });
 
