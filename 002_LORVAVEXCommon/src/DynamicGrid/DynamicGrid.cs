@@ -392,12 +392,21 @@ namespace LORVAVEX.Common.DynamicGrid
         /// </summary>
         private void OnTraitRemoved( TraitRemovedMsg msg )
         {
+            if ( _columns == null || StudentsSource == null )
+            {
+                return;
+            }
             if ( !_columns.ContainsKey( msg.Trait.ID ) )
             {
                 return;
             }
 
             if ( !StudentsSource.GetAllClasses().Contains( msg.Class ) )
+            {
+                return;
+            }
+
+            if ( StudentsSource.GetAllClasses().Any( c => c.Traits.Contains( msg.Trait ) ) )
             {
                 return;
             }
@@ -412,6 +421,10 @@ namespace LORVAVEX.Common.DynamicGrid
         /// </summary>
         private void OnTratCreated( TraitCreatedMsg msg )
         {
+            if ( _columns == null || StudentsSource == null )
+            {
+                return;
+            }
             if ( _columns.ContainsKey( msg.Trait.ID ) )
             {
                 return;
@@ -675,6 +688,7 @@ namespace LORVAVEX.Common.DynamicGrid
             if ( StudentsSource == null )
             {
                 _dataGrid.Columns.Clear();
+                _dataGrid.ItemsSource = null;
                 _dataGrid.Items.Clear();
                 Dispatcher.BeginInvoke( ( Action ) ( () => LoadingData = Visibility.Visible ) );
                 return;
@@ -907,9 +921,9 @@ namespace LORVAVEX.Common.DynamicGrid
                 var t = trait as StaticTrait.IntTrait;
                 if (t != null && t.Min > 0)
                 {
-                    return t.Min;
+                    return Convert.ChangeType( t.Min, valueType, CultureInfo.InvariantCulture );
                 }
-                return 0;
+                return Convert.ChangeType( 0, valueType, CultureInfo.InvariantCulture );
             }
             if ( valueType.IsEnum )
             {
