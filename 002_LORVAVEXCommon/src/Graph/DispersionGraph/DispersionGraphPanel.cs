@@ -542,10 +542,9 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
             foreach (int year in sourceYears)
             {
                 int year1 = year;
-                // Missing exit models are dropped, but entry models are not filtered; a null entry
-                // model throws in Max below.
+                // Missing exit and entry models are dropped.
                 var gimModels = sts.Select(st => GetExit10015Model(year1, st)).Where(model => model != null).ToList();
-                var spModels = sts.Select(st => GetEntry10015Model(year1, st)).ToList();
+                var spModels = sts.Select(st => GetEntry10015Model(year1, st)).Where(model => model != null).ToList();
 
                 if (gimModels.Any() && spModels.Any())
                 {
@@ -585,14 +584,15 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
 
             foreach (IStudentGroup group in groups)
             {
-                if (!group.Students.Any())
+                // Students missing either score are not plotted, so they are left out here.
+                var plotted = group.Students.Where(s => s[metadata.EntryScoreTrait] != null && s[metadata.ExitScoreTrait] != null).ToList();
+                if (!plotted.Any())
                     continue;
 
-                // A student with a null trait converts to 0, which pulls the minimum down to 0.
-                maxSp = Math.Max(maxSp, group.Students.Max(s => Convert.ToDouble(s[metadata.EntryScoreTrait])));
-                minSp = Math.Min(minSp, group.Students.Min(s => Convert.ToDouble(s[metadata.EntryScoreTrait])));
-                maxGim = Math.Max(maxGim, group.Students.Max(s => Convert.ToDouble(s[metadata.ExitScoreTrait])));
-                minGim = Math.Min(minGim, group.Students.Min(s => Convert.ToDouble(s[metadata.ExitScoreTrait])));
+                maxSp = Math.Max(maxSp, plotted.Max(s => Convert.ToDouble(s[metadata.EntryScoreTrait])));
+                minSp = Math.Min(minSp, plotted.Min(s => Convert.ToDouble(s[metadata.EntryScoreTrait])));
+                maxGim = Math.Max(maxGim, plotted.Max(s => Convert.ToDouble(s[metadata.ExitScoreTrait])));
+                minGim = Math.Min(minGim, plotted.Min(s => Convert.ToDouble(s[metadata.ExitScoreTrait])));
             }
 
             ApplyAxisBoundaries(metadata, maxSp, minSp, maxGim, minGim);
