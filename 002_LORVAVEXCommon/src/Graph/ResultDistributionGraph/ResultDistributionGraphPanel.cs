@@ -91,13 +91,19 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 				// actual series then compares against when it chooses Ymax.
 				RenderGraphSeries(Chart, analyzedGroup, mData, predictedGimValues, false, cycler.BrushColours);
 
-				RenderGraphSeries(Chart, analyzedGroup, mData, scores, true, cycler.BrushColours);
+				if (scores.Any())
+					RenderGraphSeries(Chart, analyzedGroup, mData, scores, true, cycler.BrushColours);
+				else
+					mData.Ymax = AutoScaleSelected ? mData.YMaxPredicted : MaxAxisY;
 
 				double avgPredictedScore = (from predictedScores in predictedGimValues select predictedScores).Average();
-				double avgActualScore = (from scoresGym in scores select scoresGym).Average();
 
 				RenderAvgLine(Chart, mData, false, avgPredictedScore, cycler.BrushColours);
-				RenderAvgLine(Chart, mData, true, avgActualScore, cycler.BrushColours);
+				if (scores.Any())
+				{
+					double avgActualScore = (from scoresGym in scores select scoresGym).Average();
+					RenderAvgLine(Chart, mData, true, avgActualScore, cycler.BrushColours);
+				}
 			}
 			else
 			{
