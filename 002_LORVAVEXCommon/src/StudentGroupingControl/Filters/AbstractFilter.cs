@@ -26,6 +26,12 @@ namespace LORVAVEX.Common.StudentGroupingControl.Filters {
             Enabled = true;
         }
 
+        [OnDeserializing]
+        private void SetDefaultsBeforeLoad(StreamingContext context) {
+            // Saved data lacking Enabled loads switched on.
+            _enabled = true;
+        }
+
         [DataMember]
         public bool Exclude {
             get { return _exclude; }
