@@ -95,6 +95,8 @@ namespace LORVAVEX.Common.StudentGroupingControl.Filters
             if(SelectedTrait is FilterCreatorViewModel.IFilterCreatorMetaTrait)
             {
                 var metaTrait = (FilterCreatorViewModel.IFilterCreatorMetaTrait) SelectedTrait;
+                if (ViewModel.Value != null && !metaTrait.Values.Contains(ViewModel.Value))
+                    ViewModel.Value = null;
                 field = new ComboBox
                         {
                             ItemsSource = metaTrait.Values
