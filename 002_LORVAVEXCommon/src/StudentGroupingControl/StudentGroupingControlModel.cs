@@ -190,6 +190,7 @@ namespace LORVAVEX.Common.StudentGroupingControl
         {
             // Shallow copy everything from model into clone
             StudentGroupingControlModel clone = (StudentGroupingControlModel) MemberwiseClone();
+            clone.PropertyChanged = null;
 
             // MemberwiseClone has already copied this reference into the clone. The original's
             // field is put back after the collections below are copied.
