@@ -617,7 +617,7 @@ namespace LORVAVEX.Common.StudentGroupingControl
 		}
 
 		/// <summary>
-		/// With OR, no filters at all lets every student through; otherwise a student needs one
+		/// With OR, no enabled filters lets every student through; otherwise a student needs one
 		/// enabled filter to match. With AND, a student must match every enabled filter, and no
 		/// enabled filters lets everyone through.
 		/// </summary>
@@ -625,7 +625,7 @@ namespace LORVAVEX.Common.StudentGroupingControl
 		{
 			if (Context.OrFilters)
 			{
-				return students.Where(s => Context.Filters.Count == 0 || Context.Filters.Where(f => f.Enabled).Any(f => f.Predicate(s)));
+				return students.Where(s => !Context.Filters.Any(f => f.Enabled) || Context.Filters.Where(f => f.Enabled).Any(f => f.Predicate(s)));
 			}
 
 			return students.Where(s => Context.Filters.Where(f => f.Enabled).All(f => f.Predicate(s)));
