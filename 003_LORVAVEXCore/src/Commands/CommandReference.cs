@@ -32,6 +32,12 @@ namespace LORVAVEX.Core.Commands
 
         public event EventHandler CanExecuteChanged;
 
+        private void OnInnerCanExecuteChanged(object sender, EventArgs e)
+        {
+            var handler = CanExecuteChanged;
+            if (handler != null) handler(this, e);
+        }
+
         static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var commandReference = d as CommandReference;
@@ -40,10 +46,10 @@ namespace LORVAVEX.Core.Commands
             var oldCommand = e.OldValue as ICommand;
             var newCommand = e.NewValue as ICommand;
 
-            // Moves the handlers from the old command to the new one so that only the current
+            // Moves the forwarding handler from the old command to the new one so that only the current
             // command's notifications reach subscribers.
-            if (oldCommand != null) oldCommand.CanExecuteChanged -= commandReference.CanExecuteChanged;
-            if (newCommand != null) newCommand.CanExecuteChanged += commandReference.CanExecuteChanged;
+            if (oldCommand != null) oldCommand.CanExecuteChanged -= commandReference.OnInnerCanExecuteChanged;
+            if (newCommand != null) newCommand.CanExecuteChanged += commandReference.OnInnerCanExecuteChanged;
         }
 
         protected override Freezable CreateInstanceCore()
