@@ -169,6 +169,10 @@ namespace LORVAVEX.Core.Models.Serialization
             {
                 HandleException(dispatcher, Resources.NoPermission, Resources.NoPermissionMsg, isAutosave);
             }
+            catch (UnauthorizedAccessException)
+            {
+                HandleException(dispatcher, Resources.NoPermission, Resources.NoPermissionMsg, isAutosave);
+            }
             catch (FileNotFoundException)
             {
                 HandleException(dispatcher, Resources.PathNotFound, Resources.PathNotFoundMsg, isAutosave);
