@@ -108,6 +108,7 @@ namespace LORVAVEX.Core.Models.Serialization {
 				var intermediate = convItm.Invoke(this, new[] { obj });
 
 				var interfaceType = typeof(IEnumerable<>).MakeGenericType(typeArgs[0]);
+				if(targetType.IsInterface) targetType = typeof(List<>).MakeGenericType(typeArgs);
 				var ctor = targetType.GetConstructor(new[] { interfaceType });
 				if(ctor == null) {
 					throw new InvalidOperationException("suitable constructor not found");
