@@ -165,6 +165,13 @@ namespace LORVAVEX.Core.Models.Traits
             {
                 var val = (decimal)student[percentId];
 
+                if (_exam == null)
+                {
+                    var trait = _rawTrait as StaticTrait.IntTrait;
+                    var max = trait != null ? trait.Max ?? 1 : 1;
+                    return Convert.ToInt32(Math.Round(max * val / 100));
+                }
+
                 // Both branches compute the same result, so the exam level does not change the
                 // outcome.
                 if (_exam.Level == Exam.ExamLevelFromSchoolType(schoolType))
