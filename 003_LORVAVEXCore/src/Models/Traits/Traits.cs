@@ -84,8 +84,7 @@ namespace LORVAVEX.Core.Models.Traits {
 			// A null value formats as an empty string, never through the converter.
 			if (value == null)
 				return "";
-			// Without a converter the value's own ToString is used, as for double traits built by
-			// CreateDoubleTrait.
+			// Without a converter the value's own ToString is used.
 			if (this.StringConverter == null)
 				return value.ToString();
 
@@ -250,8 +249,8 @@ namespace LORVAVEX.Core.Models.Traits {
 				UseInDescriptiveStatistics = canUseDescriptive,
 				Parser = delegate(string input, out object output, Student context)
 				{
-					// Same rules as the decimal parser; this trait sets no StringConverter, so
-					// Format falls back to ToString.
+					// Same rules as the decimal parser; the StringConverter formats with the same
+					// invariant culture.
 					var result = double.TryParse(
 						input,
 						NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign | NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite,
@@ -269,7 +268,8 @@ namespace LORVAVEX.Core.Models.Traits {
 						return false;
 
 					return true;
-				}
+				},
+				StringConverter = o => ((double)o).ToString(CultureInfo.InvariantCulture)
 			};
 		}
 
