@@ -50,10 +50,10 @@ namespace LORVAVEX.Core.Utils
       get { return _list[index]; }
       set
       {
+        var oldItem = _list[index];
         _list[index] = value;
-        // Replace is raised with only the new item, so listeners do not receive the value it
-        // overwrote.
-        OnCollectionChanged(NotifyCollectionChangedAction.Replace, value, index); 
+        // Replace is raised with both the new item and the value it overwrote.
+        OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value, oldItem, index));
         OnPropertyChanged("Item[]");
       }
     }
@@ -61,8 +61,8 @@ namespace LORVAVEX.Core.Utils
     public void Add(T item)
     {
       _list.Add(item);
-      // Add raises no Count notice and gives no index, so bound Count values may go stale after
-      // Add.
+      // Add gives no index.
+      OnPropertyChanged("Count");
       OnCollectionChanged(NotifyCollectionChangedAction.Add, item);
       OnPropertyChanged("Item[]");
     }
@@ -98,6 +98,7 @@ namespace LORVAVEX.Core.Utils
 
     public bool Remove(T item)
     {
+      var removedIndex = _list.IndexOf(item);
       var removeItem = _list.Remove(item);
       // Events fire only when something was actually removed; a missing item changes nothing and
       // stays silent.
@@ -105,8 +106,8 @@ namespace LORVAVEX.Core.Utils
       {
         OnPropertyChanged("Count");
         OnPropertyChanged("Item[]");
-        // No index is given here, since the removed position is not known after removal.
-        OnCollectionChanged(NotifyCollectionChangedAction.Remove, item);
+        // The index is looked up before removal, since the removed position is not known after removal.
+        OnCollectionChanged(NotifyCollectionChangedAction.Remove, item, removedIndex);
       }
       return removeItem;
     }
