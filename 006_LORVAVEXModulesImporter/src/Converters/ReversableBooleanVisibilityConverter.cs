@@ -26,7 +26,7 @@ namespace LORVAVEX.Modules.Importer.Converters
 			{
 				return Visibility.Collapsed;
 			}
-			return (realValue.Value ^ parameter.ToString() == "Reverse" ? Visibility.Visible : Visibility.Collapsed);
+			return (realValue.Value ^ parameter?.ToString() == "Reverse" ? Visibility.Visible : Visibility.Collapsed);
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
