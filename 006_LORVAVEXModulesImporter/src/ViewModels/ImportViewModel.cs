@@ -1094,7 +1094,8 @@ namespace LORVAVEX.Modules.Importer.ViewModels
         {
             // A new source is created for each import, and CancelProgress cancels whichever is
             // newest. The continuation raises ImportFinished on the UI thread only when the import
-            // ran to completion and the token is not canceled. The validation path in DoImport cancels before returning false for
+            // ran to completion and the token is not canceled; a failed import shows its error
+            // instead. The validation path in DoImport cancels before returning false for
             // that reason, and the ImporterException path posts its cancel to the UI scheduler.
             _cancellationTokenSource = new CancellationTokenSource();
             // Must run on the UI thread, because the scheduler captures the current
@@ -1105,9 +1106,15 @@ namespace LORVAVEX.Modules.Importer.ViewModels
             Task.Factory.StartNew(() => DoImport(_cancellationTokenSource.Token, uiScheduler), _cancellationTokenSource.Token).
                 ContinueWith(t =>
                 {
+                    if (t.IsFaulted)
+                    {
+                        MessageBox.Show(t.Exception.GetBaseException().Message,
+                            Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
+                    }
                     if (ImportFinished != null)
                         ImportFinished(this, null);
-                }, _cancellationTokenSource.Token, TaskContinuationOptions.OnlyOnRanToCompletion, uiScheduler);
+                }, _cancellationTokenSource.Token, TaskContinuationOptions.NotOnCanceled, uiScheduler);
         }
 
         /// <summary>
