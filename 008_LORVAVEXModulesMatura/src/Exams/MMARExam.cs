@@ -88,6 +88,16 @@ namespace LORVAVEX.Modules.Matura.Exams
             var mmaMax  = this._mmaExam.GetMax(student);
             // For example, a combined max of 100 and a basic-level max of 50 give 50
             // extended-level points.
+            if (mmapMax < 0)
+            {
+                return mmapMax;
+            }
+
+            if (mmaMax < 0)
+            {
+                return mmaMax;
+            }
+
             return mmaMax - mmapMax;
         }
     }
