@@ -131,11 +131,11 @@ namespace LORVAVEX.Modules.Matura.Traits
 
         /// <summary>
         /// Looks up "&lt;name&gt;.&lt;L|T&gt;.100/15.&lt;EndYear&gt;". Returns null when the
-        /// student has no school year.
+        /// student has no school year or no school.
         /// </summary>
         private double[] GetScale(Student s, [Localizable(false)]string modelScaleName, bool isFullExam = false)
         {
-            if (s.SchoolYear == null) return null;
+            if (s.SchoolYear == null || s.School == null) return null;
             // Every school type other than Liceum uses the "T" tables.
             var level = s.School.Type == SchoolType.Liceum ? "L" : "T";
             var modelScaleName2 = modelScaleName;
