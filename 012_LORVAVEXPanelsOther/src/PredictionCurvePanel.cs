@@ -595,6 +595,7 @@ namespace LORVAVEX.Panels.Other
 
 				if (args.PropertyName == "LOSelected")
 				{
+					UpdateAvailableYears();
 					RequestRefresh();
 				}
 
