@@ -160,16 +160,15 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Traits
 
         /// <summary>
         /// Builds the registry key from school type, exam ID and EndYear. For Gimnazjum, "gh" and
-        /// 2013 the key is "gim.gh.100/15.2013". Returns null for no school year or an Unknown
-        /// school type. Any other school type throws.
+        /// 2013 the key is "gim.gh.100/15.2013". Returns null for no school year, no school or an
+        /// Unknown school type. Any other school type throws.
         /// </summary>
         private double[] GetExamNormalScale(Student s, [Localizable(false)] string examID)
         {
-            if (s.SchoolYear == null)
+            if (s.SchoolYear == null || s.School == null)
                 return null;
             bool alwaysSP = false;
-            // "mat.gim_year" must be an int when present. s.School must not be null at the switch
-            // below.
+            // "mat.gim_year" must be an int when present.
             if (s["mat.gim_year"] != null && (int)s["mat.gim_year"] < s.SchoolYear.StartYear)
                 alwaysSP = true;
             switch (s.School.Type)
