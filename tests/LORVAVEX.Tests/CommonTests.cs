@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Text;
 using LORVAVEX.Common;
 using LORVAVEX.Common.Processor;
 using LORVAVEX.Common.StudentGroupingControl;
@@ -329,6 +332,39 @@ namespace LORVAVEX.Tests
             // set operations need text on both sides
             Assert.Equal(new[] { false, false, true }, pass(new Filter(score, Operation.Contains, "2", false)));
             Assert.Throws<NotSupportedException>(() => new Filter(score, "?", 20, false).Predicate(students[0]));
+        }
+
+        [Fact]
+        public void GroupingControlLetsEveryStudentThroughWhenNoFilterIsEnabled()
+        {
+            var students = Students(3);
+            var clazz = WithTraits(students, "sp.score@raw");
+            students[0]["sp.score@raw"] = 25;
+            var context = new StudentGroupingControlModel();
+            context.Sources.Add(new SourceStudentGroup { Source = clazz, Students = students });
+            var viewModel = new StudentGroupingControlViewModel(context) { OrFilters = true };
+            var filter = new Filter(clazz.TraitRegistry["sp.score@raw"], Operation.EqualsTo, 20, true);
+            Func<int> passing = () => viewModel.StudentGroups.Sum(g => g.Students.Count());
+
+            viewModel.AddFilter(filter);
+            Assert.Equal(0, passing());
+            filter.Enabled = false;
+            Assert.Equal(3, passing());
+        }
+
+        [Fact]
+        public void FilterSavedWithoutTheEnabledMemberLoadsSwitchedOn()
+        {
+            var serializer = new DataContractSerializer(typeof(AbstractFilter));
+            var stream = new MemoryStream();
+            serializer.WriteObject(stream, new Filter(null, Operation.EqualsTo, 20, false));
+            var saved = Encoding.UTF8.GetString(stream.ToArray());
+            Assert.Contains("<Enabled>true</Enabled>", saved);
+
+            var loaded = (AbstractFilter)serializer.ReadObject(new MemoryStream(Encoding.UTF8.GetBytes(saved.Replace("<Enabled>true</Enabled>", ""))));
+
+            Assert.True(loaded.Enabled);
+            Assert.Equal("20", loaded.Value);
         }
 
         [Fact]
