@@ -191,37 +191,37 @@ namespace LORVAVEX.Core.Models
             {
                 // A SourceStudentGroup is replaced by its Source, so grouping follows the
                 // structure it came from rather than its own student list.
-                IStudentGroup x;
+                IStudentGroup sourceGroup;
                 if (students is SourceStudentGroup)
                 {
-                    x = (IStudentGroup)(students as SourceStudentGroup).Source;
+                    sourceGroup = (IStudentGroup)(students as SourceStudentGroup).Source;
                 }
                 else
                 {
-                    x = students;
+                    sourceGroup = students;
                 }
 
-                if (x is Project)
+                if (sourceGroup is Project)
                 {
-                    var project = x as Project;
+                    var project = sourceGroup as Project;
                     // A project's schools are returned directly, ordered by display name.
                     return from school in project.Schools
                            orderby school.DisplayName
                            select school;
                 }
                 // Any other IStudentSource is returned whole as the single group.
-                if (x is IStudentSource)
+                if (sourceGroup is IStudentSource)
                 {
                     return new List<IStudentGroup>
                                {
-                                   x
+                                   sourceGroup
                                };
                 }
 
                 // Any other group is split by each student's School object, and the groups are
                 // ordered by display name.
                 return from grp in
-                           from student in x.Students
+                           from student in sourceGroup.Students
                            group student by student.School
                            into g
                            orderby g.Key.DisplayName
@@ -262,44 +262,44 @@ namespace LORVAVEX.Core.Models
 
             public IEnumerable<IStudentGroup> Group(IStudentGroup students, bool shortDescriptions)
             {
-                IStudentGroup x;
+                IStudentGroup sourceGroup;
                 if (students is SourceStudentGroup)
                 {
-                    x = (IStudentGroup)(students as SourceStudentGroup).Source;
+                    sourceGroup = (IStudentGroup)(students as SourceStudentGroup).Source;
                 }
                 else
                 {
-                    x = students;
+                    sourceGroup = students;
                 }
 
-                if (x is Project)
+                if (sourceGroup is Project)
                 {
                     // School years from all schools are merged and ordered only by end year. Years
                     // of different schools with the same end year therefore sit side by side.
-                    return from school in (x as Project).Schools
+                    return from school in (sourceGroup as Project).Schools
                            from schoolYear in school.SchoolYears
                            orderby schoolYear.EndYear
                            select schoolYear;
                 }
-                if (x is School)
+                if (sourceGroup is School)
                 {
-                    return from schoolYear in (x as School).SchoolYears
+                    return from schoolYear in (sourceGroup as School).SchoolYears
                            orderby schoolYear.EndYear
                            select schoolYear;
                 }
                 // A single school year or a single class is returned unchanged as the only group.
-                if (x is SchoolYear)
+                if (sourceGroup is SchoolYear)
                 {
                     return new List<IStudentGroup>
                                {
-                                   x
+                                   sourceGroup
                                };
                 }
-                if (x is Class)
+                if (sourceGroup is Class)
                 {
                     return new List<IStudentGroup>
                                {
-                                   x
+                                   sourceGroup
                                };
                 }
                 // choose label depending on preference
@@ -309,7 +309,7 @@ namespace LORVAVEX.Core.Models
                 // Students are keyed by their SchoolYear object and the groups are ordered by end
                 // year.
                 return from grp in
-                           from student in x.Students
+                           from student in sourceGroup.Students
                            group student by student.SchoolYear
                            into g
                            orderby g.Key.EndYear

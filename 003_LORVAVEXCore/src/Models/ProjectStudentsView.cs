@@ -57,18 +57,18 @@ namespace LORVAVEX.Core.Models
         /// Backing delegate for CollectionChanged; it is raised only through
         /// ReportCollectionChanged, since this view never detects changes in the classes itself.
         /// </summary>
-        event NotifyCollectionChangedEventHandler propertyChanged;
+        event NotifyCollectionChangedEventHandler collectionChanged;
 
         public event NotifyCollectionChangedEventHandler CollectionChanged
         {
             add
             {
-                propertyChanged = (NotifyCollectionChangedEventHandler)Delegate.Combine(propertyChanged, value);
+                collectionChanged = (NotifyCollectionChangedEventHandler)Delegate.Combine(collectionChanged, value);
             }
 
             remove
             {
-                propertyChanged = (NotifyCollectionChangedEventHandler)Delegate.Remove(propertyChanged, value);
+                collectionChanged = (NotifyCollectionChangedEventHandler)Delegate.Remove(collectionChanged, value);
             }
         }
 
@@ -356,8 +356,8 @@ namespace LORVAVEX.Core.Models
         /// </summary>
         public void ReportCollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
         {
-            if (propertyChanged != null)
-                propertyChanged(sender, args);
+            if (collectionChanged != null)
+                collectionChanged(sender, args);
         }
 
         #endregion

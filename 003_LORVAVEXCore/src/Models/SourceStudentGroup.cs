@@ -12,7 +12,7 @@ namespace LORVAVEX.Core.Models {
         private IEnumerable<Student> students;
         private string label;
         private string guidName;
-        private string textInfo;
+        private string description;
         private int studentCount;
         private IStudentSource source;
 
@@ -60,18 +60,18 @@ namespace LORVAVEX.Core.Models {
         }
 
         /// <summary>
-        /// Backed by textInfo but raises "Description", the property name that bindings use.
+        /// Backed by description and raises "Description", the property name that bindings use.
         /// </summary>
         [DataMember]
         public string Description {
             get {
-                return textInfo;
+                return description;
             }
             set {
-                if (textInfo == value) {
+                if (description == value) {
                     return;
                 }
-                textInfo = value;
+                description = value;
                 OnPropertyChanged("Description");
             }
         }

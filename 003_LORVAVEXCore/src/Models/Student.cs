@@ -16,7 +16,7 @@ namespace LORVAVEX.Core.Models
     public class Student : IModel, INotifyPropertyChanged, IGuid
     {
         private Class _class;
-        private ObservableDictionary<string, object> fields;
+        private ObservableDictionary<string, object> values;
         private Guid _guid;
 
         /// <summary>
@@ -140,13 +140,13 @@ namespace LORVAVEX.Core.Models
         [DataMember]
         public ObservableDictionary<string, object> Values
         {
-            get { return fields; }
+            get { return values; }
             private set {
-                if (fields == value) {
+                if (values == value) {
                     return;
                 }
 
-                fields = value;
+                values = value;
 
                 OnPropertyChanged("Item");
                 OnPropertyChanged("Item");
@@ -332,34 +332,34 @@ namespace LORVAVEX.Core.Models
             // If the IDs are the same and in the same order, nothing needs rewriting. Two empty
             // trait lists also count as the same.
             if (Class.Traits.Count == newTraits.Count) {
-                bool sameCount = true;
+                bool sameIds = true;
                 for (int i = 0; i < Class.Traits.Count; i++) {
-                    sameCount = string.Equals(Class.Traits[i].ID, newTraits[i].ID);
-                    if (!sameCount) {
+                    sameIds = string.Equals(Class.Traits[i].ID, newTraits[i].ID);
+                    if (!sameIds) {
                         break;
                     }
                 }
 
-                if (sameCount) {
+                if (sameIds) {
                     return true;
                 }
             }
 
-            int i2 = 0;
+            int carriedOver = 0;
             var newDict = new Dictionary<string, object>();
             foreach (var trait in newTraits) {
                 newDict[trait.ID] = null;
 
-                // Traits are matched by equality of the trait objects, not by ID. i2 counts the
+                // Traits are matched by equality of the trait objects, not by ID. carriedOver counts the
                 // values carried over.
                 if (Class.Traits.Contains(trait)) {
                     newDict[trait.ID] = Values[trait.ID];
-                    i2++;
+                    carriedOver++;
                 }
             }
             // Every stored entry counts, even a null one. Example: 3 stored keys with 2 carried
-            // over gives i2 = 2, not 3, so the change is refused and Values is left unchanged.
-            if (!allowLoseData && i2 != Values.Count) {
+            // over gives carriedOver = 2, not 3, so the change is refused and Values is left unchanged.
+            if (!allowLoseData && carriedOver != Values.Count) {
                 return false;
             }
 

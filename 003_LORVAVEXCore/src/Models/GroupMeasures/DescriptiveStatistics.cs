@@ -47,8 +47,8 @@ namespace LORVAVEX.Core.Models.GroupMeasures
         private IEnumerable<IGroupMeasure> CreateStatistics() {
 
             var statisticsList = new List<IGroupMeasure>();
-            var traits = ServiceLocator.Current.GetInstance<ITraitRegistry>();
-            var traitsToMeasure = traits.Traits.Where(t => t.UseInDescriptiveStatistics);
+            var traitRegistry = ServiceLocator.Current.GetInstance<ITraitRegistry>();
+            var traitsToMeasure = traitRegistry.Traits.Where(t => t.UseInDescriptiveStatistics);
 
             foreach (var trait in traitsToMeasure)
             {

@@ -46,15 +46,15 @@ namespace LORVAVEX.Core.Models.Serialization
             _dialogService = ServiceLocator.Current.GetInstance<IDialogService>();
 
             var panelProviders = ServiceLocator.Current.GetAllInstances<IPanelProvider>();
-            var panelContextProvider = new List<Type>();
+            var panelContextTypes = new List<Type>();
             if (panelProviders != null)
             {
                 // Flattens the context type of every panel of every provider into one list.
-                panelContextProvider.AddRange(panelProviders.SelectMany(v => v.PanelInfos, (v, k) => k.ContextType));
+                panelContextTypes.AddRange(panelProviders.SelectMany(v => v.PanelInfos, (v, k) => k.ContextType));
             }
 
             var traitTypes = traitRegistry.Traits.ToList().Select(x => x.ValueType).Distinct();
-            var gtraitTypes = traitRegistry.StudentGroupings.Select(x => x.GetType()).Distinct();
+            var groupingTypes = traitRegistry.StudentGroupings.Select(x => x.GetType()).Distinct();
 
             Type[] coreTypes = { typeof(List<Student>), typeof(IDWrapper) };
             additionalKnownTypes = additionalKnownTypes ?? empty;
@@ -70,8 +70,8 @@ namespace LORVAVEX.Core.Models.Serialization
             // DataContractSerializer throws SerializationException for an unknown type.
             var knownTypes = coreTypes
                 .Concat(traitTypes)
-                .Concat(gtraitTypes)
-                .Concat(panelContextProvider)
+                .Concat(groupingTypes)
+                .Concat(panelContextTypes)
                 .Concat(additionalKnownTypes)
                 .Concat(statsTypes)
                 .Concat(measuresTypes);

@@ -12,7 +12,7 @@ using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Models.Traits;
 
 namespace LORVAVEX.Core.Models.Serialization {
-	using _TC=ProjectDataContractSerializer.TraitChange;
+	using TraitChange=ProjectDataContractSerializer.TraitChange;
 
 	/// <summary>
 	/// Swaps interface collections for concrete List and Dictionary types and traits for an
@@ -27,7 +27,7 @@ namespace LORVAVEX.Core.Models.Serialization {
 
 		public ITraitRegistry TraitRegistry { get; set; }
 		public Version ProjectFileVersion { get; set; }
-		public Dictionary<string, _TC> RegisteredTraitChanges { get; set; }
+		public Dictionary<string, TraitChange> RegisteredTraitChanges { get; set; }
 
 		public bool IsCancellationTokenSet { get; set; }
 		public CancellationToken CancellationToken {

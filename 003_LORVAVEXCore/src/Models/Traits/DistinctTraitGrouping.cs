@@ -85,10 +85,10 @@ namespace LORVAVEX.Core.Models.Traits
             }
 
             // Static traits format their own values, taking precedence over enum text.
-            var strTrait = trait as IStaticTrait;
-            if (strTrait != null)
+            var staticTrait = trait as IStaticTrait;
+            if (staticTrait != null)
             {
-                return strTrait.Format(group.Key);
+                return staticTrait.Format(group.Key);
             }
 
             if (_enumItemList != null)

@@ -303,15 +303,13 @@ namespace LORVAVEX.Core.Models.Traits {
 				{
 					output = null;
 
-					// Despite the names, matches in trueStrings yield false and matches in
-					// falseStrings yield true.
-					var trueStrings = new[] { "0", "nie", "false", "n", "no" };
-					var falseStrings = new[] { "1", "tak", "true", "t", "y", "yes" };
+					var noStrings = new[] { "0", "nie", "false", "n", "no" };
+					var yesStrings = new[] { "1", "tak", "true", "t", "y", "yes" };
 
-					if (trueStrings.Any(t => t.Equals(input, StringComparison.InvariantCultureIgnoreCase)))
+					if (noStrings.Any(t => t.Equals(input, StringComparison.InvariantCultureIgnoreCase)))
 						output = false;
 
-					if (falseStrings.Any(t => t.Equals(input, StringComparison.InvariantCultureIgnoreCase)))
+					if (yesStrings.Any(t => t.Equals(input, StringComparison.InvariantCultureIgnoreCase)))
 						output = true;
 
 					// Any input matching neither list leaves output null and fails the parse.
@@ -514,20 +512,20 @@ namespace LORVAVEX.Core.Models.Traits {
 			}
 
 			/// <summary>
-			/// Same vocabulary as CreateYesNoTrait: strings in trueStrings map to false, strings in
-			/// falseStrings map to true.
+			/// Same vocabulary as CreateYesNoTrait: strings in noStrings map to false, strings in
+			/// yesStrings map to true.
 			/// </summary>
 			private bool Parse(string input, out object output, Student context)
 			{
 				output = null;
 
-				var trueStrings = new[] { "0", "nie", "false", "n", "no" };
-				var falseStrings = new[] { "1", "tak", "true", "t", "y", "yes" };
+				var noStrings = new[] { "0", "nie", "false", "n", "no" };
+				var yesStrings = new[] { "1", "tak", "true", "t", "y", "yes" };
 
-				if (trueStrings.Any(t => t.Equals(input, StringComparison.InvariantCultureIgnoreCase)))
+				if (noStrings.Any(t => t.Equals(input, StringComparison.InvariantCultureIgnoreCase)))
 					output = false;
 
-				if (falseStrings.Any(t => t.Equals(input, StringComparison.InvariantCultureIgnoreCase)))
+				if (yesStrings.Any(t => t.Equals(input, StringComparison.InvariantCultureIgnoreCase)))
 					output = true;
 
 				return output != null;

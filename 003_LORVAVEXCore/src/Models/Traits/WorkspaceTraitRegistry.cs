@@ -118,8 +118,8 @@ namespace LORVAVEX.Core.Models.Traits
 			{
 				foreach(ITraitProvider provider in importedProviders)
 				{
-					foreach(ITrait traitt in provider.Traits)
-						_traitDictionary[traitt.ID] = traitt;
+					foreach(ITrait trait in provider.Traits)
+						_traitDictionary[trait.ID] = trait;
 					_categories.AddRange(provider.Categories);
 					var items = provider.Groupings;
 					_groupings.AddRange(items);
