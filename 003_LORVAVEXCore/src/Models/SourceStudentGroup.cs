@@ -119,7 +119,7 @@ namespace LORVAVEX.Core.Models {
         /// PropertyChanged delegate, so the original's subscribers receive the clone's events too.
         /// </summary>
         public object Clone() {
-            return (IStudentGroup)MemberwiseClone();
+            return MemberwiseClone();
         }
 
         public virtual void OnPropertyChanged(string propertyName) {

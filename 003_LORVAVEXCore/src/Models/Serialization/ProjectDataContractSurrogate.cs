@@ -48,8 +48,7 @@ namespace LORVAVEX.Core.Models.Serialization {
 			// Order matters: a type implementing both IList<> and IObservableCollection<> takes
 			// the IList<> branch.
 			if(IsGenericType(type, typeof(IList<>), out typeArgs)) {
-				var t = typeof(List<>).MakeGenericType(MapArgs(typeArgs));
-				return t;
+				return typeof(List<>).MakeGenericType(MapArgs(typeArgs));
 			} else if(IsGenericType(type, typeof(IDictionary<,>), out typeArgs)) {
 				return typeof(Dictionary<,>).MakeGenericType(MapArgs(typeArgs));
 			} else if(IsTraitType(type)) {
@@ -71,8 +70,7 @@ namespace LORVAVEX.Core.Models.Serialization {
 				// List<ITrait> to List<IDWrapper>. The method is found by name, so renaming
 				// SerializeList fails only at runtime.
 				var genericSer = GetType().GetMethod("SerializeList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).MakeGenericMethod(typeArgs[0], targetType.GetGenericArguments()[0]);
-				var t = genericSer.Invoke(this, new object[] { obj });
-				return t;
+				return genericSer.Invoke(this, new object[] { obj });
 			} else if(IsGenericType(type, typeof(IDictionary<,>), out typeArgs)) {
 				var genericSer = GetType().GetMethod("SerializeDictionary", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).MakeGenericMethod(typeArgs[0], typeArgs[1], targetType.GetGenericArguments()[0], targetType.GetGenericArguments()[1]);
 				return genericSer.Invoke(this, new object[] { obj });

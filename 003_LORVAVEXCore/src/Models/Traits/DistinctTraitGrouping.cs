@@ -42,7 +42,7 @@ namespace LORVAVEX.Core.Models.Traits
         {
             // All students whose trait value is missing land in one group with a null key,
             // labelled with the no-data text.
-            var result = students.Students.GroupBy(s => s[_trait])
+            return students.Students.GroupBy(s => s[_trait])
                 .OrderBy(g => "" + g.Key)
                 .Select(g => new SimpleStudentGroup
                 {
@@ -53,8 +53,6 @@ namespace LORVAVEX.Core.Models.Traits
                     StudentCount = g.Count(),
                     Source = students as SourceStudentGroup
                 }).ToList();
-
-            return result;
         }
 
         public string Name

@@ -152,8 +152,7 @@ namespace LORVAVEX.Core.Models.Traits
 
             // Decimal division followed by Math.Round with banker's rounding, e.g. 17 of 40 gives
             // 42.5, which rounds to 42.
-            var result = Math.Round((Convert.ToDecimal(raw) / max) * 100);
-            return result;
+            return Math.Round((Convert.ToDecimal(raw) / max) * 100);
         }
 
         private object DeriveRaw(Student student)

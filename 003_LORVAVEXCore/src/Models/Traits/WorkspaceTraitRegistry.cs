@@ -121,8 +121,7 @@ namespace LORVAVEX.Core.Models.Traits
 					foreach(ITrait trait in provider.Traits)
 						_traitDictionary[trait.ID] = trait;
 					_categories.AddRange(provider.Categories);
-					var items = provider.Groupings;
-					_groupings.AddRange(items);
+					_groupings.AddRange(provider.Groupings);
 				}
 			}
 		}
