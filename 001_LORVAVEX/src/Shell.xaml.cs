@@ -39,7 +39,7 @@ namespace LORVAVEX
         /// Ends the whole application when the shell closes, so other open windows cannot keep the
         /// process alive.
         /// </summary>
-        private void RibbonWindowClosed(object sender, EventArgs e)
+        private void ShellClosed(object sender, EventArgs e)
         {
             Application.Current.Shutdown();
         }
