@@ -55,9 +55,8 @@ namespace LORVAVEX
             // With no manager instance, closing is never blocked.
             if (lc != null)
             {
-                var dr = lc.CheckDirtyState(true);
                 // Only an explicit false cancels the close. Any other result lets it proceed.
-                if (dr == false)
+                if (lc.CheckDirtyState(true) == false)
                     e.Cancel = true;
             }
             // Called after Cancel is set, so Closing handlers see the decision.

@@ -40,7 +40,7 @@ namespace LORVAVEX
             ApplicationTasks = applicationTasks;
             // Sets the base title before the change handler below is attached, so the window has a
             // title even with no project.
-            RefreshWindowTitle((Project) null);
+            RefreshWindowTitle(null);
 
             IEventAggregator eventAggregator = ServiceLocator.Current.GetInstance<IEventAggregator>();
             // Any property change except WindowTitle rebuilds the title. Excluding it stops the
@@ -71,13 +71,11 @@ namespace LORVAVEX
         /// </summary>
         private void RefreshWindowTitle(Project project)
         {
-            String baseTitle = Properties.Resources.SplashText;
-            String fullTitle = baseTitle;
+            String fullTitle = Properties.Resources.SplashText;
 
             if (project != null)
             {
-                String projectName = project.Name;
-                fullTitle = fullTitle + " - " + projectName;
+                fullTitle = fullTitle + " - " + project.Name;
 
                 String projectFilename = project.Filename;
                 if (projectFilename != null)

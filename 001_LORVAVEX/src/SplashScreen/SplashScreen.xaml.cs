@@ -12,9 +12,8 @@ namespace LORVAVEX.SplashScreen
     {
         public SplashScreen()
         {
-            CultureInfo CurrentCulture = ((LORVAVEX.App)Application.Current).CurrentCulture;
             // Set before InitializeComponent so x:Static resource lookups use the app's culture.
-            Thread.CurrentThread.CurrentUICulture = CurrentCulture;
+            Thread.CurrentThread.CurrentUICulture = ((LORVAVEX.App)Application.Current).CurrentCulture;
             InitializeComponent();  
         }
     }

@@ -148,9 +148,7 @@ namespace LORVAVEX.Updater
         /// </summary>
         public object CheckUpdate()
         {
-            string clientSpecUri = Properties.Resources.NewestVersionURL;
-
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(clientSpecUri);
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Properties.Resources.NewestVersionURL);
             request.Timeout = 15000;
 
             byte[] systemSpecBytes = Encoding.UTF8.GetBytes(DataAcquisition.GetSystemSpecs());
@@ -187,8 +185,7 @@ namespace LORVAVEX.Updater
             {
                 if (e.Cancelled == false)
                 {
-                    var dialogService = ServiceLocator.Current.GetInstance<IDialogService>();
-                    dialogService.ShowDialog(new ErrorDialogViewModel
+                    ServiceLocator.Current.GetInstance<IDialogService>().ShowDialog(new ErrorDialogViewModel
                     {
                         DetailedMessage = "Nie udało się pobrać aktualizacji. Ponowna próba zostanie podjęta przy następnym uruchomieniu programu. \n\nMożesz również pobrać najnowszą wersję z witryny www.downloads.example.",
                         ErrorMessage = "Błąd pobierania"
@@ -216,9 +213,7 @@ namespace LORVAVEX.Updater
 
                 ProgressMessage = "Pobieranie aktualizacji.";
 
-                var patchURLTemplate = Properties.Resources.UpdateURL;
-
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format(patchURLTemplate, App.ProductVersion));
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format(Properties.Resources.UpdateURL, App.ProductVersion));
                 request.Timeout = 30000;
 
                 var response = (HttpWebResponse)request.GetResponse();
@@ -271,7 +266,7 @@ namespace LORVAVEX.Updater
                             }
 
                             // 95% dotyczy głównie pobierania i jest szacowany z parametrów rozmiaru pliku i rozmiaru pobieranego bloku danych
-                            ProgressValue = (int)((95.0) * (((double)bytesTotal) / ((double)fileLength))) + 5;
+                            ProgressValue = (int)((95.0) * (((double)bytesTotal) / fileLength)) + 5;
                         }
                     }
                     e.Result = new DownloadResult
