@@ -32,8 +32,8 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Exams
 		/// </summary>
 		public override int GetMax(Student student)
 		{
-			var school = student.School.Type;
-			var gim = school == SchoolType.Gimnazjum;
+			var schoolType = student.School.Type;
+			var gim = schoolType == SchoolType.Gimnazjum;
 			var year = gim ? student.SchoolYear.EndYear : student.SchoolYear.StartYear;
 			if (year < 2012)
 				return 50;

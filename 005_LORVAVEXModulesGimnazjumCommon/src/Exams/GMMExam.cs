@@ -39,8 +39,8 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Exams
 		/// </summary>
 		public override int GetMax(Student student)
 		{
-			var school = student.School.Type;
-			var gim = school == SchoolType.Gimnazjum;
+			var schoolType = student.School.Type;
+			var gim = schoolType == SchoolType.Gimnazjum;
 			var year = gim ? student.SchoolYear.EndYear : (student ["mat.gim_year"] ?? student.SchoolYear.StartYear);
 			var registry = ServiceLocator.Current.GetInstance<IModelRegistry>();
 			// Returns -1 when no scale is registered for that year.
