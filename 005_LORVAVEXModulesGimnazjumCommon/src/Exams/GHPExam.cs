@@ -53,8 +53,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Exams
 				return -1;
 			}
 
-			var data = modelRegistry.Get<double[]>(String.Concat("gim.gh-p.100/15.", gimYear));
-        	return data.Length - 1;
+			return modelRegistry.Get<double[]>(String.Concat("gim.gh-p.100/15.", gimYear)).Length - 1;
 		}
 	}
 }

@@ -45,7 +45,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Exams
 			// text, e.g. "gim.gm-p.100/15.2012".
 			object gimYear = student.School.Type == SchoolType.Gimnazjum
 				? (object)student.SchoolYear.EndYear
-				: (object)student["mat.gim_year"] ?? student.SchoolYear.StartYear;
+				: student["mat.gim_year"] ?? student.SchoolYear.StartYear;
 
 			var modelRegistry = ServiceLocator.Current.GetInstance<IModelRegistry>();
 			// Checked first so that a missing model yields -1 instead of reaching Get.
@@ -54,8 +54,7 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Exams
 				return -1;
 			}
 
-			var data = modelRegistry.Get<double[]>(String.Concat("gim.gm-p.100/15.", gimYear));
-        	return data.Length - 1;
+			return modelRegistry.Get<double[]>(String.Concat("gim.gm-p.100/15.", gimYear)).Length - 1;
 		}
 	}
 }

@@ -149,11 +149,10 @@ namespace LORVAVEX.Modules.Gimnazjum.Common.Traits
             Func<Student, int?> func = student =>
             {
                 if (student.SchoolYear == null)
-                    return (int?)null;
+                    return null;
                 return student.SchoolYear.EndYear >= 2012 ? 100 : 50;
             };
-            var trait = new VariableMaxIntTrait(id, name, true, func);
-            return trait;
+            return new VariableMaxIntTrait(id, name, true, func);
         }
 
 
