@@ -274,9 +274,9 @@ namespace LORVAVEX.Common
 
                 // The drag-out handler is attached only when Graph is already a Visifire chart at
                 // template time. A Graph set later gets no handler.
-                if (Graph is FrameworkElement mouseEventArgsChart && mouseEventArgsChart is Visifire.Charts.Chart)
+                if (Graph is FrameworkElement chart && chart is Visifire.Charts.Chart)
                 {
-                    mouseEventArgsChart.MouseMove += Chart_OnMouseMove;
+                    chart.MouseMove += Chart_OnMouseMove;
                 }
             }
         }

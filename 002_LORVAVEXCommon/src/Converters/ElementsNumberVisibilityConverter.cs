@@ -23,15 +23,15 @@ namespace LORVAVEX.Common.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             //Jak przekażę true to przy count == 0 zwróci collapsed, inaczej zwróci           
-            bool @true = (bool)parameter;
-            var obj = value as ObservableCollection<IStaticTrait>;
-            if (obj == null)
+            bool visibleWhenNotEmpty = (bool)parameter;
+            var traits = value as ObservableCollection<IStaticTrait>;
+            if (traits == null)
                 return Visibility.Collapsed;
 
-            if (@true)
-                return obj.Count == 0 ? Visibility.Collapsed : Visibility.Visible;
+            if (visibleWhenNotEmpty)
+                return traits.Count == 0 ? Visibility.Collapsed : Visibility.Visible;
             else
-                return obj.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+                return traits.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>

@@ -12,17 +12,17 @@ namespace LORVAVEX.Common.Converters
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            var item1 = (double)values[0];
-            var item2 = (double)values[1];
-            var item3 = values.Length > 2 ? (double)values[2] : 1;
+            var width = (double)values[0];
+            var height = (double)values[1];
+            var factor = values.Length > 2 ? (double)values[2] : 1;
 
-            var normalSize = item1 / 800d;
-            var normalSize2 = item2 / 400d;
+            var widthRatio = width / 800d;
+            var heightRatio = height / 400d;
             // A zero or negative size returns 1 instead of a zero zoom.
-            if (normalSize * normalSize2 <= 0) return 1;
-            var normalSqrt = Math.Sqrt(normalSize * normalSize2);
+            if (widthRatio * heightRatio <= 0) return 1;
+            var normalSqrt = Math.Sqrt(widthRatio * heightRatio);
             if (Double.IsNaN(normalSqrt)) return 1;
-            return Math.Sqrt(normalSqrt) * item3;
+            return Math.Sqrt(normalSqrt) * factor;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

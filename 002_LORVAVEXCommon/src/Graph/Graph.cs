@@ -163,8 +163,8 @@ namespace LORVAVEX.Common.Graph
             var pm = pi.CreateContext();
             var schoolType = SchoolType.Unknown;
 
-            var sources = Data.GroupingModel.Sources[0];
-            var firstStudent = sources.Students.FirstOrDefault();
+            var firstSource = Data.GroupingModel.Sources[0];
+            var firstStudent = firstSource.Students.FirstOrDefault();
 
             if (firstStudent != null)
                 schoolType = firstStudent.School.Type;
@@ -1243,12 +1243,12 @@ namespace LORVAVEX.Common.Graph
             // school years, schools, projects), not from the students in them.
             IEnumerable<Class> classes = sources.Select(s => s.Source).OfType<Class>();
             IEnumerable<SchoolYear> schoolYearsSources = sources.Select(s => s.Source).OfType<SchoolYear>();
-            IEnumerable<School> edukacyjnyAnkietaResults = sources.Select(s => s.Source).OfType<School>();
+            IEnumerable<School> schools = sources.Select(s => s.Source).OfType<School>();
             IEnumerable<Project> projects = sources.Select(s => s.Source).OfType<Project>();
             
             var schoolYears = classes.Select(c => c.SchoolYear)
                                      .Union(schoolYearsSources)
-                                     .Union(edukacyjnyAnkietaResults.SelectMany(results => results.SchoolYears))
+                                     .Union(schools.SelectMany(school => school.SchoolYears))
                                      .Union(projects.SelectMany(p => p.Schools).SelectMany(s => s.SchoolYears))
                                      .Select(sy => sy.EndYear)
                                      .Distinct()
@@ -1300,20 +1300,20 @@ namespace LORVAVEX.Common.Graph
             if (issue.Actions == null)
                 issue.Actions = new List<Tuple<string, Action>>();
 
-            var ds = (DataIssue)issue;
+            var dataIssue = (DataIssue)issue;
 
             // "Go to data" is offered only when the issue points at a container. NoRawModel issues
             // get the switch-to-100/15 action instead.
-            if (ds.Container != null &&
-                ds.Code != DataIssue.IssueCodes.NoRawModel)
+            if (dataIssue.Container != null &&
+                dataIssue.Code != DataIssue.IssueCodes.NoRawModel)
                 issue.Actions.Add(new Tuple<string, Action>(Resources.DispersionGraphPanel_GenerateNoDataIssue_Gotodata,
                     () =>
                     {
                         var workspaceController = ServiceLocator.Current.GetInstance<IWorkspaceController>();
-                        workspaceController.OpenTab(ds.Container as IGuid);
+                        workspaceController.OpenTab(dataIssue.Container as IGuid);
                     }));
 
-            if (ds.Code == DataIssue.IssueCodes.NoRawModel)
+            if (dataIssue.Code == DataIssue.IssueCodes.NoRawModel)
                 issue.Actions.Add(new Tuple<string, Action>(Resources.Graph_OnProcessorIssue_Przełącz_na_skalę_100_15,
                     () =>
                     {
@@ -1970,12 +1970,12 @@ namespace LORVAVEX.Common.Graph
 
             IEnumerable<Class> classes = sources.Select(s => s.Source).OfType<Class>();
             IEnumerable<SchoolYear> schoolYearsSources = sources.Select(s => s.Source).OfType<SchoolYear>();
-            IEnumerable<School> edukacyjnyAnkietaResults = sources.Select(s => s.Source).OfType<School>();
+            IEnumerable<School> schools = sources.Select(s => s.Source).OfType<School>();
             IEnumerable<Project> projects = sources.Select(s => s.Source).OfType<Project>();
 
             var typeOfSchools = classes.Select(c => c.School)
                                        .Union(schoolYearsSources.Select(sy => sy.School))
-                                       .Union(edukacyjnyAnkietaResults)
+                                       .Union(schools)
                                        .Union(projects.SelectMany(p => p.Schools))
                                        .Select(s => s.Type)
                                        .Distinct()

@@ -149,7 +149,7 @@ namespace LORVAVEX.Common.Processor
                 return null;
             }
 
-            var pS = Models.PredictedScores(
+            var predictedScores = Models.PredictedScores(
                 entryYear,
                 s.SchoolYear.EndYear,
                 exam,
@@ -163,7 +163,7 @@ namespace LORVAVEX.Common.Processor
                 scale,
                 s.School.Type);
 
-            if (pS == null || corrections == null)
+            if (predictedScores == null || corrections == null)
             {
                 // A missing model is reported only for school years ending in 2012 or later.
                 // Earlier years return null without an issue.
@@ -183,8 +183,8 @@ namespace LORVAVEX.Common.Processor
             }
             var score = (double)scoreTraitData;
             // The raw entry score indexes the prediction table after truncation, so 23.7 reads
-            // pS[23]. A score at or past the table length predicts 0.
-            double predictedScore = score >= pS.Length ? 0 : pS[(int)score];
+            // predictedScores[23]. A score at or past the table length predicts 0.
+            double predictedScore = score >= predictedScores.Length ? 0 : predictedScores[(int)score];
 
             return ApplyCorrections(s, corrections.Value, predictedScore, group);
         }
@@ -294,8 +294,8 @@ namespace LORVAVEX.Common.Processor
             // missing dyslexia flag counts as false.
             VerifyTraits(s, new[] { "common.student_sex", exitDyslexia, entryDyslexia }, group);
 
-            var studentSexTrait = (StudentSex?)s["common.student_sex"];
-            if (studentSexTrait == StudentSex.K)
+            var studentSex = (StudentSex?)s["common.student_sex"];
+            if (studentSex == StudentSex.K)
             {
                 predictedScore += corrections.Female;
             }

@@ -172,21 +172,21 @@ namespace LORVAVEX.Common.StudentGroupingControl
             IEnumerable<IStudentSource> sources = ViewModel.Context.Sources.Select(s => ((SourceStudentGroup)s).Source).ToList();
 
             // The dialog edits a clone, so cancelling leaves the original filter unchanged.
-            Filter f = filter.Clone() as Filter;
+            Filter clone = filter.Clone() as Filter;
 
-            FilterCreatorViewModel vm = new FilterCreatorViewModel(traits, sources, f);
+            FilterCreatorViewModel vm = new FilterCreatorViewModel(traits, sources, clone);
 
             if (!_dialogService.ShowDialog(vm) ?? true) return;
 
-            var newfilter = vm.Filter;
+            var editedFilter = vm.Filter;
 
             // Copy the edited values into the existing instance instead of replacing it. The
             // object held in Filters stays the same and keeps its place in the list.
-            var istfilter = filter as Filter;
+            var existingFilter = filter as Filter;
 
-            istfilter.Trait = newfilter.Trait;
-            istfilter.SelectedOperation = newfilter.SelectedOperation;
-            istfilter.ValueExact = newfilter.ValueExact;
+            existingFilter.Trait = editedFilter.Trait;
+            existingFilter.SelectedOperation = editedFilter.SelectedOperation;
+            existingFilter.ValueExact = editedFilter.ValueExact;
 
             // Rebuild groups first, then results from those groups and the edited filter.
             ViewModel.RefreshGroupsFromGroupingAndSources();
@@ -284,9 +284,9 @@ namespace LORVAVEX.Common.StudentGroupingControl
             public void Drop(IDropInfo dropInfo)
             {
                 IStudentGroup data = dropInfo.Data as IStudentGroup;
-                ObservableCollection<IStudentGroup> university = StudentGroupingControl.ViewModel.Context.Sources;
+                ObservableCollection<IStudentGroup> sources = StudentGroupingControl.ViewModel.Context.Sources;
 
-                int sourceIndex = university.IndexOf(data);
+                int sourceIndex = sources.IndexOf(data);
                 int targetIndex = dropInfo.InsertIndex;
 
                 // A group already in Sources is moved. Removing it first shifts later indexes down
@@ -296,7 +296,7 @@ namespace LORVAVEX.Common.StudentGroupingControl
                 {
                     if (sourceIndex < targetIndex)
                         targetIndex--;
-                    university.RemoveAt(sourceIndex);
+                    sources.RemoveAt(sourceIndex);
                 }
 
                 // A group not yet in Sources (index -1) is inserted directly at InsertIndex.

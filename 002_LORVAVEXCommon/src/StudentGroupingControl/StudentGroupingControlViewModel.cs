@@ -480,7 +480,7 @@ namespace LORVAVEX.Common.StudentGroupingControl
 			// a group stays unchecked when a filter changes its count. For example, "S - 3A (12)"
 			// is stored as "S - 3A ". Any group not found in this set, including a new one, comes
 			// back checked.
-			var alteredGroupGuidNames = new HashSet<string>(Context.Groups.Where(g => !g.Checked && g.GuidName != null).Select(g => g.GuidName.Substring(0, g.GuidName.LastIndexOf('('))));
+			var uncheckedGroupGuidNames = new HashSet<string>(Context.Groups.Where(g => !g.Checked && g.GuidName != null).Select(g => g.GuidName.Substring(0, g.GuidName.LastIndexOf('('))));
 			Context.Groups.Clear();
 			bool hasChecked = false;
 			foreach (var group in groupedStudents)
@@ -488,7 +488,7 @@ namespace LORVAVEX.Common.StudentGroupingControl
 				// Every branch above appends " (n)" to GuidName, so the last '(' always marks the
 				// count suffix.
 				var curGuidName = group.GuidName.Substring(0, group.GuidName.LastIndexOf('('));
-				var checkedStatus = !alteredGroupGuidNames.Contains(curGuidName);
+				var checkedStatus = !uncheckedGroupGuidNames.Contains(curGuidName);
 				// In single selection mode only the first group that would be checked stays
 				// checked. All later ones start unchecked.
 				var isChecked = checkedStatus && !(SingleGroupSelection && hasChecked);

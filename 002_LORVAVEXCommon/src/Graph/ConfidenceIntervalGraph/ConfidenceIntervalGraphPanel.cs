@@ -133,7 +133,7 @@ namespace LORVAVEX.Common.Graph.ConfidenceIntervalGraph
 
 		private void GenerateNoDataIssue(IStudentGroup studentGroup, Student student)
 		{
-			var issueAction = new DataIssue
+			var issue = new DataIssue
 			{
 				Actions = new List<Tuple<string, Action>>(),
 				Code = DataIssue.IssueCodes.ExitResultMissing,
@@ -143,8 +143,8 @@ namespace LORVAVEX.Common.Graph.ConfidenceIntervalGraph
 				Trait = null
 			};
 
-			issueAction.Actions.Add(new Tuple<string, Action>(Resources.DispersionGraphPanel_GenerateNoDataIssue_Gotodata, () => ServiceLocator.Current.GetInstance<IWorkspaceController>().OpenTab(issueAction.Container as IGuid)));
-			TempIssues.Add(issueAction);
+			issue.Actions.Add(new Tuple<string, Action>(Resources.DispersionGraphPanel_GenerateNoDataIssue_Gotodata, () => ServiceLocator.Current.GetInstance<IWorkspaceController>().OpenTab(issue.Container as IGuid)));
+			TempIssues.Add(issue);
 		}
 
 		private ProcessingResult GetAverage(IStudentGroup studentGroup, Exam selectedExam, string scale)
@@ -531,7 +531,7 @@ namespace LORVAVEX.Common.Graph.ConfidenceIntervalGraph
 			private StudentGroupingControlModel _groupingModel;
 			private double _minAxisY;
 			private double _maxAxisY;
-			private string _selectedexamID;
+			private string _selectedExamID;
 			private string _yAxisLabel;
 			private string _xAxisLabel;
 			private double _minAxisX;
@@ -680,12 +680,12 @@ namespace LORVAVEX.Common.Graph.ConfidenceIntervalGraph
 			[DataMember(Name = "SelectedDataTypeID")]
 			public string SelectedExamID
 			{
-				get => _selectedexamID;
+				get => _selectedExamID;
 				set
 				{
-					if( string.Equals(_selectedexamID, value) )
+					if( string.Equals(_selectedExamID, value) )
 						return;
-					_selectedexamID = value;
+					_selectedExamID = value;
 					OnPropertyChanged(nameof(SelectedExamID));
 				}
 			}

@@ -607,18 +607,18 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
         {
             if (Force100AtCenter)
             {
-                double afterDelimYscale = Math.Max(exitScoreMax - 100d, 100d - exitScoreMin);
-                double afterDelimXscale = Math.Max(entryScoreMax - 100d, 100d - entryScoreMin);
+                double halfRangeY = Math.Max(exitScoreMax - 100d, 100d - exitScoreMin);
+                double halfRangeX = Math.Max(entryScoreMax - 100d, 100d - entryScoreMin);
 
                 // An exact multiple still gains a full 10: 30 becomes 40, so the extreme values
                 // never sit on the axis edge.
-                afterDelimYscale += 10 - afterDelimYscale % 10;
-                afterDelimXscale += 10 - afterDelimXscale % 10;
+                halfRangeY += 10 - halfRangeY % 10;
+                halfRangeX += 10 - halfRangeX % 10;
 
-                metadata.MaxExitScore = 100d + afterDelimYscale;
-                metadata.MinExitScore = 100d - afterDelimYscale;
-                metadata.MaxEntryScore = 100d + afterDelimXscale;
-                metadata.MinEntryScore = 100d - afterDelimXscale;
+                metadata.MaxExitScore = 100d + halfRangeY;
+                metadata.MinExitScore = 100d - halfRangeY;
+                metadata.MaxEntryScore = 100d + halfRangeX;
+                metadata.MinEntryScore = 100d - halfRangeX;
             }
             else
             {
@@ -878,31 +878,31 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
                     }
 
                     // Tooltips show the unjittered scores.
-                    string tooltipExit = string.Format(LORVAVEX.Common.Properties.Resources.ToolTipFormat, Convert.ToDouble(st[m.EntryScoreTrait]));
-                    string tooltipExitAlt = string.Format(LORVAVEX.Common.Properties.Resources.ToolTipFormat, Convert.ToDouble(st[m.ExitScoreTrait]));
-                    string tooltipExitScaleOrig = string.Empty;
-                    string tooltipExitAltScaleOrig = string.Empty;
+                    string entryTooltip = string.Format(LORVAVEX.Common.Properties.Resources.ToolTipFormat, Convert.ToDouble(st[m.EntryScoreTrait]));
+                    string exitTooltip = string.Format(LORVAVEX.Common.Properties.Resources.ToolTipFormat, Convert.ToDouble(st[m.ExitScoreTrait]));
+                    string entryRawTooltip = string.Empty;
+                    string exitRawTooltip = string.Empty;
 
                     if (Scale10015Selected)
                     {
-                        tooltipExitScaleOrig = string.Format("({0} {1})", Convert.ToDouble(st[EntryExam.GetExitScoreTrait("raw", "")]), LORVAVEX.Common.Properties.Resources.PointAbbreviation);
+                        entryRawTooltip = string.Format("({0} {1})", Convert.ToDouble(st[EntryExam.GetExitScoreTrait("raw", "")]), LORVAVEX.Common.Properties.Resources.PointAbbreviation);
 
                         if (Level == Exam.ExamLevel.Mat)
                         {
                             // The extended part may be absent and then shows "-"; the basic part
                             // converts null to 0.
-                            var dysMathExtended = st[SelectedExam.GetExitScoreTrait("raw", "-r")];
-                            string dysMathExtraString = dysMathExtended != null ? Convert.ToDouble(dysMathExtended).ToString() : "-";
+                            var extendedScore = st[SelectedExam.GetExitScoreTrait("raw", "-r")];
+                            string extendedScoreText = extendedScore != null ? Convert.ToDouble(extendedScore).ToString() : "-";
 
-                            tooltipExitAltScaleOrig = string.Format("({0}-P: {1} {2}, {0}-R: {3} {2})",
+                            exitRawTooltip = string.Format("({0}-P: {1} {2}, {0}-R: {3} {2})",
                                 SelectedExam.ShortName,
                                 Convert.ToDouble(st[SelectedExam.GetExitScoreTrait("raw", "-p")]),
                                 LORVAVEX.Common.Properties.Resources.PointAbbreviation,
-                                dysMathExtraString);
+                                extendedScoreText);
                         }
                         else
                         {
-                            tooltipExitAltScaleOrig = string.Format("({0} {1})", Convert.ToDouble(st[SelectedExam.GetExitScoreTrait("raw", "")]), LORVAVEX.Common.Properties.Resources.PointAbbreviation);
+                            exitRawTooltip = string.Format("({0} {1})", Convert.ToDouble(st[SelectedExam.GetExitScoreTrait("raw", "")]), LORVAVEX.Common.Properties.Resources.PointAbbreviation);
                         }
 
                     }
@@ -917,7 +917,7 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
                         XValue = xValue,
                         YValue = yValue,
 
-                        ToolTipText = studentCodeKey + string.Format("{0}: {1} {2}  {3}: {4} {5}", EntryExam.ShortName, tooltipExit, tooltipExitScaleOrig, SelectedExam.ShortName, tooltipExitAlt, tooltipExitAltScaleOrig)
+                        ToolTipText = studentCodeKey + string.Format("{0}: {1} {2}  {3}: {4} {5}", EntryExam.ShortName, entryTooltip, entryRawTooltip, SelectedExam.ShortName, exitTooltip, exitRawTooltip)
                     });
                 }
             }

@@ -23,7 +23,7 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
             private double _maxAxisY;
             private string _description;
             private StudentGroupingControlModel _groupingControlModel = null;
-            private string _selectedDataTypeId;
+            private string _selectedExamId;
             private bool _resultDispersionSelected;
             private bool _predictedCurveSelected;
             private string _selectedPredictionCurve;
@@ -142,11 +142,11 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
             [DataMember(Name = "SelectedDataTypeID")]
             public string SelectedExamID
             {
-                get { return _selectedDataTypeId; }
+                get { return _selectedExamId; }
                 set
                 {
-                    if (string.Equals(_selectedDataTypeId, value)) return;
-                    _selectedDataTypeId = value;
+                    if (string.Equals(_selectedExamId, value)) return;
+                    _selectedExamId = value;
                     OnPropertyChanged("SelectedExamID");
                 }
             }

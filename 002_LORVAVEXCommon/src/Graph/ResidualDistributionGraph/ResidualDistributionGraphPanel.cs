@@ -247,19 +247,19 @@ namespace LORVAVEX.Common.Graph.ResidualDistributionGraph
             }
 
 
-            foreach (var kvp in customValues)
+            foreach (var point in customValues)
             {
-                mainSeries.DataPoints.Add(new DataPoint() {XValue = kvp.XValue, YValue = kvp.Value, ToolTipText = null});
+                mainSeries.DataPoints.Add(new DataPoint() {XValue = point.XValue, YValue = point.Value, ToolTipText = null});
                 opaqueSeries.DataPoints.Add(new DataPoint()
-                {XValue = kvp.XValue, YValue = kvp.Value, ToolTipText = null});
+                {XValue = point.XValue, YValue = point.Value, ToolTipText = null});
 
                 // The metadata range grows to cover every plotted point, including national model
                 // points outside the computed range. UpdateAxis depends on this, so it must run
                 // after all series are rendered.
-                if (metadata.Xmax < kvp.XValue) metadata.Xmax = kvp.XValue;
-                if (metadata.Xmin > kvp.XValue) metadata.Xmin = kvp.XValue;
+                if (metadata.Xmax < point.XValue) metadata.Xmax = point.XValue;
+                if (metadata.Xmin > point.XValue) metadata.Xmin = point.XValue;
 
-                if (metadata.Ymax < kvp.Value) metadata.Ymax = kvp.Value;
+                if (metadata.Ymax < point.Value) metadata.Ymax = point.Value;
             }
 
             chart.Series.Add(mainSeries);
@@ -409,12 +409,12 @@ namespace LORVAVEX.Common.Graph.ResidualDistributionGraph
                 var sum =
                     residuals.Sum(
                         value => gaussConst*Math.Exp(-1/2.0*Math.Pow(((xValues[x].XValue - value)/h), 2)));
-                var pi = 1/(h*residuals.Count)*sum;
+                var density = 1/(h*residuals.Count)*sum;
 
                 // This writes into the passed list, so metadata.Xvalues is overwritten for every
                 // group. The caller reads these values into data points in the same call, before
                 // the next group is processed.
-                xValues[x].Value = pi;
+                xValues[x].Value = density;
             }
 
             return xValues;

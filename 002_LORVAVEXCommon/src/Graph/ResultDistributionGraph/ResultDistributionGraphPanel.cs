@@ -193,11 +193,11 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 			// The returned list is metadata.Xvalues itself, with its Value fields overwritten.
 			// Each data point copies XValue and Value when it is created below, so a later call
 			// does not change series already added.
-			var rsp = CalculateDistribution(gimValues, metadata.Xvalues, 4.93);
+			var distribution = CalculateDistribution(gimValues, metadata.Xvalues, 4.93);
 
 			if (isGim || isSP)
 			{
-				metadata.YMaxActual = rsp.Select(e => e.Value).ToList().Max();
+				metadata.YMaxActual = distribution.Select(e => e.Value).ToList().Max();
 				// The peak is enlarged by 20% to leave headroom above the curve.
 				metadata.YMaxActual *= 1.2;
 				// With auto scale on, Ymax is the higher of the actual and predicted peaks. With
@@ -205,7 +205,7 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 				metadata.Ymax = AutoScaleSelected ? metadata.YMaxActual > metadata.YMaxPredicted ? metadata.YMaxActual : metadata.YMaxPredicted : MaxAxisY;
 			}
 			else
-				metadata.YMaxPredicted = rsp.Select(e => e.Value).ToList().Max() * 1.2;
+				metadata.YMaxPredicted = distribution.Select(e => e.Value).ToList().Max() * 1.2;
 
 			// The same points are drawn twice: once as a translucent filled area that appears in
 			// the legend, and once as a solid outline that does not.
@@ -237,7 +237,7 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 				LightingEnabled = false
 			};
 
-			foreach (CustomDataSeries r in rsp)
+			foreach (CustomDataSeries r in distribution)
 			{
 				dataSeries1.DataPoints.Add(new Visifire.Charts.DataPoint { XValue = r.XValue, YValue = r.Value, ToolTipText = null });
 				dataSeries2.DataPoints.Add(new Visifire.Charts.DataPoint { XValue = r.XValue, YValue = r.Value, ToolTipText = null });
@@ -312,7 +312,7 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 			private PanelInfo _panelInfo;
             string _description;
 			private StudentGroupingControlModel _groupingModel;
-			private string _selectedExamName;
+			private string _selectedExamId;
             private string _xAxisLabel;
             private string _yAxisLabel;
             private double _xAxisMin;
@@ -416,12 +416,12 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 			[DataMember(Name = @"SelectedDataTypeID")]
 			public string SelectedExamID
 			{
-				get { return _selectedExamName; }
+				get { return _selectedExamId; }
 				set
 				{
-					if (String.Equals(_selectedExamName, value))
+					if (String.Equals(_selectedExamId, value))
 						return;
-					_selectedExamName = value;
+					_selectedExamId = value;
 					OnPropertyChanged("SelectedExamID");
 				}
 			}
