@@ -154,7 +154,7 @@ namespace LORVAVEX.Common
         /// </summary>
         private static IStaticTrait CreateSexTrait()
         {
-            var trait = new StaticTrait
+            return new StaticTrait
             {
                 ID = "common.student_sex",
                 Name = Resources.CommonTraits_CreateSexTrait_Plec,
@@ -178,7 +178,6 @@ namespace LORVAVEX.Common
                     return output != null;
                 }
             };
-            return trait;
         }
 
         /// <summary>

@@ -260,7 +260,6 @@ namespace LORVAVEX.Common
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            var visualTree = Template.VisualTree;
             _layoutRoot = Template.FindName("PART_LayoutRoot", this) as FrameworkElement;
             if (_layoutRoot != null)
             {
@@ -375,7 +374,7 @@ namespace LORVAVEX.Common
                 encoder.Frames.Add(BitmapFrame.Create(renderBitmap));
                 encoder.Save(stream);
                 var bmp = new Bitmap(stream);
-                double ar = (double)renderBitmap.Width / (double)renderBitmap.Height;
+                double ar = renderBitmap.Width / renderBitmap.Height;
                 // The high-res export is rescaled to fit a 2917-pixel height, unless that would
                 // make it wider than 4912 pixels; then it fits 4912 wide instead. Example: ar 2.0
                 // gives 5834 > 4912, so the result is 4912 x 2456.

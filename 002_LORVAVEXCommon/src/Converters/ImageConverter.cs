@@ -17,12 +17,10 @@ namespace LORVAVEX.Common.Converters
             // Returns an Image element rather than an ImageSource, so the binding target must
             // accept content such as a UIElement.
             var bmi = new BitmapImage(new Uri(value.ToString(), UriKind.RelativeOrAbsolute));
-            var img = new System.Windows.Controls.Image()
+            return new System.Windows.Controls.Image()
             {
                 Source = bmi
             };
-
-            return img;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

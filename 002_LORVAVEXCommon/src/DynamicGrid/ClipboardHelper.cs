@@ -13,8 +13,6 @@ namespace LORVAVEX.Common.DynamicGrid
 		/// </summary>
 		public static DataTable ParseClipboardData()
 		{
-			// Stays null on every early return, so callers must check for null.
-			DataTable dataTable = null;
 			object data = null;
 
 			var clipboard = Clipboard.GetDataObject();
@@ -46,9 +44,7 @@ namespace LORVAVEX.Common.DynamicGrid
 			CsvReader reader = new CsvReader(dataString);
 			// The false argument is passed to CsvReader.CreateDataTable; its meaning is defined
 			// there.
-			dataTable = reader.CreateDataTable(false);
-
-			return dataTable;
+			return reader.CreateDataTable(false);
 		}
 
 		/// <summary>

@@ -1266,8 +1266,7 @@ namespace LORVAVEX.Common.Graph
         protected static bool IsInDesignMode()
         {
             DependencyProperty prop = DesignerProperties.IsInDesignModeProperty;
-            bool isDesignMode = (bool)DependencyPropertyDescriptor.FromProperty(prop, typeof(FrameworkElement)).Metadata.DefaultValue;
-            return isDesignMode;
+            return (bool)DependencyPropertyDescriptor.FromProperty(prop, typeof(FrameworkElement)).Metadata.DefaultValue;
         }
 
 

@@ -85,7 +85,7 @@ namespace LORVAVEX.Common.Processor
                     // and Ci95 = 1.96.
                     variance = m2 / ((k - 1) * k);
                 }
-                var result = new ProcessingResult
+                return new ProcessingResult
                 {
                     LORVAVEX = mean,
                     Ci90 = 1.64 * Math.Sqrt(variance),
@@ -93,7 +93,6 @@ namespace LORVAVEX.Common.Processor
                     Residuals = residuals,
                     Count = k
                 };
-                return result;
             }
             catch (InvalidOperationException)
             {

@@ -124,8 +124,7 @@ namespace LORVAVEX.Common.StudentGroupingControl
         static bool IsInDesignMode()
         {
             DependencyProperty prop = DesignerProperties.IsInDesignModeProperty;
-            bool isDesignMode = (bool)DependencyPropertyDescriptor.FromProperty(prop, typeof(FrameworkElement)).Metadata.DefaultValue;
-            return isDesignMode;
+            return (bool)DependencyPropertyDescriptor.FromProperty(prop, typeof(FrameworkElement)).Metadata.DefaultValue;
         }
 
         private void OnAddSource()

@@ -28,7 +28,7 @@ namespace LORVAVEX.Common.StudentGroupingControl
                 // Panels that are neither table nor graph models, and models without a grouping
                 // model, are left unchanged.
                 if (accumulator != null)
-                    foreach (SourceStudentGroup studentGroup in accumulator.Sources.OfType<SourceStudentGroup>().Select(studentGroup => studentGroup))
+                    foreach (SourceStudentGroup studentGroup in accumulator.Sources.OfType<SourceStudentGroup>())
                         studentGroup.Students = studentGroup.Source.AllStudents;
             }
             // The same project instance is returned, modified in place.

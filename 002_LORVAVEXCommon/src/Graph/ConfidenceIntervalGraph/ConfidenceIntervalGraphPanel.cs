@@ -172,7 +172,7 @@ namespace LORVAVEX.Common.Graph.ConfidenceIntervalGraph
 			// second pass, so values come out the same whatever the order of the scores.
 			foreach( var v in raws )
 			{
-				var x = (double) v;
+				var x = v;
 				++j;
 				var delta = x - mean;
 				mean = mean + (delta / j);

@@ -541,10 +541,9 @@ namespace LORVAVEX.Common.Graph.DispersionGraph
 
             foreach (int year in sourceYears)
             {
-                int year1 = year;
                 // Missing exit and entry models are dropped.
-                var gimModels = sts.Select(st => GetExit10015Model(year1, st)).Where(model => model != null).ToList();
-                var spModels = sts.Select(st => GetEntry10015Model(year1, st)).Where(model => model != null).ToList();
+                var gimModels = sts.Select(st => GetExit10015Model(year, st)).Where(model => model != null).ToList();
+                var spModels = sts.Select(st => GetEntry10015Model(year, st)).Where(model => model != null).ToList();
 
                 if (gimModels.Any() && spModels.Any())
                 {

@@ -308,8 +308,7 @@ namespace LORVAVEX.Common.Graph.ResidualDistributionGraph
             // optional "10015." + year. It must match the name under which the registry stores the
             // model.
             var modelName = prefix + "residuals." + SelectedExam.ID + "." + mathType + scaleType + countryYear;
-            var model = _modelRegistry.Get<double[][]>(modelName);
-            return model;
+            return _modelRegistry.Get<double[][]>(modelName);
         }
 
         private GraphMetadata InferGraphMetadata(List<IList<double>> residualLists, LORVAVEXProcessor lorvavexProcessor)

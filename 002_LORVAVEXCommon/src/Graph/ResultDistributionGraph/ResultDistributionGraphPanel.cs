@@ -75,8 +75,7 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 			if (scores.Count != analyzedGroup.Students.Count())
 				GenerateNoGimResultIssue(analyzedGroup);
 
-			IEnumerable<double> predictedGimValuesEnum = from s in analyzedGroup.Students select LORVAVEXProcessor.PredictedScore(s, SelectedExam, "100/15", analyzedGroup) into score where score != null select (double)score;
-			var predictedGimValues = predictedGimValuesEnum.ToList();
+			var predictedGimValues = (from s in analyzedGroup.Students select LORVAVEXProcessor.PredictedScore(s, SelectedExam, "100/15", analyzedGroup) into score where score != null select (double)score).ToList();
 			// Nothing is drawn when no student has a predicted score. This also keeps the
 			// predicted curve's density calculation from dividing by zero.
 			if (!predictedGimValues.Any())
@@ -96,12 +95,12 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 				else
 					mData.Ymax = AutoScaleSelected ? mData.YMaxPredicted : MaxAxisY;
 
-				double avgPredictedScore = (from predictedScores in predictedGimValues select predictedScores).Average();
+				double avgPredictedScore = predictedGimValues.Average();
 
 				RenderAvgLine(Chart, mData, false, avgPredictedScore, cycler.BrushColours);
 				if (scores.Any())
 				{
-					double avgActualScore = (from scoresGym in scores select scoresGym).Average();
+					double avgActualScore = scores.Average();
 					RenderAvgLine(Chart, mData, true, avgActualScore, cycler.BrushColours);
 				}
 			}

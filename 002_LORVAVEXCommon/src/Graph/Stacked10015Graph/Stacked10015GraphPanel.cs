@@ -172,7 +172,7 @@ namespace LORVAVEX.Common.Graph.Stacked10015Graph
             // Only one family of series (bands or stanines) is on the chart at a time; the series
             // objects are kept and reused.
             Chart.Series.Clear();
-            ((System.Windows.UIElement) Chart).SnapsToDevicePixels = true;
+            Chart.SnapsToDevicePixels = true;
             
             if (((Model)Data).UseStanines)
             {
