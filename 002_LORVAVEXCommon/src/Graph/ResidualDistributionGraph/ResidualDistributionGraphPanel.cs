@@ -341,7 +341,7 @@ namespace LORVAVEX.Common.Graph.ResidualDistributionGraph
                             // The step divides the range into 99 intervals, so j = 0 lands on Xmin
                             // and j = 99 on Xmax. For example, from -40 to 40 the step is 80 / 99
                             // ≈ 0.81.
-                            var value = mData.Xmin + j*((mData.Xmax - mData.Xmin)/((double) 99));
+                            var value = mData.Xmin + j*((mData.Xmax - mData.Xmin)/(PointCount - 1.0));
                             return new CustomDataSeries()
                             {
                                 Id = j.ToString(CultureInfo.InvariantCulture),

@@ -276,7 +276,7 @@ namespace LORVAVEX.Common.Graph.ResultDistributionGraph
 				{
 					// For example, with Xmin 60 and Xmax 150 the step is 0.45, so j = 200 gives
 					// exactly 150.
-					double xScore = mData.Xmin + j * ((mData.Xmax - mData.Xmin) / 200.0);
+					double xScore = mData.Xmin + j * ((mData.Xmax - mData.Xmin) / (PointCount - 1));
 					return new CustomDataSeries
 					{
 						Id = j.ToString(CultureInfo.InvariantCulture),

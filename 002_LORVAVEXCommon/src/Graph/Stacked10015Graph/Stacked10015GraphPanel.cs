@@ -52,7 +52,7 @@ namespace LORVAVEX.Common.Graph.Stacked10015Graph
         /// Upper edges of stanines 1-8, 7.5 points apart around the mean of 100; stanine 9 has no
         /// upper edge. A score of 88.75 lands in stanine 4, since each edge is exclusive.
         /// </summary>
-        private static readonly double[] StanineBoundaries = new[] { 73.75, 81.25, 88.75, 96.25, 103.75, 111.25, 118.75, 126.25 };
+        private static readonly double[] StanineBoundaries = new[] { 73.75, 81.25, LowBoundary, 96.25, 103.75, HighBoundary, 118.75, 126.25 };
         #region Poperties
 
         /// <summary>
