@@ -24,7 +24,7 @@ namespace LORVAVEX.Common.DynamicGrid
 
 			data = clipboard.GetData(DataFormats.CommaSeparatedValue);
 
-			string dataString = data as string;  // When copying from Excel, CommaSeperateValue uses string
+			string dataString = data as string;  // When copying from Excel, CommaSeparatedValue uses string
 
 			// When copying data from the DynamicGrid, CommaSeparatedValue uses MemoryStream
 			if ((dataString == null) && (data is MemoryStream))
