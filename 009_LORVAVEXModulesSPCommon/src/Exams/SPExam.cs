@@ -33,9 +33,9 @@ namespace LORVAVEX.Modules.SP.Common.Exams
             if (student.SchoolYear.EndYear - spYear == School.GetCurriculumDuration(student.School.Type) + 1)
                 key += ".sp" + spYear;
 
-            var mr = ServiceLocator.Current.GetInstance<IModelRegistry>();
-            if (!mr.Exists(key)) return -1;
-            return mr.Get<double[]>(key).Length - 1;
+            var modelRegistry = ServiceLocator.Current.GetInstance<IModelRegistry>();
+            if (!modelRegistry.Exists(key)) return -1;
+            return modelRegistry.Get<double[]>(key).Length - 1;
         }
     }
 }

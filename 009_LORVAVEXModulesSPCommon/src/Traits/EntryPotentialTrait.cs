@@ -46,13 +46,13 @@ namespace LORVAVEX.Modules.SP.Common.Traits
 		/// </summary>
 		public object GetValue(Student student)
 		{
-			var scoreInPercent =
+			var score10015 =
 				student.NumericTrait("sp.score@100/15");
-			if (scoreInPercent < LowBoundary && scoreInPercent != null)
+			if (score10015 < LowBoundary && score10015 != null)
 				return PotentialEnum.Low;
 			
-			scoreInPercent = student.NumericTrait("sp.score@100/15");
-			if (scoreInPercent > HighBoundary && scoreInPercent != null)
+			score10015 = student.NumericTrait("sp.score@100/15");
+			if (score10015 > HighBoundary && score10015 != null)
 				return PotentialEnum.High;
 			
 			return PotentialEnum.Medium;

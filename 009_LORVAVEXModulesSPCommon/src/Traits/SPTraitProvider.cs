@@ -48,26 +48,26 @@ namespace LORVAVEX.Modules.SP.Common.Traits
 		private void Init()
 		{
 			var yearTrait = StaticTrait.CreateIntTrait( "gim.sp_year", Resources.SPTraitProvider_Init_Rok_pisania_sprawdzianu, null, null);
-			var dysTrait = StaticTrait.CreateYesNoTrait("sp.dyslexia", Resources.SPTraitProvider_Init_Dysleksja__SP_, Resources.SPTraitProvider_Init_Dysleksja__SP_, Resources.SPTraitProvider_Init_Brak_dysleksji__SP_);
+			var dyslexiaTrait = StaticTrait.CreateYesNoTrait("sp.dyslexia", Resources.SPTraitProvider_Init_Dysleksja__SP_, Resources.SPTraitProvider_Init_Dysleksja__SP_, Resources.SPTraitProvider_Init_Brak_dysleksji__SP_);
 			// The same instance is listed as a trait and used by a grouping, so both refer to one
 			// trait.
-			var dyslexiaTrait = new DynamicTraitDecorator(yearTrait, DefaultStartYear);
+			var decoratedYearTrait = new DynamicTraitDecorator(yearTrait, DefaultStartYear);
 			_traits = new List<ITrait>
 			{
-				dyslexiaTrait,
+				decoratedYearTrait,
                 
                 new EntryPotentialTrait(),	
 				
-                dysTrait,
+                dyslexiaTrait,
 			};
 
             _groupings = new List<IStudentGrouping>
 			{
-				new DistinctTraitGrouping(dyslexiaTrait),				
+				new DistinctTraitGrouping(decoratedYearTrait),				
 
                 new EntryPotentialGrouping(),
 
-                new DistinctTraitGrouping(dysTrait)
+                new DistinctTraitGrouping(dyslexiaTrait)
 			};
 		}
 
