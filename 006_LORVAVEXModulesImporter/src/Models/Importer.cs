@@ -586,27 +586,26 @@ namespace LORVAVEX.Modules.Importer.Models
 
                         var studentsXForm = new List<Student>(sourceClass.Students);
 
-                        // Despite its name, sourceStudent is a student already in the destination
-                        // class. It is matched to an incoming student by student code, or by
+                        // destinationStudent is matched to an incoming student by student code, or by
                         // 'common.lp' when it has no code. SingleOrDefault throws if two incoming
                         // students share the value.
-                        foreach (var sourceStudent in matchedClass.Students)
+                        foreach (var destinationStudent in matchedClass.Students)
                         {
-                            var sourceStudentCodeVal = sourceStudent["common.student_code"];
-                            var sourceStudentLpVal = sourceStudent["common.lp"];
+                            var destinationStudentCodeVal = destinationStudent["common.student_code"];
+                            var destinationStudentLpVal = destinationStudent["common.lp"];
 
                             string matchTrait = null;
                             string matchValue = null;
 
-                            if (sourceStudentCodeVal != null)
+                            if (destinationStudentCodeVal != null)
                             {
                                 matchTrait = "common.student_code";
-                                matchValue = sourceStudentCodeVal.ToString();
+                                matchValue = destinationStudentCodeVal.ToString();
                             }
-                            else if (sourceStudentLpVal != null)
+                            else if (destinationStudentLpVal != null)
                             {
                                 matchTrait = "common.lp";
-                                matchValue = sourceStudentLpVal.ToString();
+                                matchValue = destinationStudentLpVal.ToString();
                             }
                             else
                             { continue; }
@@ -617,7 +616,7 @@ namespace LORVAVEX.Modules.Importer.Models
 
                             if (match != null)
                             {
-                                Merge(match, sourceStudent);
+                                Merge(match, destinationStudent);
                                 // Matched incoming students are removed from the list, so only
                                 // students not already in the class are moved in below.
                                 studentsXForm.Remove(match);
@@ -707,7 +706,7 @@ namespace LORVAVEX.Modules.Importer.Models
         {
             var student = new Student(c);
 
-            foreach (var tv in traits.Zip(values, (t, v) => new ar<IStaticTrait, object>(t, v))) {
+            foreach (var tv in traits.Zip(values, (t, v) => new TraitValue<IStaticTrait, object>(t, v))) {
                 // Importer traits and empty cells are skipped. A value that cannot be converted is
                 // stored as null rather than failing the row.
                 if(!isNullOrNothingTrait(tv.Trait) && !isImporterTrait(tv.Trait) && !string.IsNullOrWhiteSpace(tv.Value.ToString())) {
@@ -784,7 +783,7 @@ namespace LORVAVEX.Modules.Importer.Models
 
             if (this._pullClassFromGrid)
             {
-                var traitsAndValues = traits.Zip(values, (t, v) => new ar<IStaticTrait, object>(t, v)).ToList();
+                var traitsAndValues = traits.Zip(values, (t, v) => new TraitValue<IStaticTrait, object>(t, v)).ToList();
                 var tvClassSymbol = traitsAndValues.FirstOrDefault(tv => tv.Trait == ImporterTraits.ClassSymbol || 
                     (tv.Trait != null && tv.Trait.ID == Resources.StudentCodeTraitID));
 
@@ -816,7 +815,7 @@ namespace LORVAVEX.Modules.Importer.Models
 
         private void AddOne(School school, IList<IStaticTrait> traits, IList<object> values) {
 
-            var colVals = traits.Zip(values, (t, v) => new ar<IStaticTrait, object>(t, v)).ToList();
+            var colVals = traits.Zip(values, (t, v) => new TraitValue<IStaticTrait, object>(t, v)).ToList();
 
             int lookupYear;
             if (this._pullYearFromGrid)
@@ -839,7 +838,7 @@ namespace LORVAVEX.Modules.Importer.Models
 
         private void AddOne(Project project, IList<IStaticTrait> traits, IList<object> values)
         {
-            var tv = traits.Zip(values, (t, v) => new ar<IStaticTrait, object>(t, v)).ToList();
+            var tv = traits.Zip(values, (t, v) => new TraitValue<IStaticTrait, object>(t, v)).ToList();
 
             School school;
 
@@ -922,7 +921,7 @@ namespace LORVAVEX.Modules.Importer.Models
 
         private string GetSchoolTypeSuggestion(IList<IStaticTrait> traits, IList<object> values)
         {
-            var tv = traits.Zip(values, (t, v) => new ar<IStaticTrait, object>(t, v)).ToList();
+            var tv = traits.Zip(values, (t, v) => new TraitValue<IStaticTrait, object>(t, v)).ToList();
 
             // The cell text is resolved to a trait ID through HardcodedMappingSuggestions. If no
             // column is mapped to the school type, FirstOrDefault returns null and .Value throws.

@@ -1169,17 +1169,17 @@ namespace LORVAVEX.Modules.Importer.ViewModels
                     // Combined-sheet parts (gmp/gh) together with split parts and no school-year
                     // column cannot be imported. In that case the user is told on the UI thread
                     // and the source is canceled, so ImportFinished is not raised.
-                    var jsonSchoolDivParts = new[] { "gim.score.gmp@raw", "gim.score.gmp@percent", "gim.score.gh@raw", "gim.score.gh@percent" };
-                    var jsonMmaDivParts = new[] { "gim.score.gm-p@raw", "gim.score.gm-p@percent", "gim.score.gm-m@raw", "gim.score.gm-m@percent",
+                    var combinedPartTraitIds = new[] { "gim.score.gmp@raw", "gim.score.gmp@percent", "gim.score.gh@raw", "gim.score.gh@percent" };
+                    var splitPartTraitIds = new[] { "gim.score.gm-p@raw", "gim.score.gm-p@percent", "gim.score.gm-m@raw", "gim.score.gm-m@percent",
                                                     "gim.score.gh-h@raw", "gim.score.gh-h@percent", "gim.score.gh-p@raw", "gim.score.gh-p@percent"};
                     var schoolYearTraits = new[] { "common.importer.school_year" };
                     var selectedTraits =
                         ImportConfiguration.ColumnMapping.Values.Where(v => v.SelectedTrait != null)
                             .Select(v => v.SelectedTrait.ID).ToList();
-                    var schoolDivAny = jsonSchoolDivParts.Any(selectedTraits.Contains);
-                    var mmaDivAny = jsonMmaDivParts.Any(selectedTraits.Contains);
+                    var combinedPartsMapped = combinedPartTraitIds.Any(selectedTraits.Contains);
+                    var splitPartsMapped = splitPartTraitIds.Any(selectedTraits.Contains);
                     var yearFromTraits = schoolYearTraits.Any(selectedTraits.Contains);
-                    if (schoolDivAny && (mmaDivAny && !yearFromTraits))
+                    if (combinedPartsMapped && (splitPartsMapped && !yearFromTraits))
                     {
                         Task.Factory.StartNew(() => MessageBox.Show(Resources.ImportViewModel_DoImport_czastkowe_arkusze,
                             Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Exclamation),

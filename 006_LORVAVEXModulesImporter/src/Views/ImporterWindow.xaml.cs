@@ -132,13 +132,13 @@ namespace LORVAVEX.Modules.Importer.Views
             {
                 // The low 16 bits of the HRESULT hold the Win32 code; 32 and 33 select the
                 // dedicated message, any other IO failure the generic read error.
-                const int activityCodeError = 32;
-                const int fileCodeError = 33;
+                const int ErrorSharingViolation = 32;
+                const int ErrorLockViolation = 33;
 
                 // Lower order int representation of (nHResult 32 and 33)
                 int hresult = System.Runtime.InteropServices.Marshal.GetHRForException(ex) & 0xffff;
 
-                if (hresult == activityCodeError || hresult == fileCodeError)
+                if (hresult == ErrorSharingViolation || hresult == ErrorLockViolation)
                 {
                     MessageBox.Show(this, Properties.Resources.Importer_AddAll_Problem_z_odczytem_pliku_, Properties.Resources.ImporterWindow_OpenImportFile_Błąd_importu, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }

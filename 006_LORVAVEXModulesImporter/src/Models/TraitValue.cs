@@ -3,9 +3,9 @@ namespace LORVAVEX.Modules.Importer.Models
     /// <summary>
     /// A read-only pair of a trait and the cell value read for it.
     /// </summary>
-    internal class ar<T1, T2>
+    internal class TraitValue<T1, T2>
     {
-        public ar(T1 trait, T2 value)
+        public TraitValue(T1 trait, T2 value)
         {
             Trait = trait;
             Value = value;
