@@ -276,7 +276,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
 
         private void ChangeImportEnabled()
         {
-            // NotSchool and year 0 are the "choose" placeholders. Each is acceptable only when
+            // SchoolType.Unknown and year 0 are the "choose" placeholders. Each is acceptable only when
             // that value comes from a mapped column instead.
             IsImportEnabled = (_selectedSchoolType != SchoolType.Unknown || ImportingMultipleSchoolTypes) &&
                               (_selectedSchoolYear != 0 || ImportingMultipleSchoolYears);
@@ -540,7 +540,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
             AvailableTraits.Insert(0, NothingTrait);
             SchoolTypeEnabled = true;
             IsImportEnabled = false;
-            // CreateSchoolList yields four entries, so this selects NotSchool. Setting the type
+            // CreateSchoolList yields four entries, so this selects SchoolType.Unknown. Setting the type
             // also fills the year list.
             SelectedSchoolType = AvailableSchoolTypes.Count > 2
                 ? AvailableSchoolTypes.Select(s => s.Value).First()
@@ -549,7 +549,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
 
         private ObservableCollection<AliasedItem<SchoolType>> CreateSchoolList()
         {
-            // NotSchool must stay first. First() picks the placeholder, and when only one real
+            // SchoolType.Unknown must stay first. First() picks the placeholder, and when only one real
             // type remains Last() picks that type.
             return new ObservableCollection<AliasedItem<SchoolType>>
             {
@@ -704,7 +704,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
         {
             var modelRegistry = ServiceLocator.Current.GetInstance<IModelRegistry>();
             var availableSchoolTypes = new List<SchoolType>();
-            // For NotSchool, years for every listed type are offered, including the placeholder
+            // For SchoolType.Unknown, years for every listed type are offered, including the placeholder
             // type itself.
             if (SelectedSchoolType == SchoolType.Unknown)
             {
@@ -855,7 +855,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
 
             // A count of 2 means the placeholder plus one real type, so that type is selected. If
             // the current type was removed, the selection falls back to the first entry, the
-            // NotSchool placeholder.
+            // SchoolType.Unknown placeholder.
             if (AvailableSchoolTypes.Count == 2)
             {
                 SelectedSchoolType = AvailableSchoolTypes.Select(s => s.Value).Last();
@@ -922,8 +922,8 @@ namespace LORVAVEX.Modules.Importer.ViewModels
                 SchoolTraitSelection = null;
             }
 
-            // Mapping a school type column forces JuniorHighSchool. Unmapping it drops back to the
-            // NotSchool placeholder.
+            // Mapping a school type column forces SchoolType.Gimnazjum. Unmapping it drops back to the
+            // SchoolType.Unknown placeholder.
             if (selection.SelectedTrait.ID == Resources.ClassTypeTrait_ClassTypeTrait_Typ_szkoły ||
                 selection.SelectedTrait.ID == Resources.ClassTypeTrait_ClassTypeTrait_Typ_szkołyID)
             {
