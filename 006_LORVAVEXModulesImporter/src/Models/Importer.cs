@@ -519,9 +519,7 @@ namespace LORVAVEX.Modules.Importer.Models
 
         bool? HandleRedundantDataMessageBox(string msg)
         {
-            var result = ShowAlertMessageBox(msg);
-
-            return HandleMessageBoxResult(result);
+            return HandleMessageBoxResult(ShowAlertMessageBox(msg));
         }
 
         /// <summary>
@@ -988,8 +986,7 @@ namespace LORVAVEX.Modules.Importer.Models
 
             public IEnumerable<T> Intersect(IEnumerable<T> a, IEnumerable<T> b, IEqualityComparer<T> pred)
             {
-                var xform = a.Intersect(b, pred);
-                return xform;
+                return a.Intersect(b, pred);
             }
         }
     }

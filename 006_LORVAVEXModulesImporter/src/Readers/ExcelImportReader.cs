@@ -111,8 +111,7 @@ namespace LORVAVEX.Modules.Importer.Readers
         {
             OpenFile();
             // Returns null when no sheet has exactly this name, so GetColumnNames then throws.
-            DataTable table = _reader.AsDataSet().Tables.Cast<DataTable>().FirstOrDefault(table1 => table1.TableName.Equals(dataset));
-            return table;
+            return _reader.AsDataSet().Tables.Cast<DataTable>().FirstOrDefault(table1 => table1.TableName.Equals(dataset));
         }
 
         public DataSet AsDataSet()

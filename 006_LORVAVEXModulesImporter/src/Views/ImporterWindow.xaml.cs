@@ -39,8 +39,7 @@ namespace LORVAVEX.Modules.Importer.Views
                 {
                     // The "[name]" path indexes the DataRowView by column name; a plain path would
                     // treat dots in the name as property steps.
-                    var dgTc = new DataGridTextColumn { Header = column.ColumnName, Binding = new Binding($"[{column.ColumnName}]") };
-                    previewData.Columns.Add(dgTc);
+                    previewData.Columns.Add(new DataGridTextColumn { Header = column.ColumnName, Binding = new Binding($"[{column.ColumnName}]") });
                 }
             });
 
