@@ -90,7 +90,7 @@ namespace LORVAVEX.Modules.LCManager
 			Instance = this;
 		}
 
-		private void OpenProjectFile(ProjectSavedMsg msg, string s)
+		private void OpenProjectFile(ProjectSavedMsg msg, string filePath)
 		{
 			// Reuse a dispatcher captured earlier; otherwise this call is on the UI thread and can
 			// capture it.
@@ -115,7 +115,7 @@ namespace LORVAVEX.Modules.LCManager
 
 			// Passing false for skipDirtyCheck, the dirty check has already run in the command
 			// handler.
-			Task.Factory.StartNew(() => OpenProjectPath(s, false, token));
+			Task.Factory.StartNew(() => OpenProjectPath(filePath, false, token));
 		}
 
 		public void Initialize()
@@ -125,13 +125,13 @@ namespace LORVAVEX.Modules.LCManager
 			// The handler is subscribed before the dirty check so that, on a null result, it runs
 			// after the save completes and removes itself; on true or false it is removed at once.
 			// Either way it cannot fire on a later save.
-			_applicationTasks.OpenProjectFile.RegisterCommand(new DelegateCommand<string>(s =>
+			_applicationTasks.OpenProjectFile.RegisterCommand(new DelegateCommand<string>(filePath =>
 			{
 				Action<ProjectSavedMsg> action = null;
 				action = x =>
 				{
 					_projectSavedEvent.Unsubscribe(action);
-					OpenProjectFile(x, s);
+					OpenProjectFile(x, filePath);
 				};
 				_projectSavedEvent.Subscribe(action);
 
@@ -148,7 +148,7 @@ namespace LORVAVEX.Modules.LCManager
 				}
 
 				_projectSavedEvent.Unsubscribe(action);
-				OpenProjectFile(null, s);
+				OpenProjectFile(null, filePath);
 			}));
 			// Save and Save As are enabled only while a project is loaded.
 			_applicationTasks.SaveProject.RegisterCommand(new DelegateCommand(() => SaveProject(false), () => _shellViewModel.Project != null));
@@ -445,11 +445,11 @@ namespace LORVAVEX.Modules.LCManager
 			}
 
 			// Autosave writes to the per-user Autosave folder, never over the project file itself.
-			string tempFileName = isAutoSave ? GetAutosavePath() : _shellViewModel.Project.Filename;
+			string targetFileName = isAutoSave ? GetAutosavePath() : _shellViewModel.Project.Filename;
 
 			var task = Task.Factory.StartNew(() =>
 												 {
-													 bool saved = _projectPersistenceProvider.SaveToFile(_shellViewModel.Project, tempFileName, token, _dispatcher, isAutoSave);
+													 bool saved = _projectPersistenceProvider.SaveToFile(_shellViewModel.Project, targetFileName, token, _dispatcher, isAutoSave);
 													 // DoAutosave stops the timer, and when it saves, the
 													 // timer is restarted only after the save has completed,
 													 // so two autosaves never overlap.
