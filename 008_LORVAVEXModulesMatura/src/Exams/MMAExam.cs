@@ -59,11 +59,11 @@ namespace LORVAVEX.Modules.Matura.Exams
         public override int GetMax(Student student)
         {
             int year = student.SchoolYear.EndYear;
-            var mrs = ServiceLocator.Current.GetInstance<IModelRegistry>();
-            if (!mrs.Exists("mat.mma.L.100/15." + year)) return -1;
+            var modelRegistry = ServiceLocator.Current.GetInstance<IModelRegistry>();
+            if (!modelRegistry.Exists("mat.mma.L.100/15." + year)) return -1;
             // Scale entries are indexed by raw points, so a table with 101 entries covers 0 to 100
             // and gives a max of 100.
-            return mrs.Get<double[]>("mat.mma.L.100/15." + year).Length - 1;
+            return modelRegistry.Get<double[]>("mat.mma.L.100/15." + year).Length - 1;
         }
     }
 }
