@@ -36,8 +36,8 @@ namespace LORVAVEX.Modules.Matura.Traits
         public object GetValue(Student student)
         {
             return student["mat.score.mma-p@raw"] == null
-                       ? (object) MatExamLevelEnum.NotSpecified
-                       : student["mat.score.mma-r@raw"] == null ? (object) MatExamLevelEnum.Basic : MatExamLevelEnum.Expanded;
+                       ? MatExamLevelEnum.NotSpecified
+                       : student["mat.score.mma-r@raw"] == null ? MatExamLevelEnum.Basic : MatExamLevelEnum.Expanded;
         }
 
         /// <summary>
