@@ -35,17 +35,17 @@ namespace LORVAVEX.Modules.SP.OBUT.Exams
         /// </summary>
         public int GetMax(Student student)
         {
-            var i = student.SchoolYear.EndYear;
+            var year = student.SchoolYear.EndYear;
 
             var modelRegistery = ServiceLocator.Current.GetInstance<IModelRegistry>();
 
-            if (!modelRegistery.Exists("obut.max.obut-mat.raw." + i))
+            if (!modelRegistery.Exists("obut.max.obut-mat.raw." + year))
             {
                 return -1;
             }
 
             // Convert.ToInt32 rounds to the nearest integer, ties to even: 40.5 gives 40.
-            return Convert.ToInt32(modelRegistery.Get<double[]>("obut.max.obut-mat.raw." + i)[0]);
+            return Convert.ToInt32(modelRegistery.Get<double[]>("obut.max.obut-mat.raw." + year)[0]);
         }
 
         public int FromYear
