@@ -126,8 +126,7 @@ namespace LORVAVEX.Modules.SP.OBUT.Traits
                                               if (student.SchoolYear == null) return null;
                                               return 41;
                                           };
-            var trait = new VariableMaxIntTrait(id, name, true, max);
-            return trait;
+            return new VariableMaxIntTrait(id, name, true, max);
         }
     }
 }
