@@ -389,12 +389,12 @@ namespace LORVAVEX.Modules.Workspace
         {
             _analysisViewModel.AllPanels = _analysisViewModel.PanelsToBeDisplayed = _shell.Project.PanelModels;
 
-            if (_regionManager.Regions["WorkspaceRegion"].Views.Contains(_welcomePane))
+            if (_regionManager.Regions[RegionNames.WorkspaceRegion].Views.Contains(_welcomePane))
             {
-                _regionManager.Regions["WorkspaceRegion"].Remove(_welcomePane);
+                _regionManager.Regions[RegionNames.WorkspaceRegion].Remove(_welcomePane);
 
                 var workspace = ServiceLocator.Current.GetInstance<Workspace.Workspace>();
-                _regionManager.RegisterViewWithRegion("WorkspaceRegion", () => workspace);
+                _regionManager.RegisterViewWithRegion(RegionNames.WorkspaceRegion, () => workspace);
             }
         }
 
