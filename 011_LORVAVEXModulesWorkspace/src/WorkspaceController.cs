@@ -131,7 +131,7 @@ namespace LORVAVEX.Modules.Workspace
                         foreach (DocumentContent content in args.NewItems)
                         {
                             var guid = (Guid)content.Tag;
-                            project.OpenTabs.Add(new TabData { Guid = guid, FullTypeName = GetTabFullNameType(guid, content.Content) });
+                            project.OpenTabs.Add(new TabData { Guid = guid, FullTypeName = GetTabFullTypeName(guid, content.Content) });
                         }
                     }
 
@@ -156,7 +156,7 @@ namespace LORVAVEX.Modules.Workspace
                         foreach (var content in casted)
                         {
                             var guid = (Guid)content.Tag;
-                            project.OpenTabs.Add(new TabData { Guid = guid, FullTypeName = GetTabFullNameType(guid, content.Content) });
+                            project.OpenTabs.Add(new TabData { Guid = guid, FullTypeName = GetTabFullTypeName(guid, content.Content) });
                         }
                     }
                     break;
@@ -168,7 +168,7 @@ namespace LORVAVEX.Modules.Workspace
         /// control's type. This is because panel controls come from PanelInfo.CreateControl and can
         /// be of many types, and ReopenTabs looks panels up by Guid under this one type name.
         /// </summary>
-        private string GetTabFullNameType(Guid guid, object content)
+        private string GetTabFullTypeName(Guid guid, object content)
         {
             Project project = ServiceLocator.Current.GetInstance<IShellViewModel>().Project;
             if (project.PanelModels != null && project.PanelModels.Any(p => p.Guid == guid))
@@ -249,11 +249,11 @@ namespace LORVAVEX.Modules.Workspace
         /// </summary>
         void OnFullScreenOpened(FullScreenOpenedMsg fullScreenOpenedMsg)
         {
-            var panel = _workspaceViewModel.Tabs.FirstOrDefault(doc => doc.Tag.Equals(_analysisViewModel.Guid));
-            if (panel != null)
+            var analysisTab = _workspaceViewModel.Tabs.FirstOrDefault(doc => doc.Tag.Equals(_analysisViewModel.Guid));
+            if (analysisTab != null)
             {
-                var content = panel.Content;
-                panel.Content = null;
+                var content = analysisTab.Content;
+                analysisTab.Content = null;
                 FullScreenWindow = new MetroWindow
                                        {
                                            WindowState = WindowState.Maximized,
@@ -275,28 +275,28 @@ namespace LORVAVEX.Modules.Workspace
         /// </summary>
         void OnShowAnalysisOpened(ShowAnalysisOpeningMsg showAnalysisOpeningMsg)
         {
-            var panel = _workspaceViewModel.Tabs.FirstOrDefault(doc => doc.Tag.Equals(_analysisViewModel.Guid));
-            if (panel != null) panel.Close();
+            var analysisTab = _workspaceViewModel.Tabs.FirstOrDefault(doc => doc.Tag.Equals(_analysisViewModel.Guid));
+            if (analysisTab != null) analysisTab.Close();
 
             _analysisViewModel.IsInFullScreen = false;
             OpenTab(_analysisViewModel);
         }
 
-        bool OpenTabIfMatchAndRemoveFromCollection(IGuid doc, List<TabData> guids, TabData match)
+        bool OpenTabIfMatchAndRemoveFromCollection(IGuid doc, List<TabData> savedTabs, TabData match)
         {
             if (match.Guid == doc.Guid)
             {
                 OpenTab(doc);
-                guids.Remove(match);
+                savedTabs.Remove(match);
                 return true;
             }
             return false;
         }
 
-        void OpenAndRemoveFromCollection(IGuid doc, List<TabData> guids, TabData match)
+        void OpenAndRemoveFromCollection(IGuid doc, List<TabData> savedTabs, TabData match)
         {
             OpenTab(doc);
-            guids.Remove(match);
+            savedTabs.Remove(match);
         }
 
         /// <summary>
@@ -311,23 +311,23 @@ namespace LORVAVEX.Modules.Workspace
             // The saved list is copied before OpenTabs is cleared, because every OpenTab call
             // below adds a new tab. OnTabsChanged then writes the entry back into OpenTabs, so
             // clearing first stops each tab from being saved twice.
-            var guids = project.OpenTabs.ToList();
+            var savedTabs = project.OpenTabs.ToList();
             project.OpenTabs.Clear();
-            // The loop walks over a second copy because matched entries are removed from guids as
+            // The loop walks over a second copy because matched entries are removed from savedTabs as
             // it goes, and a list can't be changed while it is being enumerated.
-            foreach (TabData tab in guids.ToList())
+            foreach (TabData tab in savedTabs.ToList())
             {
-                if (guids.Count == 0) break;
+                if (savedTabs.Count == 0) break;
 
                 if (tab.FullTypeName == typeof (SchoolsDirectory).FullName || tab.FullTypeName == typeof(SchoolsView).FullName)
                 {
-                    OpenAndRemoveFromCollection(new SchoolsDirectory { Name = SchoolsName, Schools = project.Schools }, guids, tab);
+                    OpenAndRemoveFromCollection(new SchoolsDirectory { Name = SchoolsName, Schools = project.Schools }, savedTabs, tab);
                     continue;
                 }
 
                 if (tab.FullTypeName == typeof (PanelsDirectory).FullName || tab.FullTypeName == typeof(PanelsView).FullName)
                 {
-                    OpenAndRemoveFromCollection(new PanelsDirectory { Name = PanelsName, Panels = project.PanelModels }, guids, tab);
+                    OpenAndRemoveFromCollection(new PanelsDirectory { Name = PanelsName, Panels = project.PanelModels }, savedTabs, tab);
                     continue;
                 }
 
@@ -336,19 +336,19 @@ namespace LORVAVEX.Modules.Workspace
                     // Single throws when the saved Guid matches no panel model or matches more
                     // than one, so a saved panel tab must still exist in the project exactly once.
                     PanelModel panel = project.PanelModels.Single(x => x.Guid == tab.Guid);
-                    OpenTabIfMatchAndRemoveFromCollection(panel, guids, tab);
+                    OpenTabIfMatchAndRemoveFromCollection(panel, savedTabs, tab);
                     continue;
                 }
 
                 if (tab.FullTypeName == typeof (WelcomePaneViewModel).FullName || tab.FullTypeName == typeof(WelcomePane).FullName)
                 {
-                    OpenAndRemoveFromCollection(new WelcomePaneViewModel(), guids, tab);
+                    OpenAndRemoveFromCollection(new WelcomePaneViewModel(), savedTabs, tab);
                     continue;
                 }
 
                 if (tab.FullTypeName == typeof(ProjectViewModel).FullName || tab.FullTypeName == typeof(ProjectView).FullName)
                 {
-                    OpenAndRemoveFromCollection(new ProjectViewModel(project, _eventAggregator), guids, tab);
+                    OpenAndRemoveFromCollection(new ProjectViewModel(project, _eventAggregator), savedTabs, tab);
                     continue;
                 }
 
@@ -360,7 +360,7 @@ namespace LORVAVEX.Modules.Workspace
                         continue;
                     else
                     {
-                        OpenAndRemoveFromCollection(_analysisViewModel, guids, tab);
+                        OpenAndRemoveFromCollection(_analysisViewModel, savedTabs, tab);
                         continue;    
                     }
                 }
@@ -370,9 +370,9 @@ namespace LORVAVEX.Modules.Workspace
                 // OpenTabIfMatchAndRemoveFromCollection, so a match opens the tab and ends that
                 // level of the search, while a school that doesn't match is searched through its
                 // years and classes. All three loops have empty bodies.
-                for (int s = 0; s < project.Schools.Count && guids.Count > 0 && !OpenTabIfMatchAndRemoveFromCollection(project.Schools[s], guids, tab); s++)
-                    for (int sy = 0; sy < project.Schools[s].SchoolYears.Count && guids.Count > 0 && !OpenTabIfMatchAndRemoveFromCollection(project.Schools[s].SchoolYears[sy], guids, tab); sy++)
-                        for (int c = 0; c < project.Schools[s].SchoolYears[sy].Classes.Count && guids.Count > 0 && !OpenTabIfMatchAndRemoveFromCollection(project.Schools[s].SchoolYears[sy].Classes[c], guids, tab); c++) ;
+                for (int s = 0; s < project.Schools.Count && savedTabs.Count > 0 && !OpenTabIfMatchAndRemoveFromCollection(project.Schools[s], savedTabs, tab); s++)
+                    for (int sy = 0; sy < project.Schools[s].SchoolYears.Count && savedTabs.Count > 0 && !OpenTabIfMatchAndRemoveFromCollection(project.Schools[s].SchoolYears[sy], savedTabs, tab); sy++)
+                        for (int c = 0; c < project.Schools[s].SchoolYears[sy].Classes.Count && savedTabs.Count > 0 && !OpenTabIfMatchAndRemoveFromCollection(project.Schools[s].SchoolYears[sy].Classes[c], savedTabs, tab); c++) ;
             }
 
             // Reopening tabs raises OnTabsChanged, which marks the project dirty. Clearing the
@@ -407,7 +407,7 @@ namespace LORVAVEX.Modules.Workspace
         /// Every open tab is closed and the panel map is reset before the new project's tabs are
         /// restored. If the project has no saved tabs, the project overview is opened.
         /// </summary>
-        private void OnProjectCreated(ProjectCreatedMsg obj)
+        private void OnProjectCreated(ProjectCreatedMsg msg)
         {
             RegisterWorkspace();
             // The new project is already set on the shell, so the old tabs are closed without
@@ -419,10 +419,10 @@ namespace LORVAVEX.Modules.Workspace
             }
             _workspaceViewModel.Tabs.CollectionChanged += OnTabsChanged;
             _panels.Clear();
-            ReopenTabs(obj.Project);
-            if (obj.Project.OpenTabs.Count == 0)
+            ReopenTabs(msg.Project);
+            if (msg.Project.OpenTabs.Count == 0)
             {
-                OpenTab(new ProjectViewModel(obj.Project, _eventAggregator));
+                OpenTab(new ProjectViewModel(msg.Project, _eventAggregator));
             }
         }
 
@@ -726,11 +726,11 @@ namespace LORVAVEX.Modules.Workspace
 
             else if (document is SchoolsDirectory)
             {
-                var panelsView = _workspaceViewModel.Tabs.SingleOrDefault(x => x.Content.GetType() == typeof(SchoolsView));
-                if (panelsView != null)
+                var schoolsView = _workspaceViewModel.Tabs.SingleOrDefault(x => x.Content.GetType() == typeof(SchoolsView));
+                if (schoolsView != null)
                 {
-                    panelsView.Tag = document.Guid;
-                    panelsView.Activate();
+                    schoolsView.Tag = document.Guid;
+                    schoolsView.Activate();
                     return;
                 }
                 CreateSchoolsDirectoryView((SchoolsDirectory)document, documentContent);

@@ -36,8 +36,8 @@ namespace LORVAVEX.Modules.Workspace.Tree
             var eventAggregator = ServiceLocator.Current.GetInstance<Microsoft.Practices.Prism.Events.IEventAggregator>();
             // Creating or opening a project re-initializes the view model so the tree shows the
             // new project list.
-            eventAggregator.GetEvent<ProjectCreatedEvent>().Subscribe(x => FireInTheHole());
-			eventAggregator.GetEvent<ProjectOpenedEvent>().Subscribe(x => FireInTheHole());
+            eventAggregator.GetEvent<ProjectCreatedEvent>().Subscribe(x => RefreshTree());
+			eventAggregator.GetEvent<ProjectOpenedEvent>().Subscribe(x => RefreshTree());
 		}
 
 		#endregion
@@ -48,7 +48,7 @@ namespace LORVAVEX.Modules.Workspace.Tree
 		/// Runs when the edit box becomes enabled for renaming. It focuses the box and puts the
 		/// caret after the last character.
 		/// </summary>
-		private void TextBoxIsVisibleChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
+		private void TextBoxIsEnabledChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
 		{
 			var textBox = sender as TextBox;
 
@@ -90,12 +90,12 @@ namespace LORVAVEX.Modules.Workspace.Tree
 			e.Handled = true;
 		}
 
-		public void FireInTheHole()
+		public void RefreshTree()
 		{
 			ViewModel.Initialize();
 		}
 
-		private void EventSetter_OnHandler(object sender, MouseButtonEventArgs e)
+		private void TreeViewItemMouseDoubleClick(object sender, MouseButtonEventArgs e)
 		{
 			// Group nodes are skipped and the event is not marked handled, so the default
 			// double-click behaviour still expands or collapses them.
@@ -105,12 +105,12 @@ namespace LORVAVEX.Modules.Workspace.Tree
 			// Handled is set before the type check, so leaf items without IGuid also swallow the
 			// double-click.
 			e.Handled = true;
-			var pmodel =  Projekty.SelectedItem as IGuid;
+			var document =  Projekty.SelectedItem as IGuid;
 
-			if (pmodel == null)
+			if (document == null)
 				return;
 
-			ViewModel.OpenDocument.Execute(pmodel);
+			ViewModel.OpenDocument.Execute(document);
 		}
 		#endregion
 	}

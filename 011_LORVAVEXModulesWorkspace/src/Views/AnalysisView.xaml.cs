@@ -185,7 +185,7 @@ namespace LORVAVEX.Modules.Workspace.Views
             RefocusNavigation();
         }
 
-        private void UIElement_OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
+        private void ListScrollViewer_OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
             var sv = (ScrollViewer)sender;
             // Delta is positive when the wheel turns up, so subtracting it scrolls the content up.
