@@ -39,8 +39,7 @@ namespace LORVAVEX.Modules.Workspace
 		/// <returns>Projects ordered by LastAccess from newest to oldest.</returns>
 		public static List<RecentProjectEntry> GetMRUProjects()
 		{
-			var projects = Load();
-			return projects;
+			return Load();
 		}
 
 		/// <summary>

@@ -377,8 +377,7 @@ namespace LORVAVEX.Modules.Workspace
 
             // Reopening tabs raises OnTabsChanged, which marks the project dirty. Clearing the
             // flag here means a project that was only loaded doesn't count as changed.
-            var shell = ServiceLocator.Current.GetInstance<IShellViewModel>();
-            shell.ProjectDirty = false;
+            ServiceLocator.Current.GetInstance<IShellViewModel>().ProjectDirty = false;
         }
 
         /// <summary>
@@ -505,8 +504,7 @@ namespace LORVAVEX.Modules.Workspace
             if (analysisTab != null && analysisTab.IsActiveDocument)
                 try
                 {
-                    var analysisGuid = (Guid)analysisTab.Tag;
-                    CloseTab(analysisGuid);
+                    CloseTab((Guid)analysisTab.Tag);
                     OpenTab(_analysisViewModel);
                 }
                 catch (Exception)
@@ -617,8 +615,7 @@ namespace LORVAVEX.Modules.Workspace
             // shows the new class.
             if (@class.IsCreationFromTree)
             {
-                IEnumerable<IStaticTrait> generateTraits = GenerateTraits(@class.SchoolYear.School.Type);
-                foreach (var staticTrait in generateTraits)
+                foreach (var staticTrait in GenerateTraits(@class.SchoolYear.School.Type))
                 {
                     @class.Traits.Add(staticTrait);
                 }
@@ -780,8 +777,7 @@ namespace LORVAVEX.Modules.Workspace
             if (!_panels.ContainsKey(guid))
                 return;
 
-            var documentContent = _panels[guid];
-            documentContent.Content = null;
+            _panels[guid].Content = null;
             _panels.Remove(guid);
         }
 

@@ -109,15 +109,13 @@ namespace LORVAVEX.Modules.Workspace.Version
 		/// </summary>
 		private static void CreateVersionInfo(string name, List<string> newFunctionalities, List<string> enhancements)
 		{
-			var temp = new VersionInfo
+			VersionInfos.Add(new VersionInfo
 			           	{
 			           		VersionName = name,
 			           		VersionTitle = string.Format(Resources.VersionInfoList_CreateVersionInfo_Nowości_w_wersji__0__, name),
 			           		NewFunctionalityList = newFunctionalities,
 			           		EnhancementList = enhancements
-			           	};
-
-			VersionInfos.Add(temp);
+			           	});
 		}
 
 		#endregion

@@ -247,9 +247,8 @@ namespace LORVAVEX.Modules.Workspace.Views
             AnalysisFlipView.ShowControlButtons();
             // Buttons come back in visual tree order and are taken to alternate previous and next.
             // Index 0 gets prev.png, index 1 gets next.png, index 2 gets prev.png again.
-            var visualChildren = this.FindVisualChildren<Button>(AnalysisFlipView);
             int index = 0;
-            foreach (System.Windows.Controls.Button child in visualChildren)
+            foreach (System.Windows.Controls.Button child in this.FindVisualChildren<Button>(AnalysisFlipView))
             {
                 string path = "";
                 if (index % 2 == 0)
@@ -257,8 +256,7 @@ namespace LORVAVEX.Modules.Workspace.Views
                 else
                     path = "pack://application:,,,/LORVAVEX;component/Resources/Images/next.png";
 
-                var img = new System.Windows.Controls.Image() { Source = new BitmapImage(new Uri(path)) };
-                child.Content = img;
+                child.Content = new System.Windows.Controls.Image() { Source = new BitmapImage(new Uri(path)) };
                 child.Height = 60;
                 child.Background = Brushes.Transparent;
                 index++;
