@@ -91,11 +91,11 @@ namespace LORVAVEX.Panels.Other
             // Update availability information according to selection
             // Availability information is important to provide information about
             // measures that are currently not available according to changed selection
-            foreach (object o in measures)
+            foreach (object item in measures)
             {
-                if (o is MeasureSelection)
+                if (item is MeasureSelection)
                 {
-                    var ms = o as MeasureSelection;
+                    var ms = item as MeasureSelection;
                     // If either list is null or empty, nothing filters and every measure counts as
                     // available. Otherwise a measure is available when any type-and-year pair
                     // allows it, so two types and three years give six pairs to check.
@@ -109,14 +109,14 @@ namespace LORVAVEX.Panels.Other
                         ms.Available = true;
                 }
 
-                if (!(o is MeasureCategory)) continue;
+                if (!(item is MeasureCategory)) continue;
 
-                var g = o as MeasureCategory;
+                var category = item as MeasureCategory;
                 // Children are updated first because the category's flag is derived from theirs.
-                UpdateMeasureAvailability(schoolTypes, schoolYears, g.NestedMeasures);
+                UpdateMeasureAvailability(schoolTypes, schoolYears, category.NestedMeasures);
                 // A category is available when at least one nested item is. An empty category, or
                 // one holding only other object types, is unavailable.
-                g.Available = g.NestedMeasures.Any(nm =>
+                category.Available = category.NestedMeasures.Any(nm =>
                     {
                         var ms = nm as MeasureSelection;
                         if (ms != null)
@@ -160,7 +160,7 @@ namespace LORVAVEX.Panels.Other
 
             // Start from the bottom - insert leaf nodes into "trait" groups
             // and place others in the root list
-            var rootList = new List<object>();
+            var rootMeasures = new List<object>();
 
             foreach (var measureSelection in availableMeasures)
             {
@@ -174,16 +174,16 @@ namespace LORVAVEX.Panels.Other
                 // If trait category has been found, insert leaf node into it, otherwise place in root
                 if (category != null)
                     category.NestedMeasures.Add(measureSelection);
-                else rootList.Add(measureSelection);
+                else rootMeasures.Add(measureSelection);
             }
 
             // Move up categories to the root list if they doesn't have closer parent
-            List<object> rl = availableTraitCategories.Cast<object>().ToList();
+            List<object> rootCategories = availableTraitCategories.Cast<object>().ToList();
             // The index advances only when nothing is removed, because RemoveAt shifts the next
             // candidate into slot i.
-            for (int i = 0; i < rl.Count;)
+            for (int i = 0; i < rootCategories.Count;)
             {
-                var candidate = rl[i];
+                var candidate = rootCategories[i];
                 // A category nests under the other category with the longest prefix of its ID, so
                 // "AB" goes under "A" instead of staying at the root.
                 var parent = (from x in availableTraitCategories
@@ -196,20 +196,20 @@ namespace LORVAVEX.Panels.Other
                 if (parent != null)
                 {
                     parent.NestedMeasures.Add(candidate);
-                    rl.RemoveAt(i);
+                    rootCategories.RemoveAt(i);
                 }
                 else ++i;
             }
 
             // Empty categories are removed first, so a category is flattened as the only one at
             // its level only after its empty siblings are gone.
-            RemoveEmptyCategories(rl);
+            RemoveEmptyCategories(rootCategories);
             // Only the category list is passed, so a single top-level category is flattened even
             // when uncategorised measures sit beside it.
-            RemoveRedundantCategories(rl);
+            RemoveRedundantCategories(rootCategories);
             // Categories come first, then uncategorised measures. Assigning through the property
             // notifies the bound selector.
-            AvailableMeasures = Enumerable.Empty<object>().Concat(rl).Concat(rootList).ToList();
+            AvailableMeasures = Enumerable.Empty<object>().Concat(rootCategories).Concat(rootMeasures).ToList();
         }
 
         // Remove redundant categories that contains only single expando element

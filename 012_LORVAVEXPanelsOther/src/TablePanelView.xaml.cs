@@ -24,11 +24,11 @@ namespace LORVAVEX.Panels.Other
         /// <summary>
         /// DataContext must be a TablePanel, or the cast throws before the measure is added.
         /// </summary>
-        void OnMeasureSelected(object sender, IGroupMeasure selectedmeasure)
+        void OnMeasureSelected(object sender, IGroupMeasure selectedMeasure)
         {
             // notify the panel
             TablePanel tablepanel = (TablePanel)DataContext;
-            tablepanel.AddMeasure(selectedmeasure);
+            tablepanel.AddMeasure(selectedMeasure);
         }
 
         void RemoveButtonClick(object sender, RoutedEventArgs e)
