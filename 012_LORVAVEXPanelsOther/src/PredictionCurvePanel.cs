@@ -866,16 +866,14 @@ namespace LORVAVEX.Panels.Other
 
 			// On the 100/15 scale, the x values come from the entry model array and are indexed by
 			// the same positions as the scores. Otherwise the x values are the raw indexes.
-			var points = Scale10015Selected ? entry10015Model.ToList() : Enumerable.Range(0, scores.Length).Select(n => (double)n).ToList();
-			var xValues = points;
-			var yValues = scores;
+			var xValues = Scale10015Selected ? entry10015Model.ToList() : Enumerable.Range(0, scores.Length).Select(n => (double)n).ToList();
 
 			// The bounds use the full x and y arrays, trimmed flat ends included, and the y bounds
 			// include the group correction so the shifted curve fits inside the axes.
 			metadata.MaxX = Math.Max(metadata.MaxX, xValues.Max());
 			metadata.MinX = Math.Min(metadata.MinX, xValues.Min());
-			metadata.MaxY = Math.Max(metadata.MaxY, yValues.Max() + correction);
-			metadata.MinY = Math.Min(metadata.MinY, yValues.Min() + correction);
+			metadata.MaxY = Math.Max(metadata.MaxY, scores.Max() + correction);
+			metadata.MinY = Math.Min(metadata.MinY, scores.Min() + correction);
 
 			// Indexes run inclusively from the first to the last non-flat point.
 			for (int i = firstNonEqual; i <= firstNonEqualFromRight; i++)
@@ -886,7 +884,7 @@ namespace LORVAVEX.Panels.Other
 				series.DataPoints.Add(new DataPoint
 				{
 					XValue = xValues[i],
-					YValue = yValues[i] + correction,
+					YValue = scores[i] + correction,
 					ToolTipText = String.Format(Resources.PredictionCurvePanel_RenderPredictionCurve_, EntryExam.ShortName, SelectedExam.ShortName)
 				});
 			}

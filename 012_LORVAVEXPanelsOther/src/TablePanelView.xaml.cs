@@ -27,8 +27,7 @@ namespace LORVAVEX.Panels.Other
         void OnMeasureSelected(object sender, IGroupMeasure selectedMeasure)
         {
             // notify the panel
-            TablePanel tablepanel = (TablePanel)DataContext;
-            tablepanel.AddMeasure(selectedMeasure);
+            ((TablePanel)DataContext).AddMeasure(selectedMeasure);
         }
 
         void RemoveButtonClick(object sender, RoutedEventArgs e)
@@ -36,8 +35,7 @@ namespace LORVAVEX.Panels.Other
             // The remove button's Tag is bound to its row item. An item that is not an
             // IGroupMeasure reaches RemoveMeasure as null.
             IGroupMeasure measure = ((Button)sender).Tag as IGroupMeasure;
-            TablePanel tablepanel = (TablePanel)DataContext;
-            tablepanel.RemoveMeasure(measure);
+            ((TablePanel)DataContext).RemoveMeasure(measure);
         }
 
     }
