@@ -1,7 +1,7 @@
 // Stand-in for LORVAVEX's update server: a small HTTP server on 127.0.0.1 (TcpListener, so it needs no URL
 // reservation). POST /version answers the update check with the newest version it is given (plain text);
 // GET /patch/<version> serves the given patch file as an attachment with its file name and Content-Length.
-// Usage: UpdateServer <newest version> <patch file> [port]   (port 8731 by default, as in 001's Resources.resx)
+// Usage: UpdateServer <newest version> <patch file> [port]   (port 8731 by default, as in LORVAVEX's Resources.resx)
 using System;
 using System.IO;
 using System.Net;
