@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -436,8 +436,11 @@ namespace LORVAVEX.Common.Graph.Stacked10015Graph
                 case Exam.ExamLevel.Mat:
                     AvailableExams = ex;
                     break;
+                case Exam.ExamLevel.Undefined:
+                    // Without sources there is no level, so no exam is offered.
+                    AvailableExams = new List<Exam>();
+                    break;
                 default:
-                    // A level with no case here stops the panel from being built.
                     throw new ArgumentOutOfRangeException();
             }
 
