@@ -330,7 +330,6 @@ namespace LORVAVEX.Common.StudentGroupingControl
 			// sources or their students. Grouping types not listed here always pass.
 			var newGroupingsFromTraits = _traitRegistry.StudentGroupings
 				.Where(x => !(x is CommonTraits.SexGrouping) || uniqueTraits.Any(y => y.Name == "Płeć"))
-				.Where(x => !(x is ClassGrouping) || uniqueTraits.Any(y => y.Name == "Klasa"))
 				.ToList();
 
 			// This keeps the list non-empty, so the First() calls below and in OnSourcesChanged
