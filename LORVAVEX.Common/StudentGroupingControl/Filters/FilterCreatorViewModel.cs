@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.ComponentModel.Composition;
 using System.Linq;
 using LORVAVEX.Common.Converters;
 using LORVAVEX.Common.Helpers;
@@ -65,6 +66,16 @@ namespace LORVAVEX.Common.StudentGroupingControl.Filters
             // Sorting runs after the meta-traits are added, so they appear among the caller's
             // traits by ordinal name order rather than first.
             Traits.Sort((t1, t2) => string.CompareOrdinal(t1.Name, t2.Name));
+
+            // A meta trait loaded with a project has no values: the dialog's own trait of that ID
+            // takes its place with the filter's value, or none when these sources do not offer it.
+            var loadedMetaTrait = Filter.Trait as IFilterCreatorMetaTrait;
+            if (loadedMetaTrait != null && loadedMetaTrait.Values == null)
+            {
+                var value = Filter.ValueExact;
+                Filter.Trait = Traits.FirstOrDefault(t => t.ID == loadedMetaTrait.ID);
+                Filter.ValueExact = value;
+            }
         }
 
         public Filter Filter
@@ -216,6 +227,7 @@ namespace LORVAVEX.Common.StudentGroupingControl.Filters
             IEnumerable<object> Values { get; }
         }
 
+        [Export(typeof(IMetaTrait))]
         private class SchoolTrait : IDynamicTrait, IFilterCreatorMetaTrait 
         {
             public string[] Values { get; set; }
@@ -253,6 +265,7 @@ namespace LORVAVEX.Common.StudentGroupingControl.Filters
             }
         }
 
+        [Export(typeof(IMetaTrait))]
         private class SchoolYearTrait : IDynamicTrait, IFilterCreatorMetaTrait
         {
             public string Name
@@ -287,6 +300,7 @@ namespace LORVAVEX.Common.StudentGroupingControl.Filters
             }
         }
 
+        [Export(typeof(IMetaTrait))]
         private class ClassTrait : IDynamicTrait, IFilterCreatorMetaTrait
         {
             public string Name
