@@ -332,11 +332,10 @@ namespace LORVAVEX.Common.Graph.ConfidenceIntervalGraph
 			Chart.DataPointWidth = 5;
 			foreach (var barData in tempSeries)
 			{
+				var desc = TrimLabelDesc(barData.Description);
 				Brush pointColor;
-				// Here the brush is looked up by the full Text, whereas RenderBars trims the
-				// description at the first colon before the lookup.
-				if (GroupsAndBrushes.ContainsKey(barData.Text))
-					pointColor = GroupsAndBrushes[barData.Text];
+				if (GroupsAndBrushes.ContainsKey(desc))
+					pointColor = GroupsAndBrushes[desc];
 				else
 				{
 					Colors.MoveNext();
