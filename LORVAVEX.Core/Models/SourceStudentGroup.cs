@@ -4,8 +4,8 @@ using System.Runtime.Serialization;
 
 namespace LORVAVEX.Core.Models {
     /// <summary>
-    /// Only members marked DataMember are serialized. GuidName is not marked, so it is lost on a
-    /// round trip.
+    /// Only members marked DataMember are serialized. GuidName is optional, so older files
+    /// without it still load.
     /// </summary>
     [DataContract]
     public class SourceStudentGroup : IStudentGroup {
@@ -46,6 +46,7 @@ namespace LORVAVEX.Core.Models {
             }
         }
 
+        [DataMember(IsRequired = false)]
         public string GuidName {
             get {
                 return guidName;
