@@ -7,6 +7,9 @@ using System.Text;
 using System.Threading;
 using LORVAVEX.Common;
 using LORVAVEX.Common.Processor;
+using LORVAVEX.Common.StudentGroupingControl;
+using LORVAVEX.Common.StudentGroupingControl.Filters;
+using LORVAVEX.Core.Messages;
 using LORVAVEX.Core.Models;
 using LORVAVEX.Core.Models.Serialization;
 using LORVAVEX.Core.Models.Traits;
@@ -149,6 +152,41 @@ namespace LORVAVEX.Tests
             // Without a dialog service to tell the user, the error handler hands the error on.
             File.WriteAllText(file, "not a project");
             Assert.Throws<SerializationException>(() => new ProjectDataContractSerializer().LoadFromFile(file, CancellationToken.None));
+        }
+
+        [Fact]
+        public void SavedAnalysisOverAYearKeepsItsClassFilterAndItsSourcesGuidName()
+        {
+            var container = Compose();
+            var project = new Project("Projekt");
+            var year = new SchoolYear(new School(SchoolType.Gimnazjum, project, "Gimnazjum nr 1"), 2012);
+            foreach (var symbol in "AAB")
+                new Student(year.Classes.FirstOrDefault(c => c.Symbol == symbol) ?? new Class(year, symbol));
+            var info = container.GetExportedValues<IPanelProvider>().SelectMany(p => p.PanelInfos).First(i => i.ContextType == typeof(TablePanel.Model));
+            var panel = (TablePanel.Model)info.CreateContext();
+            project.PanelModels.Add(panel);
+            var viewModel = new StudentGroupingControlViewModel(panel.GroupingModel);
+            viewModel.AddSource(year);
+            Assert.Contains(viewModel.StudentGroupings, g => g is ModelGroups.ClassGrouping);
+            var classTrait = new FilterCreatorViewModel(new ITrait[0], new IStudentSource[] { year }).Traits.Single(t => t.ID == "filtercreator.class");
+            var classA = year.Classes[0].Label;
+            viewModel.AddFilter(new Filter(classTrait, Operation.EqualsTo, classA, false));
+            var guidName = ((SourceStudentGroup)panel.GroupingModel.Sources.Single()).GuidName;
+            Assert.NotNull(guidName);
+            var file = Path.Combine(_dir, "projekt.lvx");
+
+            Assert.True(new ProjectDataContractSerializer().SaveToFile(project, file, CancellationToken.None, null, false));
+            container.GetExportedValue<IEventAggregator>().GetEvent<ProjectOpeningEvent>().Publish(new ProjectOpeningMsg());
+            var opened = (TablePanel.Model)new ProjectDataContractSerializer().LoadFromFile(file, CancellationToken.None).PanelModels.Single();
+
+            var source = (SourceStudentGroup)opened.GroupingModel.Sources.Single();
+            Assert.Equal(guidName, source.GuidName);
+            var filter = (Filter)opened.GroupingModel.Filters.Single();
+            Assert.Equal(new[] { 'A', 'A' }, source.Students.Where(filter.Predicate).Select(s => s.Class.Symbol));
+            // Editing the loaded filter offers the sources' classes and keeps its value.
+            var editor = new FilterCreatorViewModel(new ITrait[0], new[] { source.Source }, (Filter)filter.Clone());
+            Assert.Equal(year.Classes.Select(c => c.Label), ((FilterCreatorViewModel.IFilterCreatorMetaTrait)editor.Trait).Values);
+            Assert.Equal(classA, editor.Value);
         }
     }
 }
