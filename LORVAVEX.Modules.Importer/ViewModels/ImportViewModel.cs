@@ -1124,6 +1124,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
         /// <param name="uiScheduler"></param>
         private bool DoImport(CancellationToken token, TaskScheduler uiScheduler)
         {
+            var notSelectedTraitsKeys = new List<string>();
             try
             {
                 // A maximum of 0 shows an indeterminate bar until the importer reports a real
@@ -1138,7 +1139,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
                 ImportConfiguration.SchoolType = SelectedSchoolType;
 
                 //usuwamy z mapowania te traity, które tak naprawdę NIE są wypełnione w pliku excela
-                var notSelectedTraitsKeys = ImportConfiguration.ColumnMapping.Where(kv => kv.Value.SelectedTrait != null &&
+                notSelectedTraitsKeys = ImportConfiguration.ColumnMapping.Where(kv => kv.Value.SelectedTrait != null &&
                     kv.Value.SelectedTrait.ID == NothingTrait.ID)
                    .Select(kv => kv.Key).ToList();
                 foreach (var key in notSelectedTraitsKeys)
@@ -1216,18 +1217,15 @@ namespace LORVAVEX.Modules.Importer.ViewModels
                     }, CancellationToken.None, TaskCreationOptions.None, uiScheduler);
                     return false;
                 }
-                finally
-                {
-                    foreach (var key in notSelectedTraitsKeys)
-                    {
-                        ImportConfiguration.ColumnMapping[key].SelectedTrait = NothingTrait;
-                    }
-                }
             }
             finally
             {
-                // Hides the bar on every exit, including the early validation return and
-                // exceptions.
+                foreach (var key in notSelectedTraitsKeys)
+                {
+                    ImportConfiguration.ColumnMapping[key].SelectedTrait = NothingTrait;
+                }
+                // Puts the left-out columns back and hides the bar on every exit, including the
+                // early validation return and exceptions.
                 EndProgress();
             }
         }
