@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
@@ -294,7 +295,12 @@ namespace LORVAVEX.Core.Models
             // construction and after loading.
             AllStudents = new ProjectStudentsView(this);
             PropertyChanged += (x, y) => ModelEvents.OnDataChanged(this, y);
-            Schools.CollectionChanged += (x, y) => ModelEvents.OnDataChanged(this, "Schools", y);
+            Schools.CollectionChanged += (x, y) =>
+            {
+                ModelEvents.OnDataChanged(this, "Schools", y);
+                // The student view sees no change of Schools itself, so it is told to reload.
+                ((ProjectStudentsView)AllStudents).ReportCollectionChanged(x, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            };
             // Changes to the chart list are published through the event aggregator rather than
             // ModelEvents. If no aggregator is returned, the change is ignored.
             PanelModels.CollectionChanged += (x, y) =>

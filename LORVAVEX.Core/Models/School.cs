@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
@@ -264,6 +265,14 @@ namespace LORVAVEX.Core.Models
             {
                 ModelEvents.OnDataChanged(this, "SchoolYears", y);
                 PropertyChanged(this, new PropertyChangedEventArgs("StudentCount"));
+                // The student views see no change of SchoolYears themselves, so this school's view
+                // and the project's view are told to reload.
+                var reset = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
+                ((SchoolStudentsView)AllStudents).ReportCollectionChanged(x, reset);
+                if (Project != null)
+                {
+                    ((ProjectStudentsView)Project.AllStudents).ReportCollectionChanged(x, reset);
+                }
 			};
             AllStudents.CollectionChanged += (x, y) =>
             {

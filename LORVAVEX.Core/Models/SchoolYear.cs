@@ -3,6 +3,7 @@ namespace LORVAVEX.Core.Models
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
+    using System.Collections.Specialized;
     using System.ComponentModel;
     using System.Globalization;
     using System.Linq;
@@ -236,6 +237,19 @@ namespace LORVAVEX.Core.Models
                 ModelEvents.OnDataChanged( this, "Classes", y );
                 PropertyChanged( this, new PropertyChangedEventArgs( "StudentCount" ) );
                 PropertyChanged( School, new PropertyChangedEventArgs( "StudentCount" ) );
+                // The student views see no change of Classes themselves, so this year's view and
+                // the views above it are told to reload.
+                var reset = new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Reset );
+                ( ( SchoolYearStudentsView )AllStudents ).ReportCollectionChanged( x, reset );
+                if( School == null )
+                {
+                    return;
+                }
+                ( ( SchoolStudentsView )School.AllStudents ).ReportCollectionChanged( x, reset );
+                if( Project != null )
+                {
+                    ( ( ProjectStudentsView )Project.AllStudents ).ReportCollectionChanged( x, reset );
+                }
             };
             AllStudents.CollectionChanged += ( x, y ) => PropertyChanged( this, new PropertyChangedEventArgs( "StudentCount" ) );
         }

@@ -155,6 +155,35 @@ namespace LORVAVEX.Tests
         }
 
         [Fact]
+        public void StudentViewsAnnounceAddedSchoolsAndRemovedClasses()
+        {
+            ComposeCore();
+            var project = new Project("P");
+            var year = new SchoolYear(new School(SchoolType.Gimnazjum, null, "S"), 2012);
+            var a = NewClass(year, 'A');
+            var b = NewClass(year, 'B');
+            NewStudent(a, 1);
+            NewStudent(b, 2);
+            NewStudent(b, 3);
+
+            var counts = new List<int>();
+            project.PropertyChanged += (s, e) => { if (e.PropertyName == "StudentCount") counts.Add(project.StudentCount); };
+            project.Schools.Add(year.School);
+            Assert.Equal(new[] { 3 }, counts);
+
+            var changes = 0;
+            year.AllStudents.CollectionChanged += (s, e) => changes++;
+            year.Classes.Remove(b);
+            Assert.Equal(1, changes);
+            Assert.Single(year.AllStudents);
+
+            year.School.AllStudents.CollectionChanged += (s, e) => changes++;
+            year.School.SchoolYears.Remove(year);
+            Assert.Equal(2, changes);
+            Assert.Empty(year.School.AllStudents);
+        }
+
+        [Fact]
         public void GroupingsSplitStudentsByClassAndByValue()
         {
             ComposeCore();
