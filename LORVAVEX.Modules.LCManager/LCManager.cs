@@ -348,10 +348,11 @@ namespace LORVAVEX.Modules.LCManager
 			_dispatcher.BeginInvoke((Action)(() => _progressWindowViewModel.Closed = true), DispatcherPriority.Background);
 
 			// A project restored from an autosave differs from its file on disk, so it is marked
-			// dirty and the user is asked to save it.
+			// dirty and the user is asked to save it. The mark is queued after ProjectOpenedEvent,
+			// whose handler clears the flag when it reopens the tabs.
 			if (autosaveOpenPath != null)
 			{
-				_shellViewModel.ProjectDirty = true;
+				_dispatcher.BeginInvoke((Action)(() => _shellViewModel.ProjectDirty = true));
 			}
 			else
 			{
