@@ -115,6 +115,11 @@ namespace LORVAVEX.Updater
             }
         }
 
+        public void CancelUpdate()
+        {
+            _downloadWorker.CancelAsync();
+        }
+
         /// <summary>
         /// Sprawdza w tle dostępność aktualizacji.
         /// </summary>

@@ -16,8 +16,9 @@ namespace LORVAVEX.Updater
 
     private void CancelClick(Object sender, RoutedEventArgs e)
     {
-      // Closes the dialog with a false result. This works only when the window was opened with
-      // ShowDialog.
+      // Cancels a running download, then closes the dialog with a false result. This works only
+      // when the window was opened with ShowDialog.
+      ((Updater)DataContext).CancelUpdate();
       this.DialogResult = false;
     }
 
