@@ -801,6 +801,7 @@ namespace LORVAVEX.Modules.Importer.ViewModels
             ClassTraitSelection = null;
             SchoolYearTraitSelection = null;
             SchoolTraitSelection = null;
+            SchoolTypeTraitSelection = null;
 
             if (PreviewDataSet == null)
                 return;
