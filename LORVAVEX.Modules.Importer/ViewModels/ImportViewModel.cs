@@ -1221,12 +1221,12 @@ namespace LORVAVEX.Modules.Importer.ViewModels
             }
             finally
             {
+                // Puts the left-out columns back and hides the bar on every exit, including the
+                // early validation return and exceptions.
                 foreach (var key in notSelectedTraitsKeys)
                 {
                     ImportConfiguration.ColumnMapping[key].SelectedTrait = NothingTrait;
                 }
-                // Puts the left-out columns back and hides the bar on every exit, including the
-                // early validation return and exceptions.
                 EndProgress();
             }
         }
