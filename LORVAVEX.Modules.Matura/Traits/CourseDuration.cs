@@ -70,7 +70,7 @@ namespace LORVAVEX.Modules.Matura.Traits
 
         public bool HasValueFor(Student student)
         {
-            return student.School == null || student.School.Type == SchoolType.Liceum || student.School.Type == SchoolType.Technikum;
+            return student.School != null && (student.School.Type == SchoolType.Liceum || student.School.Type == SchoolType.Technikum);
         }
 
         #endregion

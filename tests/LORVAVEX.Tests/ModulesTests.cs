@@ -204,6 +204,10 @@ namespace LORVAVEX.Tests
 
             Assert.Equal(GimCourseDuration.Normal, students[0]["gim.course_duration"]);
             Assert.Equal(GimCourseDuration.Extended, unscored["gim.course_duration"]);
+            // The Matura course duration is read from the school's type, so a student without a school has none.
+            var maturaDuration = new LORVAVEX.Modules.Matura.Traits.CourseDuration();
+            Assert.True(maturaDuration.HasValueFor(NewStudent(NewClass(SchoolType.Liceum, 2015))));
+            Assert.False(maturaDuration.HasValueFor(new Student()));
 
             Assert.Equal(35, unscored["gim.score.gmp@raw"]);
             Assert.Null(students[0]["gim.score.gmp@raw"]);
