@@ -171,7 +171,7 @@ namespace LORVAVEX.Modules.Importer.Readers
 				}
 
 				var cellValue = ReadCellValue(cellNode);
-				if (String.IsNullOrWhiteSpace(cellValue) && repeatedColumns > numberOfCellsInRow - 2)
+				if (String.IsNullOrWhiteSpace(cellValue) && repeatedColumns > numberOfCellsInRow - 2 && cellNode.NextSibling == null)
 				{
 					return;
 				}
@@ -221,7 +221,7 @@ namespace LORVAVEX.Modules.Importer.Readers
 			var numberOfEmptyHeaderNames = 0;
 			for (int i = 0; i < (table.Columns.Count - cellsInRowToSkip); i++)
 			{
-				if (!String.IsNullOrEmpty(columnNamesWithNullValues[i]))
+				if (i < columnNamesWithNullValues.Count && !String.IsNullOrEmpty(columnNamesWithNullValues[i]))
 				{
 					table.Columns[i].ColumnName = columnNamesWithNullValues[i];
 				}
@@ -279,7 +279,8 @@ namespace LORVAVEX.Modules.Importer.Readers
 			var rows = tableNode.SelectNodes("table:table-row", _namespaceManager);
 			var headerCells = rows[0].SelectNodes("table:table-cell", _namespaceManager);
 
-			var columnHeaders = headerCells.Cast<XmlNode>().Select(headerCell => ReadCellValue(headerCell)).ToList();
+			var columnHeaders = headerCells.Cast<XmlNode>().SelectMany(headerCell => Enumerable.Repeat(ReadCellValue(headerCell),
+				headerCell.Attributes["table:number-columns-repeated"] == null ? 1 : Convert.ToInt32(headerCell.Attributes["table:number-columns-repeated"].Value))).ToList();
 
 			return columnHeaders;
 		}

@@ -179,6 +179,36 @@ namespace LORVAVEX.Tests
             }
         }
 
+        [Fact]
+        public void OdsReaderKeepsRepeatedAndExtraCellsUnderTheirHeaders()
+        {
+            var file = PathOf("luki.ods");
+            const string empty3 = "<table:table-cell table:number-columns-repeated=\"3\"/>";
+            const string rest = "<table:table-cell table:number-columns-repeated=\"1000\"/>";
+            WriteOds(file, "LibreOffice/7.4",
+                "<table:table table:name=\"S1\">" +
+                "<table:table-row>" + Cell("Kod ucznia") + empty3 + Cell("GH") + rest + "</table:table-row>" +
+                "<table:table-row>" + Cell("A01") + Cell("1") + Cell("2") + Cell("3") + Cell("25") + rest + "</table:table-row>" +
+                "<table:table-row>" + Cell("A02") + empty3 + Cell("30") + rest + "</table:table-row></table:table>",
+                OdsTable("S2", new[] { "Kod ucznia" }, new[] { "A03", "uwaga" }));
+
+            using (var reader = new OdsImportReader { Filename = file })
+            {
+                var first = reader.AsDataTable("S1");
+                Assert.Equal(new[] { "Kod ucznia", "GH" }, first.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new object[] { "A01", "25" }, Row(first, 0));
+                Assert.Equal(new object[] { "A02", "30" }, Row(first, 1));
+                var second = reader.AsDataTable("S2");
+                Assert.Equal(new[] { "Kod ucznia" }, second.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(new object[] { "A03" }, Row(second, 0));
+            }
+        }
+
+        private static string Cell(string value)
+        {
+            return "<table:table-cell office:value-type=\"string\"><text:p>" + value + "</text:p></table:table-cell>";
+        }
+
         #endregion
 
         #region mapping suggestions and school types
