@@ -415,9 +415,9 @@ namespace LORVAVEX.Common
             if (_layoutRoot == null)
                 return;
 
-            var filename = GraphTitle;
+            var filename = GraphTitle ?? string.Empty;
             // Characters that are invalid in file or path names are stripped from the title to
-            // form the suggested file name. A null GraphTitle throws here.
+            // form the suggested file name; a graph without a title suggests none.
             var invalidChars = new string(Path.GetInvalidFileNameChars()) + new string(Path.GetInvalidPathChars());
             filename = invalidChars.Aggregate(filename, (current, c) => current.Replace(c.ToString(CultureInfo.InvariantCulture), ""));
 
