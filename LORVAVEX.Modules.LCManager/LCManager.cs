@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using System.Windows;
 using System.ComponentModel.Composition;
 using System.Threading;
@@ -514,9 +516,14 @@ namespace LORVAVEX.Modules.LCManager
 				return null;
 			}
 
-			// Only the file name is kept, so C:\a\x.proj and D:\b\x.proj map to the same autosave
-			// file under AppData\Kalkulator LORVAVEX 100\Autosave.
-			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Kalkulator LORVAVEX 100", "Autosave", Path.GetFileName(filename));
+			// The file name is prefixed with a hash of the full path, so C:\a\x.proj and D:\b\x.proj
+			// keep separate autosave files under AppData\Kalkulator LORVAVEX 100\Autosave.
+			string pathHash;
+			using (var sha1 = SHA1.Create())
+			{
+				pathHash = BitConverter.ToString(sha1.ComputeHash(Encoding.UTF8.GetBytes(Path.GetFullPath(filename).ToUpperInvariant()))).Replace("-", "");
+			}
+			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Kalkulator LORVAVEX 100", "Autosave", pathHash + "_" + Path.GetFileName(filename));
 		}
 
 		private bool FileSaveDialog(string defaultFilename)
