@@ -44,6 +44,7 @@ namespace LORVAVEX.Modules.LCManager
 		private ProgressWindowViewModel _progressWindowViewModel;
 		private Dispatcher _dispatcher;
 		private DispatcherTimer _timer;
+		private Action<ProjectSavedMsg> _openProjectFileAfterSave;
 
 		[ImportingConstructor]
 		public LCManager(IEventAggregator eventAggregator, IApplicationTasks applicationTasks, IShellViewModel shellViewModel, IProjectPersistenceProvider projectPersistenceProvider, IDialogService dialogService)
@@ -125,8 +126,9 @@ namespace LORVAVEX.Modules.LCManager
 			_applicationTasks.CreateNewProject.RegisterCommand(new DelegateCommand(NewProject));
 			_applicationTasks.OpenProject.RegisterCommand(new DelegateCommand(OpenProject));
 			// The handler is subscribed before the dirty check so that, on a null result, it runs
-			// after the save completes and removes itself; on true or false it is removed at once.
-			// Either way it cannot fire on a later save.
+			// after the save completes and removes itself; on true or false it is removed at once,
+			// and a save that fails or is cancelled removes it too. Either way it cannot fire on a
+			// later save.
 			_applicationTasks.OpenProjectFile.RegisterCommand(new DelegateCommand<string>(filePath =>
 			{
 				Action<ProjectSavedMsg> action = null;
@@ -135,6 +137,7 @@ namespace LORVAVEX.Modules.LCManager
 					_projectSavedEvent.Unsubscribe(action);
 					OpenProjectFile(x, filePath);
 				};
+				_openProjectFileAfterSave = action;
 				_projectSavedEvent.Subscribe(action);
 
 				bool? result = CheckDirtyState();
@@ -182,7 +185,7 @@ namespace LORVAVEX.Modules.LCManager
 					case MessageBoxResult.Yes:
 						// The save runs on a worker task, so the caller must not proceed now; it
 						// resumes from ProjectSavedEvent. A save that never starts (the Save As
-						// dialog was cancelled) cancels the caller's action.
+						// dialog was cancelled), fails or is cancelled cancels the caller's action.
 						if (!SaveProject(closing))
 						{
 							return false;
@@ -469,6 +472,11 @@ namespace LORVAVEX.Modules.LCManager
 										  _progressWindowViewModel.Closed = true;
 										  if (x.Status != TaskStatus.RanToCompletion || !x.Result)
 										  {
+											  // The new or open action that waited for this save in
+											  // CheckDirtyState is dropped, so a later save does not run it.
+											  _projectSavedEvent.Unsubscribe(CreateNewProject);
+											  _projectSavedEvent.Unsubscribe(OpenProject);
+											  _projectSavedEvent.Unsubscribe(_openProjectFileAfterSave);
 											  return;
 										  }
 										  _shellViewModel.ProjectDirty = false;

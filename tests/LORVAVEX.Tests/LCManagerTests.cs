@@ -32,8 +32,9 @@ namespace LORVAVEX.Tests
         [Export(typeof(IDialogService))]
         public class Dialogs : IDialogService
         {
+            public IDialogViewModel Shown;
             public void RegisterView<TView, TViewModel>() where TViewModel : IDialogViewModel { }
-            public bool? ShowDialog(IDialogViewModel viewModel) { return true; }
+            public bool? ShowDialog(IDialogViewModel viewModel) { Shown = viewModel; return true; }
             public MessageBoxResult ShowMessageBox(string message, string caption, MessageBoxButton button) { return MessageBoxResult.Yes; }
             public void RegisterAction<TViewModel>(Action<IDialogViewModel> action) where TViewModel : IDialogViewModel { }
         }
@@ -41,7 +42,8 @@ namespace LORVAVEX.Tests
         [Export(typeof(IProjectPersistenceProvider))]
         public class Files : IProjectPersistenceProvider
         {
-            public bool SaveToFile(Project project, string filename, CancellationToken token, Dispatcher dispatcher, bool isAutosave) { return false; }
+            public bool Saves = true;
+            public bool SaveToFile(Project project, string filename, CancellationToken token, Dispatcher dispatcher, bool isAutosave) { return Saves; }
             public Project LoadFromFile(string filename, CancellationToken token, Dispatcher dispatcher) { return null; }
         }
 
@@ -63,6 +65,17 @@ namespace LORVAVEX.Tests
 
             container.GetExportedValue<IApplicationTasks>().OpenProjectFile.Execute(file);
             events.GetEvent<ProjectSavedEvent>().Publish(new ProjectSavedMsg { Project = project });
+            events.GetEvent<ProjectSavedEvent>().Publish(new ProjectSavedMsg { Project = project });
+
+            Assert.Equal(1, opened);
+
+            // A save that fails drops the open that waited for it.
+            ((Files)container.GetExportedValue<IProjectPersistenceProvider>()).Saves = false;
+            shell.ProjectDirty = true;
+            container.GetExportedValue<IApplicationTasks>().OpenProjectFile.Execute(file);
+            var progress = (ProgressWindowViewModel)((Dialogs)container.GetExportedValue<IDialogService>()).Shown;
+            Assert.True(SpinWait.SpinUntil(() => progress.Closed, 5000));
+            Thread.Sleep(200);
             events.GetEvent<ProjectSavedEvent>().Publish(new ProjectSavedMsg { Project = project });
 
             Assert.Equal(1, opened);
