@@ -154,7 +154,7 @@ namespace LORVAVEX.Tests
                     double number;
                     return double.TryParse(cell, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number)
                         ? "<table:table-cell office:value-type=\"float\" office:value=\"" + cell + "\"><text:p>" + cell.Replace('.', ',') + "</text:p></table:table-cell>"
-                        : "<table:table-cell office:value-type=\"string\"><text:p>" + cell + "</text:p></table:table-cell>";
+                        : Cell(cell);
                 })) + "</table:table-row>")) + "</table:table>";
         }
 
